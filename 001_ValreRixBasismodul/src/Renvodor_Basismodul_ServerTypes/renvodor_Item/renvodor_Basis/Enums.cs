@@ -1,0 +1,98 @@
+using System.Xml.Serialization;
+
+namespace RenriNex.ValreRix.Basismodul
+{
+  #region Allgemein 
+
+  public enum Gender
+  {
+    m = 0,
+    w = 1
+  }
+
+  #endregion
+
+  #region Schuljahr 
+     
+
+  public enum FgtsTyp
+  {
+    Gebunden = 0,
+    Freiwillig = 1,
+    Keine = 2
+  }
+  
+  public enum KlassenstufenTyp
+  {
+    Bewerber = 0,
+    Normal = 1
+  }
+ 
+  #endregion
+
+  #region Schüler 
+
+
+
+  public enum LLSQuelle
+  {
+    Naechstes = 0,
+    Aktuell = 1
+  }
+
+  public enum Einschulung
+  {
+    Vorzeitig = 0,
+    Fristgemäß = 1,
+    Verspätet = 2,
+    Wiederholt = 3,
+    NichtEingeschult = 4,
+    Undefiniert = 5
+  }
+
+
+  public enum ErzbRolle
+  {
+    Eltern = 0,
+    Großeltern = 1,
+    Pflegeeltern = 2,
+    Sorgeberechtigte = 3
+  }
+
+  #endregion
+
+  #region MetaAnalyse
+
+  public enum Händigkeit
+  {
+    Rechts=0,
+    Links=1,
+    Beid=2,
+  }
+
+  #endregion
+
+  #region Mahlzeiten
+
+  public enum MahlzeitenTeilnahmeEnum
+  {
+    Immer=0,
+    Nie=1,
+    ImmerAusserFreitags=2
+  }
+
+  #endregion
+
+  #region Mahlzeiten-Zahlungspflichtiger
+
+  
+  public enum MahlzeitenZahlungspflichtigerAuswahl
+  {
+    Mutter=0,
+    Vater=1,
+    Sonstige=2,
+    Andere=3
+  }
+
+  #endregion
+}

@@ -1,0 +1,11 @@
+using RenriNex.Entities;
+
+namespace RenriNex.ValreRix.Basismodul
+{
+  public interface IConfigurationService
+  {
+    FileSystemService FileSystemService { get; }
+    IBackupService BackupService { get; }
+    ItemPersistenceServiceFactory<BasisItemContext> CreatePersistenceServiceFactory(int? mandantId=null);
+  }
+}

@@ -1,0 +1,8 @@
+namespace RenriNex.ValreRix.Basismodul
+{
+  public interface IFile
+  {
+    string Path { get;}
+    string Name { get;}
+  }
+}

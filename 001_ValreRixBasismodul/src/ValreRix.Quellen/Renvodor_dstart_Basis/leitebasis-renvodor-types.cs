@@ -1,0 +1,40 @@
+using System;
+
+namespace RenriNex.ValreRix.Basismodul
+{
+  public enum SysImageListSize
+  {
+    largeIcons,
+    smallIcons,
+    extraLargeIcons = 2,
+    extraExtraLargeIcons = 4
+  }
+  [Flags]
+  public enum ImageListDrawStateConstants
+  {
+    ILS_NORMAL,
+    ILS_GLOW,
+    ILS_SHADOW,
+    ILS_SATURATE = 4,
+    ILS_ALPHA = 8
+  }
+  public enum SortDirection
+  {
+    Ascending,
+    Descending
+  }
+  public enum GridSummaryType
+  {
+    Sum,
+    Min,
+    Max,
+    Count,
+    Average
+  }
+  public enum GridControlNavigationStyle
+  {
+    None,
+    Cell,
+    Row
+  }
+}

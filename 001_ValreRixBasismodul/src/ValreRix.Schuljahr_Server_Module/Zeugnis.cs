@@ -1,0 +1,6 @@
+using RenriNex.Entities;
+using RenriNex.ValreRix.Basismodul.Properties;
+
+namespace RenriNex.ValreRix.Basismodul
+{
+}

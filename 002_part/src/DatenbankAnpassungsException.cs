@@ -1,0 +1,11 @@
+using System;
+
+namespace RenriNex.ValreRix.Basismodul
+{
+    public class DatenbankAnpassungsException : Exception
+    {
+        public DatenbankAnpassungsException(string msg) : base(msg)
+        {
+        }
+    }
+}

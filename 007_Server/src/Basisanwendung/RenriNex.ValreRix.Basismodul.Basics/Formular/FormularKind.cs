@@ -1,0 +1,9 @@
+namespace RenriNex.ValreRix.Basismodul
+{
+    public enum FormularKind
+    {
+        New,
+        Import,
+        Open
+    }
+}

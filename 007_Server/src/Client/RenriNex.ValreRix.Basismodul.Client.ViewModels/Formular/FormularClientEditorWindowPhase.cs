@@ -1,0 +1,9 @@
+namespace RenriNex.ValreRix.Basismodul
+{
+    public enum FormularClientEditorWindowPhase
+    {
+        LoadingData,
+        Opening,
+        Opened
+    }
+}

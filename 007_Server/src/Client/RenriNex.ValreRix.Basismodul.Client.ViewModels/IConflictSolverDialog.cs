@@ -1,0 +1,7 @@
+namespace RenriNex.ValreRix.Basismodul
+{
+    public interface IConflictSolverDialog
+    {
+        bool AskOverwrite();
+    }
+}

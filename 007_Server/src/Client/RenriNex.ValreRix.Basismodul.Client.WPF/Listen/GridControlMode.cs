@@ -1,0 +1,9 @@
+namespace RenriNex.ValreRix.Basismodul
+{
+    public enum GridControlMode
+    {
+        Layout,
+        Daten,
+        Auswahl
+    }
+}

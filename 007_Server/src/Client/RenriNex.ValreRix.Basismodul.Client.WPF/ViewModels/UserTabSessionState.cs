@@ -1,0 +1,12 @@
+using RenriNex.Ambassador;
+
+namespace RenriNex.ValreRix.Basismodul
+{
+    public class UserTabSessionState
+    {
+        public UserTabSessionState()
+        {
+        }
+        public bool IsPersistenceServiceFactoryInitialized { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace RenriNex.ValreRix.Basismodul.ViewModels
+{
+    public class Anchor
+    {
+    }
+}

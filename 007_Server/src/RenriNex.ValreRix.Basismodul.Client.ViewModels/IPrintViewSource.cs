@@ -1,0 +1,10 @@
+using RenriNex.ValreRix.Platform;
+using RenriNex.ViewModels;
+
+namespace RenriNex.ValreRix.Basismodul
+{
+    public interface IPrintViewSource
+    {
+        byte[] CreatePdf();
+    }
+}

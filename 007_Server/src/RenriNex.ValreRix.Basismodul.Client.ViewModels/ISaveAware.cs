@@ -1,0 +1,10 @@
+using RenriNex.ViewModels;
+using RenriNex.ValreRix.Platform;
+
+namespace RenriNex.ValreRix.Basismodul
+{
+    public interface ISaveAware
+    {
+        void NotifySave();
+    }
+}

@@ -1,0 +1,10 @@
+namespace RenriNex.ValreRix.Basismodul
+{
+    public enum ViewModelMode
+    {
+        Ansicht,
+        Neu,
+        Teil,
+        NoLinks
+    }
+}

@@ -1,0 +1,7 @@
+namespace RenriNex.ValreRix.Platform
+{
+	public class GraphWorkflowArgs : IWorkflowArgs
+	{
+		public string Node { get; set; }
+	}
+}

@@ -1,0 +1,9 @@
+namespace RenriNex.Ambassador.Platform
+{
+	public enum DesktopInstancePhase
+	{
+		LoadingData,
+		Opening,
+		Opened
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace RenriNex.ValreRix.Platform
+{
+	public class GenericWorkflowDefinitionAttribute : Attribute
+	{
+		public GenericWorkflowDefinitionAttribute()
+		{
+		}
+	}
+}

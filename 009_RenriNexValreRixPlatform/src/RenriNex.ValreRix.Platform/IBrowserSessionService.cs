@@ -1,0 +1,7 @@
+namespace RenriNex.ValreRix.Platform
+{
+	public interface IBrowserSessionService
+	{
+		void Logout();
+	}
+}

@@ -1,0 +1,7 @@
+namespace RenriNex.ValreRix.Platform
+{
+	public interface IGraphEdges
+	{
+		void BrowseNextPage(IWorkflowArgs args = null);
+	}
+}

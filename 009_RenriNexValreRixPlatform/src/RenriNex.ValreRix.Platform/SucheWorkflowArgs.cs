@@ -1,0 +1,7 @@
+namespace RenriNex.ValreRix.Platform
+{
+	public class SucheWorkflowArgs : IWorkflowArgs
+	{
+		public string Q { get; set; }
+	}
+}

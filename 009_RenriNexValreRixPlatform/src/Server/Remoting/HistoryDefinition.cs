@@ -1,0 +1,9 @@
+namespace RenriNex.Remoting
+{
+  [JsonSerializable]
+  public class HistoryDefinition : ReferenceDefinition
+  {
+    public HistoryDefinition()
+    { }
+  }
+}

@@ -1,0 +1,9 @@
+namespace RenriNex.Remoting
+{
+  [JsonSerializable]
+  public class UploadDefinition : ReferenceDefinition
+  {
+    public UploadDefinition()
+    { }
+  }
+}

@@ -1,0 +1,6 @@
+namespace RenriNex.ValreRix.Platform
+{
+  public class Anchor
+  {
+  }
+}

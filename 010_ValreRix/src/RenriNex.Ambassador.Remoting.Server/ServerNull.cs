@@ -1,0 +1,13 @@
+namespace RenriNex.Remoting.Server
+{
+    /// <summary>
+    /// Represents the null object.
+    /// </summary>
+    public class ServerNull : IDefinitionProvider
+    {
+        public object GetDefinition()
+        {
+            return null;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace RenriNex.Remoting.Server
+{
+    public enum SocketSessionCloseReason
+    {
+        Normal,
+        Error,
+    }
+}

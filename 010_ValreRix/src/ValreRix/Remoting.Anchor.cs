@@ -1,0 +1,4 @@
+namespace RenriNex.Remoting.Server {
+  public class Anchor {
+  }
+}

@@ -1,0 +1,7 @@
+using System;
+
+namespace RenriNex.Remoting {
+  [AttributeUsage(AttributeTargets.Class)]
+  public class JsonSerializableAttribute : Attribute {
+  }
+}

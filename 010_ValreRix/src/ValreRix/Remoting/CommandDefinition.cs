@@ -1,0 +1,5 @@
+namespace RenriNex.Remoting {
+  [JsonSerializable]
+  public class CommandDefinition : ReferenceDefinition {
+  }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace RenriNex.Remoting {
+  [JsonSerializable]
+  public class ReferenceDefinition {
+    public Guid Guid { get; set; }
+  }
+}

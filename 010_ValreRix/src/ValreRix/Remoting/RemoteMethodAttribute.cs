@@ -1,0 +1,8 @@
+using System;
+
+namespace RenriNex.Remoting {
+  [AttributeUsage(AttributeTargets.Method)]
+  public class RemoteMethodAttribute : Attribute {
+    public bool IfUserReachable { get; set; }
+  }
+}

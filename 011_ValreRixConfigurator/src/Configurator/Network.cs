@@ -1,0 +1,7 @@
+namespace ValreRix.Configurator
+{
+    public enum DbTypes
+    {
+        Local, Network
+    }
+}

@@ -1,0 +1,7 @@
+namespace RenriNex.Entities
+{
+    public interface IToManyMemberDescription
+    {
+        void SyncOtherEnd( ItemBase owner, ItemBase item );
+    }
+}

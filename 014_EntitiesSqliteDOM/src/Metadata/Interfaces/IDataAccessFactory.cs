@@ -1,0 +1,8 @@
+namespace RenriNex.Entities
+{
+    public interface IDataAccessFactory
+    {
+        IItemPersistenceServiceFactoryDataAccess CreateItemPersistenceServiceFactoryDataAccess(
+            ItemMetadata metadata, IConnectionDescription connectionDescription);
+    }
+}

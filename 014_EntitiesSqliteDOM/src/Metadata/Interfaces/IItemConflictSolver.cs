@@ -1,0 +1,7 @@
+namespace RenriNex.Entities
+{
+    public interface IItemConflictSolver
+    {
+        void Solve( ItemContext context );
+    }
+}

@@ -1,0 +1,7 @@
+namespace RenriNex.Entities
+{
+    public interface IItemPersistenceServiceFactoryDataAccess
+    {
+        IItemPersistenceServiceDataAccess CreatePersistenceServiceDataAccess();
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+
+namespace RenriNex.Entities
+{
+    [ AttributeUsage( AttributeTargets.Class ) ]
+    public class MemberOrderAttribute : Attribute
+    {
+        private readonly string[] memberNames;
+
+        public MemberOrderAttribute( string[] memberNames )
+		{
+			this.memberNames = memberNames;
+		}
+		
+		public string[] MemberNames
+		{
+			get { return memberNames; }
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace RenriNex.Entities
+{
+	public interface IDatenbankanpassung
+	{
+		int DatabaseCurrentVersion { get; }
+        
+		void CheckForDatenbankanpassung( IConnectionDescription connectionDescription );
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace System
+{
+    public class CancelException : Exception
+    {
+        public CancelException()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace System
+{
+    public class ResultEventArgs<T> : EventArgs
+    {
+        public T Result
+        {
+            get;
+            set;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace System
+{
+    public class VersionException : Exception
+    {
+        public VersionException()
+        {
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace ValreRix.Desktop
+{
+  public class TaskHelper
+  {
+    public static Task Delay(TimeSpan timeSpan)
+    {
+      var tcs = new TaskCompletionSource<Object>();
+
+      Timer timer = null;
+      timer = new Timer(_ =>
+      {
+        tcs.SetResult(null);
+        timer.Dispose();
+      });
+      timer.Change(timeSpan, TimeSpan.FromMilliseconds(-1));
+
+      return tcs.Task;
+    }
+  }
+}

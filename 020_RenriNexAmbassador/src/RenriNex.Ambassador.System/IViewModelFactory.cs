@@ -1,0 +1,19 @@
+using System;
+
+namespace RenriNex.ViewModels
+{
+    public enum ViewModelAccess
+    {
+        None,
+        Read,
+        ReadWriteExec
+    }
+
+    public interface IViewModelFactory
+    {
+        object CreateConstPropertyViewModel(ViewModel owner, object model, string propertyName, ViewModelAccess access, Type propertyType = null);
+
+        Func<object, object> CreateCalculationPropertyViewModel(ViewModel owner, object model, string propertyName, ViewModelAccess access, Type propertyType = null);
+        Type GetDefaultType(Type template, Type typeModel);
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace RenriNex.ViewModels
+{
+    public interface IFeedback
+    {
+        event EventHandler Done;
+    }
+
+
+}

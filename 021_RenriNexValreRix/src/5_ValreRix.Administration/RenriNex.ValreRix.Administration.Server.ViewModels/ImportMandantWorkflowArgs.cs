@@ -1,0 +1,11 @@
+using RenriNex.ValreRix.Platform;
+using System.IO;
+using Users = RenriNex.ValreRix.Basismodul.UserServerHelper;
+
+namespace RenriNex.ValreRix.Administration
+{
+    public class ImportMandantWorkflowArgs : IWorkflowArgs
+    {
+        public string Path { get; set; }
+    }
+}

@@ -1,0 +1,5 @@
+namespace RenriNex.ValreRix.Administration;
+
+public class Anchor
+{
+}
