@@ -16,7 +16,7 @@ namespace ValreRix.Service
             {
                 new SchuleService()
             };
-            if (Environment.UserInteractive)
+            if (Environment.UserInteractive || Type.GetType("Mono.Runtime") != null)
             {
                 RunInteractive(servicesToRun, argArray);
             }
