@@ -28,7 +28,7 @@ namespace RenriNex.Entities
 
         #endregion
 
-        public object NullSafeGet(IDataReader dr, string[] names, ISessionImplementor session, object owner)
+        public object NullSafeGet(System.Data.Common.DbDataReader dr, string[] names, ISessionImplementor session, object owner)
         {
             SessionLocalInterceptor interceptor = (SessionLocalInterceptor)session.Interceptor;
             if (interceptor.DataAccess != null)
@@ -42,7 +42,7 @@ namespace RenriNex.Entities
             }
         }
 
-        public void NullSafeSet(IDbCommand cmd, object value, int index, bool[] settable, ISessionImplementor session)
+        public void NullSafeSet(System.Data.Common.DbCommand cmd, object value, int index, bool[] settable, ISessionImplementor session)
         {
             SessionLocalInterceptor interceptor = (SessionLocalInterceptor)session.Interceptor;
             if (interceptor.DataAccess != null)

@@ -20,12 +20,12 @@ namespace RenriNex.Entities
 
         #region IUserType Members
 
-        public object NullSafeGet(IDataReader rs, string[] names, object owner)
+        public object NullSafeGet(System.Data.Common.DbDataReader rs, string[] names, NHibernate.Engine.ISessionImplementor session, object owner)
         {
             return Converter.ConvertFromDbValue(rs[names[0]]);
         }
 
-        public void NullSafeSet(IDbCommand cmd, object value, int index)
+        public void NullSafeSet(System.Data.Common.DbCommand cmd, object value, int index, NHibernate.Engine.ISessionImplementor session)
         {
             ((IDataParameter)cmd.Parameters[index]).Value = Converter.ConvertToDbValue(value);
         }

@@ -30,14 +30,14 @@ namespace RenriNex.Entities
             get { return new[] {baseType}; }
         }
 
-        public object NullSafeGet(IDataReader rs, string[] names, object owner)
+        public object NullSafeGet(System.Data.Common.DbDataReader rs, string[] names, NHibernate.Engine.ISessionImplementor session, object owner)
         {
-            object obj = NHibernate.NHibernateUtil.String.NullSafeGet(rs, names[0]);
+            object obj = NHibernate.NHibernateUtil.String.NullSafeGet(rs, names[0], session);
             if (obj == null) return null;
             return Convert.ToBoolean(obj);
         }
 
-        public void NullSafeSet(IDbCommand cmd, object value, int index)
+        public void NullSafeSet(System.Data.Common.DbCommand cmd, object value, int index, NHibernate.Engine.ISessionImplementor session)
         {
             if (value == null)
             {

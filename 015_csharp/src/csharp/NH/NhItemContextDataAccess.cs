@@ -86,7 +86,7 @@ namespace RenriNex.Entities
 
 					var entity = persistenceContext.GetEntity(entityEntry.EntityKey);
 					var entityPersister = session.GetSessionImplementation().Factory.GetEntityPersister(entityEntry.EntityName);
-					var currentState = entityPersister.GetPropertyValues(entity, sessionImplementor.EntityMode);
+					var currentState = entityPersister.GetPropertyValues(entity);
 					var fd = entityPersister.FindDirty(currentState, entityEntry.LoadedState, entity, sessionImplementor);
 					if (fd != null)
 					{
@@ -123,7 +123,7 @@ namespace RenriNex.Entities
 
 				var entity = persistenceContext.GetEntity(entityEntry.EntityKey);
 				var entityPersister = session.GetSessionImplementation().Factory.GetEntityPersister(entityEntry.EntityName);
-				var currentState = entityPersister.GetPropertyValues(entity, sessionImplementor.EntityMode);
+				var currentState = entityPersister.GetPropertyValues(entity);
 				for (int i = 0; i < entityPersister.PropertyNames.Length; i++)
 				{
 					if (currentState[i] is NHibernate.Collection.IPersistentCollection)
@@ -177,9 +177,9 @@ namespace RenriNex.Entities
 				{
 					var localEntityEntry = localPersistenceContext.GetEntry(entity);
 					var localEntityPersister = localSession.GetSessionImplementation().Factory.GetEntityPersister(localEntityEntry.EntityName);
-					var currentState = localEntityPersister.GetPropertyValues(entity, localSessionImplementor.EntityMode);
+					var currentState = localEntityPersister.GetPropertyValues(entity);
 					localSession.Refresh(entity);
-					localEntityPersister.SetPropertyValues(entity, currentState, localSessionImplementor.EntityMode);
+					localEntityPersister.SetPropertyValues(entity, currentState);
 					localSession.Lock(entity, NHibernate.LockMode.Read);
 				}
 				catch (StaleObjectStateException e)
@@ -210,9 +210,9 @@ namespace RenriNex.Entities
 			{
 				var entityEntry = persistenceContext.GetEntry(entity);
 				var entityPersister = session.GetSessionImplementation().Factory.GetEntityPersister(entityEntry.EntityName);
-				var currentState = entityPersister.GetPropertyValues(entity, sessionImplementor.EntityMode);
+				var currentState = entityPersister.GetPropertyValues(entity);
 				session.Refresh(entity);
-				entityPersister.SetPropertyValues(entity, currentState, sessionImplementor.EntityMode);
+				entityPersister.SetPropertyValues(entity, currentState);
 			}
 			foreach (var entity in nonEntities)
 			{

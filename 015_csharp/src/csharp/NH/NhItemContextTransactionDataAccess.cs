@@ -73,7 +73,7 @@ namespace RenriNex.Entities
 		{
 			var command = context.ConnectionDescription.GetVersionCommand();
 			command.Connection = session.Connection;
-			transaction.Enlist(command);
+			transaction.Enlist((System.Data.Common.DbCommand)command);
 			return (int)command.ExecuteScalar() == context.Anpassung.DatabaseCurrentVersion;
 		}
 
@@ -81,7 +81,7 @@ namespace RenriNex.Entities
 		{
 			var command = context.ConnectionDescription.CreateCommand(sql);
 			command.Connection = session.Connection;
-			transaction.Enlist(command);
+			transaction.Enlist((System.Data.Common.DbCommand)command);
 			return command.ExecuteScalar();
 		}
 	}

@@ -37,7 +37,7 @@ namespace RenriNex.Entities
 			var mapping = new EntitiesModelMapper(metadata);
 
 			cfg = new Configuration()
-				.SetProperty("transaction.factory_class", "RenriNex.Entities.TransactionFactory,RenriNex.Entities2.DataAccess.NH")
+				.SetProperty("transaction.factory_class", "RenriNex.Entities.TransactionFactory,RenriNex.ValreRix")
 				.SetNamingStrategy(new FirebirdNamingStrategy())
 				.DataBaseIntegration(db =>
 				{

@@ -58,13 +58,13 @@ namespace RenriNex.Entities
 
         public IFetchQueryable<T, TRelated> CreateFetchQuery<T, TRelated>(IQueryable<T> query, Expression<Func<T, TRelated>> relatedObjectSelector)
         {
-            var request = query.Fetch(relatedObjectSelector);
+            var request = EagerFetchingExtensionMethods.Fetch(query, relatedObjectSelector);
             return new NhFetchQueryable<T, TRelated>(this, request.Expression, request);
         }
 
         public IFetchQueryable<T, TRelated> CreateFetchManyQuery<T, TRelated>(IQueryable<T> query, Expression<Func<T, IEnumerable<TRelated>>> relatedObjectSelector)
         {
-            var request = query.FetchMany(relatedObjectSelector);
+            var request = EagerFetchingExtensionMethods.FetchMany(query, relatedObjectSelector);
             return new NhFetchQueryable<T, TRelated>(this, request.Expression, request);
         }
 
