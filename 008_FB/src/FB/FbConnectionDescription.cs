@@ -69,7 +69,7 @@ namespace RenriNex.Entities.DataAccess.Firebird
 
         public void CreateDatabase(string connectionString, DataSet ds, int databaseCurrentVersion)
         {
-            FbConnection.CreateDatabase(connectionString, true);
+            FbConnection.CreateDatabase(connectionString, overwrite: true);
 
             using (FbConnection conn = new FbConnection(connectionString))
             {

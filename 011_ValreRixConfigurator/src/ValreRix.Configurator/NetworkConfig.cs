@@ -1,17 +1,17 @@
 namespace ValreRix.Configurator
 {
-    public class NetworkConfig
+    public class NetworkConfig : RenriNex.Entities.INetworkConfig
     {
         [System.Xml.Serialization.XmlAttribute]
-        public string Server;
+        public string Server { get; set; }
         [System.Xml.Serialization.XmlAttribute]
-        public int Port;
+        public int Port { get; set; }
         [System.Xml.Serialization.XmlAttribute]
-        public string Alias;
+        public string Alias { get; set; }
         [System.Xml.Serialization.XmlAttribute]
-        public string DbUser;
+        public string DbUser { get; set; }
         [System.Xml.Serialization.XmlAttribute]
-        public string DbPassword;
+        public string DbPassword { get; set; }
     }
     
     public static class NetworkConfigControl
