@@ -1,4 +1,7 @@
+using System.Linq;
+using System.Text.RegularExpressions;
 using NHibernate;
+using NHibernate.SqlCommand;
 
 namespace RenriNex.Entities
 {
@@ -8,6 +11,10 @@ namespace RenriNex.Entities
 	/// </summary>
 	public class SessionLocalInterceptor : EmptyInterceptor
 	{
+		// NHibernate derives the table aliases from the class names (e.g. schüler0_), Firebird allows
+		// only ASCII letters in unquoted identifiers
+		private static readonly Regex nonAsciiAlias = new Regex("(?<![\"\\w$])[\\w$]*[^\\x00-\\x7F][\\w$]*\\d+_(?![\"\\w$])");
+
 		private readonly NhItemContextDataAccess dataAccess;
 
 		public SessionLocalInterceptor(NhItemContextDataAccess dataAccess)
@@ -18,6 +25,15 @@ namespace RenriNex.Entities
 		public NhItemContextDataAccess DataAccess
 		{
 			get { return dataAccess; }
+		}
+
+		public override SqlString OnPrepareStatement(SqlString sql)
+		{
+			foreach (var alias in nonAsciiAlias.Matches(sql.ToString()).Cast<Match>().Select(m => m.Value).Distinct())
+			{
+				sql = sql.Replace(alias, Regex.Replace(alias, "[^\\x00-\\x7F]", "x"));
+			}
+			return sql;
 		}
 	}
 }
