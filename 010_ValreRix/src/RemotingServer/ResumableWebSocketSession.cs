@@ -49,6 +49,7 @@ namespace RenriNex.Remoting.Server
         }
     }
 
+#if false // Kopie: gebaut wird die vollständigere in Reconnect/ResumableWebSocketSession.cs
     public class ResumableQueueItem
     {
         private readonly string envelope;
@@ -76,6 +77,7 @@ namespace RenriNex.Remoting.Server
             }
         }
     }
+#endif
 
     public class ResumableWebSocketServer: ISocketServer
     {

@@ -101,7 +101,7 @@ namespace RenriNex.Remoting.Server
         void IBatchable.EndBatch()
         {
             if (shouldTransmitItems)
-                Proxy.SetItems(this.CreateItemsDefinition());
+                ((dynamic)Proxy).SetItems(this.CreateItemsDefinition());
         }
     }
 }

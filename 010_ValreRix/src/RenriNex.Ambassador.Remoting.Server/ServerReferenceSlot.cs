@@ -1,3 +1,4 @@
+using System;
 namespace RenriNex.Remoting.Server
 {
     public class ServerReferenceSlot
