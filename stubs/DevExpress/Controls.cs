@@ -154,7 +154,11 @@ namespace DevExpress.Xpf.Ribbon
 
 	public class DXRibbonWindow : Window { }
 
-	public class ApplicationMenu : FrameworkContentElement { }
+	[ContentProperty("ItemLinks")]
+	public class ApplicationMenu : FrameworkContentElement
+	{
+		public Collection<object> ItemLinks { get; } = new Collection<object>();
+	}
 
 	[ContentProperty("Items")]
 	public class BarButtonGroup : BarItem
