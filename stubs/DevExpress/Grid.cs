@@ -130,7 +130,7 @@ namespace DevExpress.XtraPrinting
 
 namespace DevExpress.Xpf.Printing
 {
-	public enum TargetType { None, Text, Image, Boolean }
+	public enum TargetType { None, Text }
 
 	public static class ExportSettings
 	{

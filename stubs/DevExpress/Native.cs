@@ -84,8 +84,6 @@ namespace DevExpress.XtraRichEdit.API.Native
 	{
 		private readonly SubDocument doc;
 		internal FieldCollection(SubDocument doc) { this.doc = doc; }
-		public int Count => doc.ScanFields().Count;
-
 		public Field Create(DocumentPosition start, string code)
 		{
 			doc.Insert(start.Pos, SubDocument.FieldBegin + code + SubDocument.FieldSeparator + SubDocument.FieldEnd, null, 0);

@@ -31,7 +31,6 @@ namespace DevExpress.Office.Services
 	public interface IUriStreamService
 	{
 		void RegisterProvider(IUriStreamProvider provider);
-		Stream GetStream(string uri);
 	}
 }
 
@@ -47,7 +46,7 @@ namespace DevExpress.XtraRichEdit.Model
 
 namespace DevExpress.XtraRichEdit
 {
-	public enum DocumentFormat { Undefined, PlainText, Rtf, Html, OpenXml, Doc }
+	public enum DocumentFormat { Undefined, PlainText, Rtf, OpenXml, Doc }
 
 	public class RichEditUnsupportedFormatException : Exception
 	{
@@ -67,7 +66,6 @@ namespace DevExpress.XtraRichEdit
 	public class AuthenticationOptions
 	{
 		public string UserName { get; set; }
-		public string Group { get; set; }
 	}
 
 	public class RichEditMailMergeOptions
@@ -164,7 +162,7 @@ namespace DevExpress.XtraRichEdit
 
 		internal static void Load(Document doc, Stream stream, DocumentFormat format)
 		{
-			if (format == DocumentFormat.Undefined || format == DocumentFormat.Html)
+			if (format == DocumentFormat.Undefined)
 				throw new RichEditUnsupportedFormatException("The DevExpress stand-in reads its own document form and plain text only.");
 			doc.Clear();
 			if (format == DocumentFormat.PlainText)
@@ -172,7 +170,7 @@ namespace DevExpress.XtraRichEdit
 			else
 			{
 				XElement root;
-				try { root = XDocument.Load(XmlReader.Create(stream, new XmlReaderSettings { CheckCharacters = false })).Root; }
+				try { root = XDocument.Load(XmlReader.Create(stream, new XmlReaderSettings { CheckCharacters = false }), LoadOptions.PreserveWhitespace).Root; }
 				catch (XmlException e) { throw new RichEditUnsupportedFormatException("Not a document of the DevExpress stand-in: " + e.Message); }
 				if (root?.Name != RootName) throw new RichEditUnsupportedFormatException("Not a document of the DevExpress stand-in.");
 				doc.DifferentOddAndEvenPages = (bool?)root.Attribute("oddEven") ?? false;
@@ -212,7 +210,7 @@ namespace DevExpress.XtraRichEdit
 
 		internal static void Save(Document doc, Stream stream, DocumentFormat format)
 		{
-			if (format == DocumentFormat.Undefined || format == DocumentFormat.Html)
+			if (format == DocumentFormat.Undefined)
 				throw new RichEditUnsupportedFormatException("The DevExpress stand-in writes its own document form and plain text only.");
 			if (format == DocumentFormat.PlainText)
 			{
@@ -225,7 +223,7 @@ namespace DevExpress.XtraRichEdit
 					s.Headers.Select(h => WritePart("header", h.Value, new XAttribute("type", h.Key))),
 					s.Footers.Select(f => WritePart("footer", f.Value, new XAttribute("type", f.Key))))));
 			if (doc.ProtectionPassword != null) root.Add(new XAttribute("protection", doc.ProtectionPassword));
-			using (var writer = XmlWriter.Create(stream, new XmlWriterSettings { CheckCharacters = false, CloseOutput = false }))
+			using (var writer = XmlWriter.Create(stream, new XmlWriterSettings { CheckCharacters = false, CloseOutput = false, NewLineHandling = NewLineHandling.Entitize }))
 				root.Save(writer);
 		}
 
