@@ -204,8 +204,9 @@ namespace DevExpress.XtraRichEdit.API.Native
 
 		public DocumentRange InsertText(DocumentPosition pos, string text)
 		{
-			Insert(pos.Pos, text.Replace("\r\n", "\n"), null, 0);
-			return CreateRange(pos.Pos, text.Replace("\r\n", "\n").Length);
+			text = text.Replace("\r\n", "\n");
+			Insert(pos.Pos, text, null, 0);
+			return CreateRange(pos.Pos, text.Length);
 		}
 
 		public DocumentRange InsertDocumentContent(DocumentPosition pos, DocumentRange source, InsertOptions options = InsertOptions.KeepSourceFormatting)
