@@ -35,11 +35,24 @@ namespace ValreRix.Tests.Entities
         [ColumnMember]
         public virtual DateTime? Geburtsdatum { get; set; }
 
+        [ConvertedColumnMember(typeof(JaNeinConverter))]
+        public virtual bool? Aktiv { get; set; }
+
         [ManyToOneMember("FK_Testschueler_Testklasse", ColumnName = "Klasse")]
         public virtual TestKlasse Klasse { get; set; }
 
         [ExtensionMember("Extension")]
         public virtual Extension Extension => extension;
+    }
+
+    public class JaNeinConverter : IFieldConverter
+    {
+        public Type ValueType => typeof(bool?);
+        public Type DataColumnType => typeof(string);
+        public string StandardPrefix => null;
+        public int StandardLength => 1;
+        public object ConvertToDbValue(object value) => (bool)value ? "j" : "n";
+        public object ConvertFromDbValue(object dbValue) => (string)dbValue == "j";
     }
 
     public class TestContext : ItemContext<TestContext>
@@ -126,6 +139,7 @@ namespace ValreRix.Tests.Entities
                 schüler.Name = "Anna";
                 schüler.Geburtsdatum = new DateTime(2017, 3, 4);
                 klasse.Schüler.Add(schüler);
+                schüler.Aktiv = true;
                 Assert.Same(klasse, schüler.Klasse);
                 schüler.Extension.AddField("Lieblingsfarbe");
                 schüler.Extension["Merkmal1"] = "blau";
@@ -141,11 +155,16 @@ namespace ValreRix.Tests.Entities
                 Assert.True(context.IsDatabaseVersionUsable());
                 TestSchüler schüler;
                 using (var tx = context.BeginTransaction())
+                {
                     schüler = tx.QueryDirect<TestSchüler>().Where(s => s.Name == "Anna").Fetch(s => s.Klasse).ThenFetchMany(k => k.Schüler).Single();
+                    Assert.Equal("j", tx.DataAccess.ExecuteScalar("SELECT \"Aktiv\" FROM \"Testschueler\""));
+                    Assert.True(tx.DataAccess.IsCorrectVersion());
+                }
                 Assert.True(context.IsFetched(schüler.Klasse));
                 Assert.Equal("1a", schüler.Klasse.Name);
                 Assert.Same(schüler, schüler.Klasse.Schüler.Single());
                 Assert.Equal(new DateTime(2017, 3, 4), schüler.Geburtsdatum);
+                Assert.True(schüler.Aktiv);
                 Assert.Equal("blau", schüler.Extension["Merkmal1"]);
                 Assert.Equal("Lieblingsfarbe", schüler.Extension.GetDisplayName("Merkmal1"));
                 Assert.Equal("blau", schüler["Extension_Merkmal1"]);
