@@ -92,7 +92,7 @@ namespace ValreRix.Tests.Entities
             var password = Environment.GetEnvironmentVariable("VALRERIX_FB_PASSWORD")
                 ?? Regex.Match(File.ReadAllText("/etc/firebird/3.0/SYSDBA.password"), "ISC_PASSWORD=\"?([^\"\\n]*)").Groups[1].Value;
             var folder = Environment.GetEnvironmentVariable("VALRERIX_FB_DATA") ?? "/var/lib/firebird/3.0/data";
-            Config = new NetworkConfig
+            var config = new NetworkConfig
             {
                 Server = Environment.GetEnvironmentVariable("VALRERIX_FB_SERVER") ?? "localhost",
                 Port = 3050,
@@ -100,12 +100,10 @@ namespace ValreRix.Tests.Entities
                 DbUser = "SYSDBA",
                 DbPassword = password
             };
-            ConnectionDescription = new FbServerConnectionDescription(Config);
+            ConnectionDescription = new FbServerConnectionDescription(config);
             ConnectionDescription.CreateDatabaseIfNotExists(ItemMetadata.GetMetadata(typeof(TestContext).Assembly).CreateDataSet(), 54);
             Factory = new ItemPersistenceServiceFactory<TestContext>(ConnectionDescription, new TestAnpassung(), new TestContextFactory(), new NhDataAccessFactory());
         }
-
-        public NetworkConfig Config { get; }
 
         public IConnectionDescription ConnectionDescription { get; }
 
