@@ -15,8 +15,13 @@ namespace ValreRix.Tests.Entities
     [TableName("Testklasse")]
     public class TestKlasse : ItemBase, IStandardConstructable
     {
+        private readonly ItemCollection<TestSchüler> schüler = new ItemCollection<TestSchüler>();
+
         [ColumnMember(20)]
         public virtual string Name { get; set; }
+
+        [OneToManyMember("FK_Testschueler_Testklasse", ColumnName = "Klasse")]
+        public virtual ItemCollection<TestSchüler> Schüler => schüler;
     }
 
     [TableName("Testschueler")]
@@ -30,11 +35,24 @@ namespace ValreRix.Tests.Entities
         [ColumnMember]
         public virtual DateTime? Geburtsdatum { get; set; }
 
+        [ConvertedColumnMember(typeof(JaNeinConverter))]
+        public virtual bool? Aktiv { get; set; }
+
         [ManyToOneMember("FK_Testschueler_Testklasse", ColumnName = "Klasse")]
         public virtual TestKlasse Klasse { get; set; }
 
         [ExtensionMember("Extension")]
         public virtual Extension Extension => extension;
+    }
+
+    public class JaNeinConverter : IFieldConverter
+    {
+        public Type ValueType => typeof(bool?);
+        public Type DataColumnType => typeof(string);
+        public string StandardPrefix => null;
+        public int StandardLength => 1;
+        public object ConvertToDbValue(object value) => (bool)value ? "j" : "n";
+        public object ConvertFromDbValue(object dbValue) => (string)dbValue == "j";
     }
 
     public class TestContext : ItemContext<TestContext>
@@ -74,7 +92,7 @@ namespace ValreRix.Tests.Entities
             var password = Environment.GetEnvironmentVariable("VALRERIX_FB_PASSWORD")
                 ?? Regex.Match(File.ReadAllText("/etc/firebird/3.0/SYSDBA.password"), "ISC_PASSWORD=\"?([^\"\\n]*)").Groups[1].Value;
             var folder = Environment.GetEnvironmentVariable("VALRERIX_FB_DATA") ?? "/var/lib/firebird/3.0/data";
-            Config = new NetworkConfig
+            var config = new NetworkConfig
             {
                 Server = Environment.GetEnvironmentVariable("VALRERIX_FB_SERVER") ?? "localhost",
                 Port = 3050,
@@ -82,12 +100,10 @@ namespace ValreRix.Tests.Entities
                 DbUser = "SYSDBA",
                 DbPassword = password
             };
-            ConnectionDescription = new FbServerConnectionDescription(Config);
+            ConnectionDescription = new FbServerConnectionDescription(config);
             ConnectionDescription.CreateDatabaseIfNotExists(ItemMetadata.GetMetadata(typeof(TestContext).Assembly).CreateDataSet(), 54);
             Factory = new ItemPersistenceServiceFactory<TestContext>(ConnectionDescription, new TestAnpassung(), new TestContextFactory(), new NhDataAccessFactory());
         }
-
-        public NetworkConfig Config { get; }
 
         public IConnectionDescription ConnectionDescription { get; }
 
@@ -120,7 +136,9 @@ namespace ValreRix.Tests.Entities
                 var schüler = context.Create<TestSchüler>();
                 schüler.Name = "Anna";
                 schüler.Geburtsdatum = new DateTime(2017, 3, 4);
-                schüler.Klasse = klasse;
+                klasse.Schüler.Add(schüler);
+                schüler.Aktiv = true;
+                Assert.Same(klasse, schüler.Klasse);
                 schüler.Extension.AddField("Lieblingsfarbe");
                 schüler.Extension["Merkmal1"] = "blau";
                 Assert.True(context.IsDirty);
@@ -135,10 +153,16 @@ namespace ValreRix.Tests.Entities
                 Assert.True(context.IsDatabaseVersionUsable());
                 TestSchüler schüler;
                 using (var tx = context.BeginTransaction())
-                    schüler = tx.QueryDirect<TestSchüler>().Where(s => s.Name == "Anna").Fetch(s => s.Klasse).Single();
+                {
+                    schüler = tx.QueryDirect<TestSchüler>().Where(s => s.Name == "Anna").Fetch(s => s.Klasse).ThenFetchMany(k => k.Schüler).Single();
+                    Assert.Equal("j", tx.DataAccess.ExecuteScalar("SELECT \"Aktiv\" FROM \"Testschueler\""));
+                    Assert.True(tx.DataAccess.IsCorrectVersion());
+                }
                 Assert.True(context.IsFetched(schüler.Klasse));
                 Assert.Equal("1a", schüler.Klasse.Name);
+                Assert.Same(schüler, schüler.Klasse.Schüler.Single());
                 Assert.Equal(new DateTime(2017, 3, 4), schüler.Geburtsdatum);
+                Assert.True(schüler.Aktiv);
                 Assert.Equal("blau", schüler.Extension["Merkmal1"]);
                 Assert.Equal("Lieblingsfarbe", schüler.Extension.GetDisplayName("Merkmal1"));
                 Assert.Equal("blau", schüler["Extension_Merkmal1"]);
@@ -164,6 +188,31 @@ namespace ValreRix.Tests.Entities
                 Assert.Empty(tx.QueryDirect<TestSchüler>().ToList());
                 Assert.Single(tx.QueryDirect<TestKlasse>().Where(k => k.Name == "1a").ToList());
             }
+        }
+
+        [Fact]
+        public void DatensicherungWirdWiederhergestellt()
+        {
+            var service = db.Factory.CreatePersistenceService();
+            using (var context = service.CreateContext())
+            {
+                context.Create<TestKlasse>().Name = "3c";
+                context.Save();
+            }
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".fbk");
+            db.ConnectionDescription.Backup(file);
+            using (var context = service.CreateContext())
+            {
+                using (var tx = context.BeginTransaction())
+                    tx.QueryDirect<TestKlasse>().Single(k => k.Name == "3c").Delete();
+                context.Save();
+            }
+
+            db.ConnectionDescription.Restore(file);
+            File.Delete(file);
+            using (var context = service.CreateContext())
+            using (var tx = context.BeginTransaction())
+                Assert.Single(tx.QueryDirect<TestKlasse>().Where(k => k.Name == "3c").ToList());
         }
 
         [Fact]
