@@ -2,7 +2,6 @@ using RenriNex.ObjectAccess;
 using RenriNex.Remoting.Server;
 using System;
 using System.Windows.Input;
-using RenriNex.System;
 
 namespace RenriNex.ViewModels
 {

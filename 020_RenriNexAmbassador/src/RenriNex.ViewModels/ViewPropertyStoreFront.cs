@@ -30,8 +30,8 @@ namespace RenriNex.ViewModels
             string propertyName = ExpressionHelper.GetPropertyName(expression);
             return // ReSharper disable once RedundantCast
                 (S)storeView.Get(
-                    nameOfProperty: propertyName,
-                    doGetValue: GetDefaultValue<S>(propertyName));
+                    propertyName: propertyName,
+                    defaultValue: GetDefaultValue<S>(propertyName));
         }
 
         public void Set<S>(Expression<Func<S>> expression, S value)
@@ -43,7 +43,7 @@ namespace RenriNex.ViewModels
         {
             string propertyName = ExpressionHelper.GetPropertyName(expression);
             storeView.Set(
-                nameOfProperty: propertyName,
+                propertyName: propertyName,
                 value: value,
                 defaultValue: GetDefaultValue<S>(propertyName),
                 actionChanging: (v) => actionChanging((S)v),
@@ -53,14 +53,14 @@ namespace RenriNex.ViewModels
         public ICommand GetCommand(Expression<Func<ICommand>> expression, Action action)
         {
             return StoreView.GetCommand(
-                nameOfProperty: ExpressionHelper.GetPropertyName(expression),
+                propertyName: ExpressionHelper.GetPropertyName(expression),
                 action: action);
         }
 
         public ICommand GetCommand(Expression<Func<ICommand>> expression, Action<object> action)
         {
             return StoreView.GetCommand(
-                nameOfProperty: ExpressionHelper.GetPropertyName(expression),
+                propertyName: ExpressionHelper.GetPropertyName(expression),
                 action: action);
         }
 
@@ -69,8 +69,8 @@ namespace RenriNex.ViewModels
         {
             return // ReSharper disable once RedundantCast
                 (S)StoreView.GetConst(
-                    nameOfProperty: ExpressionHelper.GetPropertyName(expression),
-                    doInitWithOwner: () => lazyConst(),
+                    propertyName: ExpressionHelper.GetPropertyName(expression),
+                    lazyConst: () => lazyConst(),
                     actionInit:
                         actionInit != null
                             ? (viewModel) => actionInit((S)viewModel)
@@ -83,9 +83,9 @@ namespace RenriNex.ViewModels
         {
             return // ReSharper disable once RedundantCast
                 (S)StoreView.GetDefault(
-                    nameOfProperty: ExpressionHelper.GetPropertyName(expressionViewModel),
+                    propertyNameViewModel: ExpressionHelper.GetPropertyName(expressionViewModel),
                     model: obj,
-                    modelPropertyName: ExpressionHelper.GetPropertyName(expression),
+                    propertyName: ExpressionHelper.GetPropertyName(expression),
                     access: access,
                     actionInit:
                         actionInit != null
@@ -99,7 +99,7 @@ namespace RenriNex.ViewModels
             return GetConst(
                 expression: expression,
                 lazyConst: () => (S)StoreView.ViewModel.Create(
-                    model: lazyConst()));
+                    value: lazyConst()));
         }
 
         private S GetDefaultValue<S>(string propertyName)

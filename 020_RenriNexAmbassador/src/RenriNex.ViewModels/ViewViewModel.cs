@@ -42,7 +42,7 @@ namespace RenriNex.ViewModels
                 {
                     eventDescriptor.AddEventHandler(
                         component: this, 
-                        handler: new EventHandler((object sender, EventArgs e) =>
+                        value: new EventHandler((object sender, EventArgs e) =>
                         {
                             if (!storeView.IsManagedProperty(propertyName))
                             {

@@ -19,12 +19,25 @@ namespace System
                             .Where(assembly => assembly.FindAllAttributes<DiscoverableAttribute>().Any(att => att.Type == typeof(T)))
                             .SelectMany(assembly =>
                                             assembly.GetTypes().Where(type => typeof(Attribute).IsAssignableFrom(typeof(T)) ? type.FindAttribute<T>() != null
-                                                                                                                          : type.IsClass && typeof(T).IsAssignableFrom(type)));
+                                                                                                                          : type.IsClass && IsAssignableFrom(typeof(T), type)));
 
                     cache.Add(typeof(T), list.ToArray());
                 }
 
                 return cache[typeof(T)];
+            }
+        }
+
+        // Ein Typ, der sich nicht laden lässt (z.B. mit WPF-Feldern unter Mono), passt nicht
+        private static bool IsAssignableFrom(Type type, Type candidate)
+        {
+            try
+            {
+                return type.IsAssignableFrom(candidate);
+            }
+            catch (TypeLoadException)
+            {
+                return false;
             }
         }
 

@@ -14,7 +14,7 @@ namespace RenriNex.ViewModels
 		protected CommonControlModel(ViewModel owner)
 			: base(owner, false)
 		{
-			valueProvider = new ValueProvider();
+			valueProvider = new ValueProvider<object>();
 			valueProvider.ValueChanged += valueProvider_ValueChanged;
 		}
 

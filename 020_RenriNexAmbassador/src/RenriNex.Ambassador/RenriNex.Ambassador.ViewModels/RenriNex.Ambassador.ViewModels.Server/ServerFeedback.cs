@@ -17,7 +17,7 @@ namespace RenriNex.ViewModels
  
 			feedback.Done += (sender, e) =>
 			{
-				this.Proxy.PerformDone();
+				((dynamic)this.Proxy).PerformDone();
 			};
 		}
 

@@ -6,7 +6,6 @@ using RenriNex.ObjectAccess;
 using System.Linq;
 using RenriNex.Bind;
 using System.Collections.Generic;
-using RenriNex.System;
 
 namespace RenriNex.ViewModels
 {

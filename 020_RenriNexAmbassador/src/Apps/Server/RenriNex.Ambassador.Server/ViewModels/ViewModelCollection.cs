@@ -5,8 +5,6 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Windows.Input;
 using RenriNex.Remoting.Server;
-using RenriNex.System;
-using RenriNex.System.Collections;
 
 namespace RenriNex.ViewModels
 {

@@ -1,7 +1,6 @@
 using System;
 using RenriNex.ObjectAccess;
 using RenriNex.Bind;
-using RenriNex.System;
 
 namespace RenriNex.ViewModels
 {

@@ -1,0 +1,7 @@
+namespace RenriNex.Remoting
+{
+    [JsonSerializable]
+    public class FeedbackDefinition : ReferenceDefinition
+    {
+    }
+}
