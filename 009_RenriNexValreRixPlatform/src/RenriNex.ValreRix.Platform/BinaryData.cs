@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 
 namespace RenriNex.ValreRix.Platform

@@ -1,4 +1,3 @@
-using RenriNex.Collections;
 using System;
 using System.Collections.Generic;
 

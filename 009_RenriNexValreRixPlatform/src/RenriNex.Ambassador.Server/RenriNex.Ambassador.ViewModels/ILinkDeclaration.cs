@@ -1,6 +1,5 @@
 using System.Linq;
 
-using RenriNex.ComponentModel;
 
 namespace RenriNex.ViewModels
 {

@@ -1,0 +1,11 @@
+namespace RenriNex.ViewModels
+{
+    public class PasswordBoxModel :
+		CommonControlModel<string>
+	{
+		public PasswordBoxModel(ViewModel owner)
+			: base(owner)
+		{
+		}
+	}
+}
