@@ -232,7 +232,7 @@ namespace RenriNex.ViewModels.Lookup
             }
             // update temporary property value
             PropertyHelper.SetPropertyValue<string>(
-                instance: state.TempItem, 
+                obj: state.TempItem, 
                 propertyName: this.propertyNameBox,
                 value: box.TextBox.Text);
         }
