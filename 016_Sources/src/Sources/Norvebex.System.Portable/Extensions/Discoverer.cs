@@ -18,7 +18,7 @@ namespace System
                         RenriNex.Discovering.AssembliesProvider.AllAssemblies
                             .Where(assembly => assembly.FindAllAttributes<DiscoverableAttribute>().Any(att => att.Type == typeof(T)))
                             .SelectMany(assembly =>
-                                            assembly.GetTypes().Where(type => typeof(Attribute).IsAssignableFrom(typeof(T)) ? type.FindAttribute<T>() != null
+                                            GetTypes(assembly).Where(type => typeof(Attribute).IsAssignableFrom(typeof(T)) ? type.FindAttribute<T>() != null
                                                                                                                           : type.IsClass && IsAssignableFrom(typeof(T), type)));
 
                     cache.Add(typeof(T), list.ToArray());
@@ -38,6 +38,18 @@ namespace System
             catch (TypeLoadException)
             {
                 return false;
+            }
+        }
+
+        private static IEnumerable<Type> GetTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(type => type != null);
             }
         }
 
