@@ -15,8 +15,13 @@ namespace ValreRix.Tests.Entities
     [TableName("Testklasse")]
     public class TestKlasse : ItemBase, IStandardConstructable
     {
+        private readonly ItemCollection<TestSchüler> schüler = new ItemCollection<TestSchüler>();
+
         [ColumnMember(20)]
         public virtual string Name { get; set; }
+
+        [OneToManyMember("FK_Testschueler_Testklasse", ColumnName = "Klasse")]
+        public virtual ItemCollection<TestSchüler> Schüler => schüler;
     }
 
     [TableName("Testschueler")]
@@ -120,7 +125,8 @@ namespace ValreRix.Tests.Entities
                 var schüler = context.Create<TestSchüler>();
                 schüler.Name = "Anna";
                 schüler.Geburtsdatum = new DateTime(2017, 3, 4);
-                schüler.Klasse = klasse;
+                klasse.Schüler.Add(schüler);
+                Assert.Same(klasse, schüler.Klasse);
                 schüler.Extension.AddField("Lieblingsfarbe");
                 schüler.Extension["Merkmal1"] = "blau";
                 Assert.True(context.IsDirty);
@@ -135,9 +141,10 @@ namespace ValreRix.Tests.Entities
                 Assert.True(context.IsDatabaseVersionUsable());
                 TestSchüler schüler;
                 using (var tx = context.BeginTransaction())
-                    schüler = tx.QueryDirect<TestSchüler>().Where(s => s.Name == "Anna").Fetch(s => s.Klasse).Single();
+                    schüler = tx.QueryDirect<TestSchüler>().Where(s => s.Name == "Anna").Fetch(s => s.Klasse).ThenFetchMany(k => k.Schüler).Single();
                 Assert.True(context.IsFetched(schüler.Klasse));
                 Assert.Equal("1a", schüler.Klasse.Name);
+                Assert.Same(schüler, schüler.Klasse.Schüler.Single());
                 Assert.Equal(new DateTime(2017, 3, 4), schüler.Geburtsdatum);
                 Assert.Equal("blau", schüler.Extension["Merkmal1"]);
                 Assert.Equal("Lieblingsfarbe", schüler.Extension.GetDisplayName("Merkmal1"));
