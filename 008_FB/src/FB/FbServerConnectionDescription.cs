@@ -35,14 +35,18 @@ namespace RenriNex.Entities.DataAccess.Firebird
         }
 
 
+        // gbak.exe beside the program (Windows), else the gbak of the installed Firebird server (Linux: on the PATH)
+        private static string Gbak(string execCmdDir) => File.Exists(Path.Combine(execCmdDir, "gbak.exe")) ? Path.Combine(execCmdDir, "gbak.exe") : "gbak";
+
+
         public override void Backup(string file)
         {
             ProcessStartInfo info = null;
             string execCmdDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Environment.Is64BitProcess ? "Firebird64" : "Firebird");
             string target = $"{networkConfig.Server}/{networkConfig.Port}:{networkConfig.Alias}";
-            info = new ProcessStartInfo(Path.Combine(execCmdDir, "gbak.exe"), $"-t -user {QuoteArgument(networkConfig.DbUser)} -password {QuoteArgument(networkConfig.DbPassword)} {QuoteArgument(target)} {QuoteArgument(file)}");
+            info = new ProcessStartInfo(Gbak(execCmdDir), $"-t -user {QuoteArgument(networkConfig.DbUser)} -password {QuoteArgument(networkConfig.DbPassword)} {QuoteArgument(target)} {QuoteArgument(file)}");
 
-            info.WorkingDirectory = execCmdDir;
+            if (Directory.Exists(execCmdDir)) info.WorkingDirectory = execCmdDir;
             info.WindowStyle = ProcessWindowStyle.Hidden;
             info.RedirectStandardError = true;
             info.UseShellExecute = false;
@@ -65,13 +69,13 @@ namespace RenriNex.Entities.DataAccess.Firebird
         {
             ProcessStartInfo info = null;
             string execCmdDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Environment.Is64BitProcess ? "Firebird64" : "Firebird");
-            string execCmdFile = Path.Combine(execCmdDir, "gbak.exe");
+            string execCmdFile = Gbak(execCmdDir);
 
             FbConnection.ClearAllPools();
             string target = $"{networkConfig.Server}/{networkConfig.Port}:{networkConfig.Alias}";
             info = new ProcessStartInfo(execCmdFile, $"-recreate_database overwrite -user {QuoteArgument(networkConfig.DbUser)} -password {QuoteArgument(networkConfig.DbPassword)} {QuoteArgument(file)} {QuoteArgument(target)}");
 
-            info.WorkingDirectory = execCmdDir;
+            if (Directory.Exists(execCmdDir)) info.WorkingDirectory = execCmdDir;
             info.WindowStyle = ProcessWindowStyle.Hidden;
             info.RedirectStandardError = true;
             info.UseShellExecute = false;
