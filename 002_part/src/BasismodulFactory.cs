@@ -1,3 +1,4 @@
+using ValreRix.Configurator;
 using RenriNex.Entities;
 using System.IO;
 using System.Xml.Serialization;

@@ -5,8 +5,8 @@ using System.ComponentModel;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Collections.Specialized;
+using RenriNex.Entities;
 using RenriNex.Remoting.Server;
-using RenriNex.Reflection;
 
 namespace System
 {

@@ -2,8 +2,8 @@ using RenriNex.Entities;
 
 namespace RenriNex.ValreRix.Basismodul
 {
-    public class PictureMemberAttributeAttribute : ConvertedColumnMemberAttribute
+    public class PictureMemberAttribute : ConvertedColumnMemberAttribute
     {
-        public PictureMemberAttributeAttribute() : base(typeof(PictureFieldConverter)) { }
+        public PictureMemberAttribute() : base(typeof(PictureFieldConverter)) { }
     }
 }

@@ -281,7 +281,7 @@ namespace RenriNex.ValreRix.Basismodul
 			return result;
     }
 
-    protected override string GetExtensionTableName(ItemType itemType)
+    protected internal override string GetExtensionTableName(ItemType itemType)
     {
   		if (this.mandantId.HasValue)
 	  		return string.Format("{0};{1}", this.mandantId, itemType.TableName);

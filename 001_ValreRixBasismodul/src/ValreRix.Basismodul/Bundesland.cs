@@ -5,5 +5,7 @@ namespace RenriNex.ValreRix.Basismodul
     Saar,
     RLP,
     ALL,
+    Saarland = Saar,
+    MV = Saar,
   }
 }

@@ -1,7 +1,5 @@
 using RenriNex.Entities;
-using RenriNex.ValreRix.Basismodul.Properties;
 using RenriNex.Licensing;
-using RenriNex.Messaging;
 
 namespace RenriNex.ValreRix.Basismodul
 {
@@ -10,5 +8,9 @@ namespace RenriNex.ValreRix.Basismodul
     Activated,
     PeriodOfGrace,
     Expired,
+    Pfui = Activated,
+    Active = Activated,
+    Ok = PeriodOfGrace,
+    Abgelaufen = Expired,
   }
 }

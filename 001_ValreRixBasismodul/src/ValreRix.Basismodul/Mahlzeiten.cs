@@ -1,3 +1,4 @@
+using System;
 using RenriNex.Remoting.Server;
 using RenriNex.Entities;
 

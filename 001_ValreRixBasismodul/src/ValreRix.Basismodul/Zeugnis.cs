@@ -1,4 +1,3 @@
-using RenriNex.ValreRix.Basismodul.Properties;
 using System;
 
 namespace RenriNex.ValreRix.Basismodul

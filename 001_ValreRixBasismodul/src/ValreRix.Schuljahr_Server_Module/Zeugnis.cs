@@ -1,5 +1,4 @@
 using RenriNex.Entities;
-using RenriNex.ValreRix.Basismodul.Properties;
 
 namespace RenriNex.ValreRix.Basismodul
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using RenriNex.Entities;
-using RenriNex.Entities.Persistence;
 using RenriNex.ValreRix.Basismodul;
 
 namespace RenriNex.ValreRix.Basismodul

@@ -11,7 +11,8 @@ namespace RenriNex.Interop.Gender
 	    MostlyFemale,
 	    NameUnknown,
 	    InternalError,
-        UnknwonResultValue
+        UnknwonResultValue,
+        MaleUsually = MostlyMale, FemaleUsually = MostlyFemale, NotFound = NameUnknown, Ambigious = Unisex
     }
 
 	public class GenderHelper : System.ComponentModel.Component

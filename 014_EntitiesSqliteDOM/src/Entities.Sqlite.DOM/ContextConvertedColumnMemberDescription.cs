@@ -37,7 +37,7 @@ namespace RenriNex.Entities
          get { return parameter; }
       }
 
-      public string ColumnName
+      public virtual string ColumnName
       {
          get { return converter.GetColumnName(PropName); }
       }

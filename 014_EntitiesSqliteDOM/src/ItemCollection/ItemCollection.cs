@@ -10,7 +10,7 @@ namespace RenriNex.Entities
     /// A collection of items: the to-many member of an item (one-to-many, many-to-many) or a list of items of a context.
     /// Adding an item to a member sets the other end of the relation.
     /// </summary>
-    public class ItemCollection<T> : IItemCollection, ICollection<T>
+    public class ItemCollection<T> : IItemCollection, ICollection<T>, IOverridableCollection<T>
         where T : ItemBase
     {
         private ICollection<T> collection;
@@ -18,6 +18,7 @@ namespace RenriNex.Entities
         private ItemBase owner;
         private IToManyMemberDescription memberDescription;
         private bool isDirty;
+        private List<T> overridden;
 
         public event NotifyCollectionChangedEventHandler CollectionChanged;
 
@@ -73,9 +74,18 @@ namespace RenriNex.Entities
             isDirty = false;
         }
 
+        /// <summary>
+        /// Shows already loaded items instead of loading the stored collection; the stored collection stays unchanged (not dirty).
+        /// </summary>
+        public void Override(IEnumerable<T> items)
+        {
+            overridden = new List<T>(items);
+            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+        }
+
         public int Count
         {
-            get { return collection.Count; }
+            get { return overridden?.Count ?? collection.Count; }
         }
 
         public bool IsReadOnly
@@ -86,6 +96,7 @@ namespace RenriNex.Entities
         public void Add(T item)
         {
             collection.Add(item);
+            overridden?.Add(item);
             isDirty = true;
             if (memberDescription != null)
             {
@@ -107,6 +118,7 @@ namespace RenriNex.Entities
             {
                 return false;
             }
+            overridden?.Remove(item);
             isDirty = true;
             OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item, index));
             return true;
@@ -115,23 +127,24 @@ namespace RenriNex.Entities
         public void Clear()
         {
             collection.Clear();
+            overridden?.Clear();
             isDirty = true;
             OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
 
         public bool Contains(T item)
         {
-            return collection.Contains(item);
+            return (overridden ?? collection).Contains(item);
         }
 
         public void CopyTo(T[] array, int arrayIndex)
         {
-            collection.CopyTo(array, arrayIndex);
+            (overridden ?? collection).CopyTo(array, arrayIndex);
         }
 
         void ICollection.CopyTo(Array array, int index)
         {
-            foreach (var item in collection)
+            foreach (var item in overridden ?? collection)
             {
                 array.SetValue(item, index++);
             }
@@ -149,7 +162,7 @@ namespace RenriNex.Entities
 
         public IEnumerator<T> GetEnumerator()
         {
-            return collection.GetEnumerator();
+            return (overridden ?? collection).GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()

@@ -7,7 +7,7 @@ namespace RenriNex.Entities
     {
         private readonly string[] memberNames;
 
-        public MemberOrderAttribute( string[] memberNames )
+        public MemberOrderAttribute( params string[] memberNames )
 		{
 			this.memberNames = memberNames;
 		}

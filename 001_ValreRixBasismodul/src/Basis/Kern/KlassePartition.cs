@@ -1,5 +1,4 @@
 using RenriNex.Entities;
-using RenriNex.ValreRix.Basismodul.Berichte.Kassenliste;
 using RenriNex.Remoting.Server;
 using System;
 using System.Collections.Generic;

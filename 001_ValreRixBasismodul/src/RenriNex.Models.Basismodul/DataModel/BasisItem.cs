@@ -3,10 +3,8 @@ using System.Linq;
 using System.Windows;
 using RenriNex.Entities;
 using RenriNex.Remoting.Server;
-using RenriNex.Reflection;
 using System.Linq.Expressions;
 
-using RenriNex.Logging;
 
 namespace RenriNex.ValreRix.Basismodul
 {
@@ -100,7 +98,7 @@ namespace RenriNex.ValreRix.Basismodul
 
         }
 
-        public virtual Visibility GetSyreRixVisibilty(string fieldName)
+        public Visibility GetSyreRixVisibilty(string fieldName)
         {
             if (Context.GetSyreRixVisible(this.GetType(), fieldName))
             {
@@ -136,7 +134,7 @@ namespace RenriNex.ValreRix.Basismodul
             }
         }
 
-        protected override void InitNewCreated(ItemContext context)
+        protected internal override void InitNewCreated(ItemContext context)
         {
             base.InitNewCreated(context);
 
@@ -146,7 +144,7 @@ namespace RenriNex.ValreRix.Basismodul
             }
         }
 
-        protected override void InitNewCreatedTransient(ItemContext context)
+        protected internal override void InitNewCreatedTransient(ItemContext context)
         {
             base.InitNewCreatedTransient(context);
             if (Context.MandantId != null)

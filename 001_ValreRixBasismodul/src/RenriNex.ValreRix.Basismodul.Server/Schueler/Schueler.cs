@@ -2007,7 +2007,7 @@ namespace RenriNex.ValreRix.Basismodul {
 					foreach (var sl in Schullaufbahns.ToList()) {
 						if (sl.Schuljahr == null) {
 							if (sl.Schulbesuchsjahr == null && string.IsNullOrWhiteSpace(sl.Parallelkennung)) {
-								if (sl.Klassenstufe.Typ == SchuleTyp.Primarstufe) {
+								if (sl.Klassenstufe.Typ == KlassenstufenTyp.Primarstufe) {
 									sl.Delete();
 								}
 							}
@@ -2051,7 +2051,7 @@ namespace RenriNex.ValreRix.Basismodul {
                 return true;
              } else if (bewegung.Schuljahr == Context.Schule.LaufendesSchuljahr) {
                  return false;
-             } else if (bewegung.Klassenstufe.Typ == SchuleTyp.Primarstufe) {
+             } else if (bewegung.Klassenstufe.Typ == KlassenstufenTyp.Primarstufe) {
                 return true;
              } else if (((Context.Schule.LaufendesSchuljahr - bewegung.Schuljahr) + bewegung.Klassenstufe.Wert) < 5) {
                  return true;

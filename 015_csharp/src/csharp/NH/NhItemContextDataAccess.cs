@@ -225,7 +225,7 @@ namespace RenriNex.Entities
 				session.Refresh(entity);
 				session.Delete(entity);
 			}
-			foreach(var entity in inserts.ToArray().Reverse())
+			foreach(var entity in inserts.ToArray().AsEnumerable().Reverse())
 			{
 				session.Save(entity);
 			}

@@ -4,7 +4,6 @@ using System.IO;
 
 using System.Data;
 using GenericParsing;
-using RenriNex.Entities.Linq;
 using RenriNex.Interop.Gender;
 using System.Linq;
 using RenriNex.Entities;

@@ -1,4 +1,3 @@
-using RenriNex.Entities.Linq;
 using System.Linq;
 using System.Linq.Expressions;
 using RenriNex.Entities;

@@ -1,8 +1,6 @@
 using System;
 using System.Linq.Expressions;
-using RenriNex.Collections;
 using RenriNex.Entities;
-using RenriNex.Entities.BaseItems;
 
 namespace RenriNex.ValreRix.Basismodul
 {

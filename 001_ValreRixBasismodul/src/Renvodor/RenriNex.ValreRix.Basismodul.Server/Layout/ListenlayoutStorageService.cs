@@ -1,3 +1,4 @@
+using System;
 using RenriNex.Entities;
 
 using System.IO;

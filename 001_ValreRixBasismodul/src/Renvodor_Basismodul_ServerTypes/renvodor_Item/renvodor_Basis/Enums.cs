@@ -7,7 +7,8 @@ namespace RenriNex.ValreRix.Basismodul
   public enum Gender
   {
     m = 0,
-    w = 1
+    w = 1,
+    Männlich = m, Weiblich = w, Male = m, Female = w
   }
 
   #endregion
@@ -25,7 +26,8 @@ namespace RenriNex.ValreRix.Basismodul
   public enum KlassenstufenTyp
   {
     Bewerber = 0,
-    Normal = 1
+    Normal = 1,
+    Primarstufe = Normal
   }
  
   #endregion

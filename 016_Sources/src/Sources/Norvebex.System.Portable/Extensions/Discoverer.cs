@@ -18,13 +18,40 @@ namespace System
                         RenriNex.Discovering.AssembliesProvider.AllAssemblies
                             .Where(assembly => assembly.FindAllAttributes<DiscoverableAttribute>().Any(att => att.Type == typeof(T)))
                             .SelectMany(assembly =>
-                                            assembly.GetTypes().Where(type => typeof(Attribute).IsAssignableFrom(typeof(T)) ? type.FindAttribute<T>() != null
+                                            GetLoadableTypes(assembly).Where(type => typeof(Attribute).IsAssignableFrom(typeof(T)) ? type.FindAttribute<T>() != null
                                                                                                                           : type.IsClass && typeof(T).IsAssignableFrom(type)));
 
                     cache.Add(typeof(T), list.ToArray());
                 }
 
                 return cache[typeof(T)];
+            }
+        }
+
+        /// <summary>
+        /// The types of the assembly that can be loaded here (under Mono, types derived from WPF classes cannot).
+        /// </summary>
+        private static IEnumerable<Type> GetLoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(type => type != null && IsBaseLoadable(type));
+            }
+        }
+
+        private static bool IsBaseLoadable(Type type)
+        {
+            try
+            {
+                return typeof(object).IsAssignableFrom(type);
+            }
+            catch (Exception)
+            {
+                return false;
             }
         }
 

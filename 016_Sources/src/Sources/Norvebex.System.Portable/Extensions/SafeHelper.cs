@@ -28,6 +28,12 @@ namespace System
             temp?.Invoke(sender, e);
         }
 
+        public static void InvokeSafe(this System.Collections.Specialized.NotifyCollectionChangedEventHandler handler, object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        {
+            System.Collections.Specialized.NotifyCollectionChangedEventHandler temp = handler;
+            temp?.Invoke(sender, e);
+        }
+
         public static void Raise<T>(this PropertyChangedEventHandler handler, object sender, Expression<Func<T>> expresssion)
         {
             PropertyChangedEventHandler temp = handler;

@@ -85,7 +85,7 @@ namespace RenriNex.ValreRix.Basismodul
             string dateityp;
 
             using ( var bis = new MemoryStream( bytes ) )
-            using ( ZipFile z = ZipFile.Read( bytes ) )
+            using ( ZipFile z = ZipFile.Read( bis ) )
             {
                 //definition
                 using ( Stream mis = new MemoryStream() )

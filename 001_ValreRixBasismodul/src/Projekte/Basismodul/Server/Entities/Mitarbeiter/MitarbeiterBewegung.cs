@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Linq.Expressions;
 
 using RenriNex.Entities;
-using RenriNex.Error;
 
 
 namespace RenriNex.ValreRix.Basismodul
@@ -232,7 +231,7 @@ namespace RenriNex.ValreRix.Basismodul
 			}
 		}
 
-		protected override void InitNewCreated(ItemContext context)
+		protected internal override void InitNewCreated(ItemContext context)
 		{
 			base.InitNewCreated(context);
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq.Expressions;
 using RenriNex.Entities;
-using RenriNex.Error;
 
 
 namespace RenriNex.ValreRix.Basismodul

@@ -1,8 +1,6 @@
 using System;
 using System.Linq.Expressions;
 using RenriNex.Entities;
-using RenriNex.Error;
-using RenriNex.ValreRix.Schuljahresverwaltung;
 using RenriNex.Remoting.Server;
 
 

@@ -1,0 +1,10 @@
+namespace RenriNex.Entities
+{
+    /// <summary>
+    /// A collection that creates and adds a new element itself.
+    /// </summary>
+    public interface IAddNewSupportingCollection
+    {
+        object AddNew();
+    }
+}
