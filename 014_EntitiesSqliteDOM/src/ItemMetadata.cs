@@ -42,7 +42,7 @@ namespace RenriNex.Entities
         #region constructor
         private ItemMetadata(Assembly assembly)
         {
-	        foreach (var type in assembly.GetTypes())
+	        foreach (var type in Discoverer.GetLoadableTypes(assembly))
 	        {
 		        if (AttributeHelper.FindAttribute<ItemBaseClassAttribute>(type) != null)
 		        {
@@ -62,7 +62,7 @@ namespace RenriNex.Entities
 		        }
 	        }
 
-	        foreach (var type in assembly.GetTypes())
+	        foreach (var type in Discoverer.GetLoadableTypes(assembly))
 	        {
 		        if (AttributeHelper.FindAttribute<TableNameAttribute>(type) != null)
 		        {

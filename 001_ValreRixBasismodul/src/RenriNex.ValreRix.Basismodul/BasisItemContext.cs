@@ -461,7 +461,7 @@ namespace RenriNex.ValreRix.Basismodul
     {
       get
       {
-        return this.basisItem.GetSyreRixVisibilty(fieldName);
+        return (Visibility)this.basisItem.GetSyreRixVisibilty(fieldName);
       }
     }
   }

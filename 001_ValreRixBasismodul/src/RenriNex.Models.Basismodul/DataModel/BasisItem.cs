@@ -98,7 +98,7 @@ namespace RenriNex.ValreRix.Basismodul
 
         }
 
-        public Visibility GetSyreRixVisibilty(string fieldName)
+        public virtual object GetSyreRixVisibilty(string fieldName)
         {
             if (Context.GetSyreRixVisible(this.GetType(), fieldName))
             {

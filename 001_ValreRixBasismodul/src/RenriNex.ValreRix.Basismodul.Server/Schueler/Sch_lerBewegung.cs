@@ -62,7 +62,7 @@ namespace RenriNex.ValreRix.Basismodul
 		}
 
 		/// <summary>Die Klassenstufe eines Schülers ohne Klasse (ohne Wert: Bewerber).</summary>
-		[ConvertedColumnMember(typeof(KlassenstufeConverter), IsVisible = false)]
+		[ConvertedColumnMember(typeof(KlassenstufeConverter), ColumnName = "KlassenstufeWennKlasseNull", IsVisible = false)]
 		public virtual Klassenstufe KlassenstufeWennKlasseNull
 		{
 			get { return klassenstufeWennKlasseNull; }

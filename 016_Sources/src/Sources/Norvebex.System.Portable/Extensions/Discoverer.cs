@@ -31,7 +31,7 @@ namespace System
         /// <summary>
         /// The types of the assembly that can be loaded here (under Mono, types derived from WPF classes cannot).
         /// </summary>
-        private static IEnumerable<Type> GetLoadableTypes(Assembly assembly)
+        public static IEnumerable<Type> GetLoadableTypes(Assembly assembly)
         {
             try
             {
