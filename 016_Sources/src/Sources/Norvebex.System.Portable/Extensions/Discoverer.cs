@@ -18,7 +18,7 @@ namespace System
                         RenriNex.Discovering.AssembliesProvider.AllAssemblies
                             .Where(assembly => assembly.FindAllAttributes<DiscoverableAttribute>().Any(att => att.Type == typeof(T)))
                             .SelectMany(assembly =>
-                                            GetTypes(assembly).Where(type => typeof(Attribute).IsAssignableFrom(typeof(T)) ? type.FindAttribute<T>() != null
+                                            GetLoadableTypes(assembly).Where(type => typeof(Attribute).IsAssignableFrom(typeof(T)) ? type.FindAttribute<T>() != null
                                                                                                                           : type.IsClass && IsAssignableFrom(typeof(T), type)));
 
                     cache.Add(typeof(T), list.ToArray());
@@ -41,7 +41,7 @@ namespace System
             }
         }
 
-        private static IEnumerable<Type> GetTypes(Assembly assembly)
+        public static IEnumerable<Type> GetLoadableTypes(Assembly assembly)
         {
             try
             {
