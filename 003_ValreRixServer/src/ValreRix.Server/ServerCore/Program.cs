@@ -15,7 +15,8 @@ using RenriNex.Ambassador.Remoting;
 using RenriNex.ValreRix.Platform;
 using RenriNex.ValreRix.Basismodul;
 using RenriNex.Remoting.Server;
-using RenriNex.Entities2.AspNetCore;
+using ValreRix.Desktop;
+using SchuleConfig = ValreRix.Configurator.Config;
 
 namespace ValreRix.ServerCore {
     public class Program {
@@ -28,6 +29,7 @@ namespace ValreRix.ServerCore {
 
         public static void Main(string[] args) {
             Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+            RenriNex.Interop.Gender.GenderHelper.NamesFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "names.txt");
 
             // configure logger log4net
             var log4NetConfigFile = new FileInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Debugger.IsAttached ? "log4net.debug.config" : "log4net.release.config"));
@@ -80,7 +82,7 @@ namespace ValreRix.ServerCore {
                             ? "x64"
                             : "x86");
 
-                        SetDllDirectory(platformPath);
+                        try { SetDllDirectory(platformPath); } catch (TypeLoadException) { } // kein kernel32 (Mono unter Linux)
 
                         if (!string.IsNullOrWhiteSpace(config.SystemProxyServer)) {
                             var proxy = new WebProxy(config.SystemProxyServer, config.SystemProxyHttpPort);

@@ -22,6 +22,7 @@ using System.IO.Compression;
 using System.IO.Pipes;
 using System.Net;
 using System.Threading;
+using SchuleConfig = ValreRix.Configurator.Config;
 
 namespace ValreRix.ServerCore {
     public class SchuleHost {

@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+using RenriNex.Remoting.Server;
+
+namespace RenriNex.ValreRix.Administration;
+
+/// <summary>
+/// Zustand des Servers, wie ihn die Administration sieht und steuert (implementiert vom Server: SchuleServerState).
+/// </summary>
+public interface IAdminServerState
+{
+    /// <summary>Sitzungen der Benutzer-Anwendung</summary>
+    BrowserSessionCollection BrowserSessions { get; }
+
+    UserServerStatus UserServerStatus { get; }
+
+    event EventHandler UserServerStatusChanged;
+
+    // Update Update { get; }  -- sobald 021s Update (RenriNex.ValreRix.Basismodul.Update) übersetzt wird
+
+    DisposedObjectCollectionProvider MemoryState { get; }
+
+    void RequestShutdown();
+
+    void StartUserServer();
+
+    IEnumerable<string> GetAutoBackups();
+
+    void Backup(string fileName);
+
+    void Restore(string fileName);
+}
