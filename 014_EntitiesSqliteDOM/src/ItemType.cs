@@ -32,11 +32,14 @@ namespace RenriNex.Entities
 			{
 				return GetItemType(type.BaseType);
 			}
-			if (!cache.ContainsKey(type))
+			lock (cache)
 			{
-				cache.Add(type, new ItemType(type));
+				if (!cache.ContainsKey(type))
+				{
+					cache.Add(type, new ItemType(type));
+				}
+				return cache[type];
 			}
-			return cache[type];
         }
 
         /// <summary>

@@ -234,7 +234,7 @@ namespace RenriNex.ValreRix.Basismodul
 
     public Klasse CreateKlasse(int schuljahr)
     {
-      var result = (Klasse)CreateStandard(typeof(Klasse));
+      var result = (Klasse)base.CreateStandard(typeof(Klasse));
       result.Schuljahr = schuljahr;
       return result;
     }

@@ -6,12 +6,18 @@ using RenriNex.Entities;
 using RenriNex.Entities.DataAccess.Firebird;
 using RenriNex.ValreRix.Basismodul;
 using ValreRix.Configurator;
+using Xunit;
 
 namespace ValreRix.Tests.Basismodul
 {
+    [CollectionDefinition("Basismodul")]
+    public class BasismodulCollection : ICollectionFixture<BasismodulDatenbank>
+    {
+    }
+
     /// <summary>
     /// A new Basismodul database on the Firebird server (see Entities/firebird-setup.sh), created by BasismodulFactory,
-    /// with one school (Mandant) in the school year 2024, opened through the program's factory chain.
+    /// with one school (Mandant) in the school year 2024, opened for it through the program's factory chain.
     /// </summary>
     public class BasismodulDatenbank : IDisposable
     {
@@ -19,9 +25,7 @@ namespace ValreRix.Tests.Basismodul
         {
             ConnectionDescription = CreateConnectionDescription();
             BasismodulFactory.CreateDatabaseIfNotExists(ConnectionDescription);
-            Factory = BasismodulFactory.CreatePersistenceServiceFactory(ConnectionDescription);
-            Service = Factory.CreatePersistenceService(null);
-            using (var context = Service.CreateContext(null))
+            using (var context = BasismodulFactory.CreateContext(ConnectionDescription))
             {
                 var schule = context.Create<Schule>();
                 schule.Schulname = "Grundschule am Bach";
@@ -29,6 +33,8 @@ namespace ValreRix.Tests.Basismodul
                 context.Save();
                 SchuleId = schule.Id;
             }
+            Factory = BasismodulFactory.CreatePersistenceServiceFactory(ConnectionDescription, SchuleId);
+            Service = Factory.CreatePersistenceService(null);
         }
 
         public static IConnectionDescription CreateConnectionDescription()

@@ -5,7 +5,8 @@ using Xunit;
 
 namespace ValreRix.Tests.Basismodul
 {
-    public class DatenbankTests : IClassFixture<BasismodulDatenbank>
+    [Collection("Basismodul")]
+    public class DatenbankTests
     {
         private readonly BasismodulDatenbank db;
 
