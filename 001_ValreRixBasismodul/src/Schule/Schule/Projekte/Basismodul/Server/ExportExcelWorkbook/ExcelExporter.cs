@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using ClosedXML.Excel;
 using log4net;
 
@@ -55,7 +56,7 @@ namespace RenriNex.ValreRix.Basismodul
 		private void FillSheet(IXLWorkbook workbook, ExportExcelSheet sheet)
 		{
 			AddLog($"Fülle Arbeitsblatt: {sheet.Name}");
-			var worksheet = workbook.Worksheet(sheet.Name);
+			var worksheet = workbook.Worksheets.FirstOrDefault(w => w.Name == sheet.Name); // ClosedXML 0.105: Worksheet(name) throws for a missing sheet
 			if(worksheet == null)
 				return;
 			
