@@ -17,8 +17,10 @@ public class ImportDataMappingBinder : DefaultSerializationBinder
                 return typeof(ImportGenderMapping);
             case "Händigkeit":
                 return typeof(ImportHändigkeitMapping);
-            default:
+            case "Data":
                 return typeof(ImportDataMapping);
+            default: // the settings around the mappings (ImportSettings, ImportMapping, ...)
+                return base.BindToType(assemblyName, typeName);
         }
     }
 
@@ -46,6 +48,12 @@ public class ImportDataMappingBinder : DefaultSerializationBinder
             return;
         }
 
-        typeName = "Data";
+        if (serializedType == typeof(ImportDataMapping))
+        {
+            typeName = "Data";
+            return;
+        }
+
+        base.BindToName(serializedType, out assemblyName, out typeName);
     }
 }
