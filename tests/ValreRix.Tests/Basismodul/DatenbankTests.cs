@@ -86,5 +86,65 @@ namespace ValreRix.Tests.Basismodul
                 Assert.Equal(db.SchuleId, user.Mandanten.Single().Id);
             }
         }
+    
+        [Fact]
+        public void MandantWirdAusDerSicherungEingelesen()
+        {
+            using (var context = db.Service.CreateContext(null))
+            {
+                var klasse = context.CreateKlasse(2024);
+                klasse.Stufe = Klassenstufe.Vier;
+                klasse.Parallelkennung = "m";
+                var schüler = context.Create<Schüler>();
+                schüler.Name = "Mandantenkind";
+                schüler.Adresse.Ort = "Saarbrücken";
+                var bewegung = context.Create<SchülerBewegung>();
+                bewegung.Schuljahr = 2024;
+                bewegung.Klasse = klasse;
+                schüler.SchülerBewegungen.Add(bewegung);
+                context.Save();
+            }
+            var sicherung = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + BackupService.Extension);
+            new BackupService(db.ConnectionDescription).Backup(sicherung);
+
+            // as the administration does: restore the backup into a database of its own, open it through BasismodulFactory, copy the school
+            var quelle = BasismodulDatenbank.CreateConnectionDescription();
+            var ziel = BasismodulDatenbank.CreateConnectionDescription();
+            new BackupService(quelle).Restore(sicherung);
+            File.Delete(sicherung);
+            BasismodulFactory.CreateDatabaseIfNotExists(ziel);
+            try
+            {
+                using (var contextSrc = BasismodulFactory.CreateContext(quelle))
+                using (var contextDst = BasismodulFactory.CreateContext(ziel))
+                {
+                    using (var txSrc = contextSrc.BeginTransaction())
+                        contextDst.Save(txDst =>
+                        {
+                            var schulen = new System.Collections.Generic.Dictionary<Schule, Schule>();
+                            var schuleSrc = txSrc.Query<Schule>().Single();
+                            schulen.Add(schuleSrc, schuleSrc.CopyTo(txSrc, txDst, new DummyProgressInfo()));
+                            foreach (var user in txSrc.Query<User>().ToList())
+                                user.CopyTo(txSrc, txDst, schulen);
+                        });
+                }
+
+                using (var context = BasismodulFactory.CreateContext(ziel))
+                using (var tx = context.BeginTransaction())
+                {
+                    Assert.Equal("Grundschule am Bach", context.Schule.Schulname);
+                    var bewegung = tx.Query<SchülerBewegung>().Single(b => b.Schüler.Name == "Mandantenkind");
+                    Assert.Equal("Saarbrücken", bewegung.Schüler.Adresse.Ort);
+                    Assert.Equal(Klassenstufe.Vier, bewegung.Klasse.Stufe);
+                    Assert.Equal(context.Schule, bewegung.Mandant);
+                    Assert.Equal(context.Schule, bewegung.Klasse.Mandant);
+                }
+            }
+            finally
+            {
+                BasismodulDatenbank.Drop(quelle);
+                BasismodulDatenbank.Drop(ziel);
+            }
+        }
     }
 }

@@ -1,9 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using RenriNex.Entities;
 using RenriNex.Licensing;
+using RenriNex.WebHelper;
 
 namespace RenriNex.ValreRix.Basismodul
 {
@@ -21,8 +22,19 @@ namespace RenriNex.ValreRix.Basismodul
             System.Configuration.ConfigurationManager.AppSettings["UriLicenseBase"] is string uri && uri.Length > 0 ? new Uri(uri) : null;
 
         private string schulname;
+        private string schulname2;
+        private Institution notfallmediziner;
+        private string krankenhausName;
+        private string krankenhausTelefon;
+        private FgtsTyp? fgtsTyp;
+        private int? dsLoeschjahr;
+        private DateTime? dbCreationDate;
+        private int? activationEmailRetryCount;
+        private decimal? llsLeihentgelt;
+        private Bitmap briefkopfBitmap = new Bitmap();
+        private Bitmap fusszeileBitmap = new Bitmap();
         private StammdatenEintrag schulnummer;
-        private readonly Adresse adresse = new Adresse();
+        private Adresse adresse = new Adresse();
         private int? laufendesSchuljahr;
         private Lehrer rektor;
         private Lehrer konrektor;
@@ -48,6 +60,13 @@ namespace RenriNex.ValreRix.Basismodul
             set { Set(() => Schulname, ref schulname, value); }
         }
 
+        [ColumnMember(100)]
+        public virtual string Schulname2
+        {
+            get { return schulname2; }
+            set { Set(() => Schulname2, ref schulname2, value); }
+        }
+
         [StammdatenEintragMember("Schulnummer")]
         public virtual StammdatenEintrag Schulnummer
         {
@@ -59,6 +78,7 @@ namespace RenriNex.ValreRix.Basismodul
         public virtual Adresse Adresse
         {
             get { return adresse; }
+            protected set { adresse = value; }
         }
 
         /// <summary>Das Schuljahr, in dem die Schule arbeitet (Jahr seines Beginns).</summary>
@@ -115,6 +135,209 @@ namespace RenriNex.ValreRix.Basismodul
             get { return hausmeister; }
             set { Set(() => Hausmeister, ref hausmeister, value); }
         }
+
+        [ManyToOneMember("FK_Schule_Notfallmediziner", ColumnName = "Notfallmediziner")]
+        public virtual Institution Notfallmediziner
+        {
+            get { return notfallmediziner; }
+            set { Set(() => Notfallmediziner, ref notfallmediziner, value); }
+        }
+
+        [ColumnMember(100)]
+        public virtual string KrankenhausName
+        {
+            get { return krankenhausName; }
+            set { Set(() => KrankenhausName, ref krankenhausName, value); }
+        }
+
+        [ColumnMember(50)]
+        public virtual string KrankenhausTelefon
+        {
+            get { return krankenhausTelefon; }
+            set { Set(() => KrankenhausTelefon, ref krankenhausTelefon, value); }
+        }
+
+        /// <summary>Die Form der Ganztagsschule.</summary>
+        [ConvertedColumnMember(typeof(FgtsTypConverter), ColumnName = "FgtsTyp")]
+        public virtual FgtsTyp? FgtsTyp
+        {
+            get { return fgtsTyp; }
+            set { Set(() => FgtsTyp, ref fgtsTyp, value); }
+        }
+
+        /// <summary>Nach wie vielen Schuljahren die Daten ehemaliger Schüler gelöscht werden (Datenschutz).</summary>
+        [ColumnMember(DisplayName = "Löschfrist (Schuljahre)")]
+        public virtual int? DSLoeschjahr
+        {
+            get { return dsLoeschjahr; }
+            set { Set(() => DSLoeschjahr, ref dsLoeschjahr, value); }
+        }
+
+        [ColumnMember(IsVisible = false)]
+        public virtual DateTime? DbCreationDate
+        {
+            get { return dbCreationDate; }
+            set { Set(() => DbCreationDate, ref dbCreationDate, value); }
+        }
+
+        [ColumnMember(IsVisible = false)]
+        public virtual int? ActivationEmailRetryCount
+        {
+            get { return activationEmailRetryCount; }
+            set { Set(() => ActivationEmailRetryCount, ref activationEmailRetryCount, value); }
+        }
+
+        /// <summary>Das Leihentgelt der Lernmittelfreiheit (LLS).</summary>
+        [ColumnMember(DisplayName = "LLS Leihentgelt")]
+        public virtual decimal? LLSLeihentgelt
+        {
+            get { return llsLeihentgelt; }
+            set { Set(() => LLSLeihentgelt, ref llsLeihentgelt, value); }
+        }
+
+        /// <summary>Das folgende Schuljahr, voll geschrieben (z.B. 2025/2026).</summary>
+        public virtual string SchuljahrPlus1
+        {
+            get { return LaufendesSchuljahrPlus1.HasValue ? string.Format("{0}/{1}", LaufendesSchuljahrPlus1, LaufendesSchuljahrPlus1 + 1) : null; }
+        }
+
+        #region Briefkopf und Fußzeile
+
+        [CompositionMember("FK_Schule_Briefkopf", Fetch = false)]
+        public virtual Bitmap BriefkopfBitmap
+        {
+            get { return briefkopfBitmap; }
+            protected set { briefkopfBitmap = value; }
+        }
+
+        [CompositionMember("FK_Schule_Fusszeile", Fetch = false)]
+        public virtual Bitmap FusszeileBitmap
+        {
+            get { return fusszeileBitmap; }
+            protected set { fusszeileBitmap = value; }
+        }
+
+        /// <summary>Das Bild des Briefkopfs der Formulare (null: keins).</summary>
+        public virtual Picture Briefkopf
+        {
+            get { return BriefkopfBitmap.Blob; }
+        }
+
+        /// <summary>Das Bild der Fußzeile der Formulare (null: keins).</summary>
+        public virtual Picture Fusszeile
+        {
+            get { return FusszeileBitmap.Blob; }
+        }
+
+        /// <summary>Liest das Bild des Briefkopfs (Bilddatei) aus dem Stream.</summary>
+        public virtual void LoadBriefkopf(Stream stream)
+        {
+            BriefkopfBitmap.Blob = ReadPicture(stream);
+        }
+
+        public virtual void LoadFusszeile(Stream stream)
+        {
+            FusszeileBitmap.Blob = ReadPicture(stream);
+        }
+
+        public virtual void RemoveBriefkopf()
+        {
+            BriefkopfBitmap.Blob = null;
+        }
+
+        public virtual void RemoveFusszeile()
+        {
+            FusszeileBitmap.Blob = null;
+        }
+
+        private static Picture ReadPicture(Stream stream)
+        {
+            using (var memory = new MemoryStream())
+            {
+                stream.CopyTo(memory);
+                return new Picture(memory.ToArray());
+            }
+        }
+
+        #endregion
+
+        #region Mandant kopieren und löschen
+
+        /// <summary>Alle Datensätze dieses Mandanten (ohne die Schule selbst).</summary>
+        private List<BasisItem> GetMandantItems(ItemContextTransaction<BasisItemContext> tx)
+        {
+            var query = typeof(Schule).GetMethod(nameof(QueryMandantItems), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            return ItemMetadata.GetMetadata(typeof(Anchor).Assembly).ManagedTypes
+                .Where(type => typeof(BasisItem).IsAssignableFrom(type) && !type.IsAbstract
+                               && type != typeof(Schule) && type != typeof(User) && type != typeof(Global))
+                .SelectMany(type => (IEnumerable<BasisItem>)query.MakeGenericMethod(type).Invoke(null, new object[] { tx, Id }))
+                .Distinct()
+                .ToList();
+        }
+
+        private static IEnumerable<BasisItem> QueryMandantItems<T>(ItemContextTransaction<BasisItemContext> tx, int id)
+            where T : BasisItem
+        {
+            return tx.QueryDirect<T>().Where(item => item.Mandant.Id == id).ToList();
+        }
+
+        /// <summary>
+        /// Kopiert die Schule mit allen Daten des Mandanten in die Datenbank von <paramref name="txDst"/> und liefert die neue Schule.
+        /// Die Benutzer kopiert <see cref="User.CopyTo"/>.
+        /// </summary>
+        public virtual Schule CopyTo(ItemContextTransaction<BasisItemContext> txSrc, ItemContextTransaction<BasisItemContext> txDst, IProgressInfo progressInfo)
+        {
+            var items = GetMandantItems(txSrc);
+            items.Insert(0, this);
+            // Teile, die keinem Mandanten zugeordnet sind (z.B. die Adresse der Schule)
+            for (int i = 0; i < items.Count; i++)
+                foreach (var composition in items[i].ItemType.MemberDescriptions.OfType<CompositionMemberDescription>())
+                    if (composition.PropInfo.GetValue(items[i], null) is BasisItem teil && !items.Contains(teil))
+                        items.Add(teil);
+            var mapping = new Dictionary<ItemBase, ItemBase>();
+            foreach (var item in items)
+                mapping.Add(item, (ItemBase)txDst.Context.CreateDirect(item.ItemType.Type));
+
+            var schuleDst = (Schule)mapping[this];
+            var steps = progressInfo.CreateSteps(2);
+            // erst die Werte und Verweise aller Datensätze, dann die Collections (deren Sichten die Verweise lesen)
+            foreach (var toMany in new[] { false, true })
+            {
+                steps.ReportStepBegin(toMany ? "Zuordnungen" : "Datensätze");
+                foreach (var item in items)
+                {
+                    var itemDst = (BasisItem)mapping[item];
+                    foreach (var member in item.ItemType.MemberDescriptions.Where(m => m is IToManyMemberDescription == toMany && !(item == this && m.PropName == nameof(Users))))
+                        member.CopyItem(item, itemDst, mapping);
+                    if (item.Mandant != null)
+                        itemDst.Mandant = schuleDst;
+                }
+            }
+            return schuleDst;
+        }
+
+        /// <summary>Löscht die Schule mit allen Daten des Mandanten.</summary>
+        public virtual void DeleteWithProgress(IProgressInfo progressInfo)
+        {
+            using (var tx = Context.BeginTransaction())
+            {
+                var items = GetMandantItems(tx);
+                var steps = progressInfo.CreateSteps(items.Count + 1);
+                var deleted = new HashSet<ItemBase>();
+                foreach (var item in items)
+                {
+                    steps.ReportStepBegin(item.ToString());
+                    item.Deleted += (sender, e) => deleted.Add((ItemBase)sender);
+                }
+                foreach (var item in items.Where(item => !deleted.Contains(item)).ToList())
+                    if (!deleted.Contains(item))
+                        item.Delete();
+                steps.ReportStepBegin(ToString());
+                Delete();
+            }
+        }
+
+        #endregion
 
         /// <summary>Die Benutzer, die mit diesem Mandanten arbeiten.</summary>
         [ManyToManyMember("FK_USERSCHULE_SCHULE", "FK_USERSCHULE_USER", "UserSchule", IsInverse = true)]
@@ -223,6 +446,12 @@ namespace RenriNex.ValreRix.Basismodul
             }
         }
 
+        /// <summary>Lizenznehmer und Lizenzstand, zur Anzeige.</summary>
+        public virtual string LizenzInfo
+        {
+            get { return IsDemo == true ? "Demoversion" : string.Format("Lizenziert für {0} bis Schuljahr {1}/{2}", Lizenznehmer, Schuljahr, Schuljahr + 1); }
+        }
+
         /// <summary>Die Lizenz läuft ab (Karenzzeit).</summary>
         public virtual bool IsActivationExpiring
         {
@@ -243,7 +472,7 @@ namespace RenriNex.ValreRix.Basismodul
             if (UriLicenseBase == null)
                 throw new InvalidOperationException("Es ist kein Lizenzserver eingestellt (UriLicenseBase).");
             string text;
-            using (var client = new WebClient())
+            using (var client = WebRequestFactory.CreateWebClient())
                 text = client.DownloadString(new Uri(UriLicenseBase, "license.php?serial=" + Uri.EscapeDataString(Serial ?? string.Empty)));
             var file = Path.GetTempFileName();
             try
