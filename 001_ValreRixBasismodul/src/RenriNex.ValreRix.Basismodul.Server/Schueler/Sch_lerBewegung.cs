@@ -84,6 +84,12 @@ namespace RenriNex.ValreRix.Basismodul
 			}
 		}
 
+		public virtual event EventHandler KlassenstufeChanged
+		{
+			add { Events.AddHandler(() => KlassenstufeWennKlasseNull, value); Events.AddHandler(() => Klasse, value); }
+			remove { Events.RemoveHandler(() => KlassenstufeWennKlasseNull, value); Events.RemoveHandler(() => Klasse, value); }
+		}
+
 		/// <summary>Die Art der Nichtversetzung ins Schuljahr dieser Bewegung (null: versetzt).</summary>
 		[StammdatenEintragMember("Erfolg", DisplayName = "Nicht versetzt")]
 		public virtual StammdatenEintrag NichtVersetzt
@@ -97,6 +103,66 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			get { return teilnReligion; }
 			set { Set(() => TeilnReligion, ref teilnReligion, value); }
+		}
+
+		/// <summary>Nicht versetzt ins Schuljahr dieser Bewegung.</summary>
+		public virtual bool IsNichtVersetzt
+		{
+			get { return NichtVersetzt != null; }
+		}
+
+		/// <summary>Der Schüler ist in diesem Schuljahr neu an die Schule gekommen (keine frühere Bewegung).</summary>
+		public virtual bool IsNeuzugang
+		{
+			get { return Schüler != null && Schüler.SchülerBewegungen.All(bew => bew.Schuljahr >= Schuljahr); }
+		}
+
+		private bool? fgts, isImportiert;
+		private StammdatenEintrag familiensprache, pflichtfremdsprache, freiwilligeFremdsprache, schulischeHerkunftKA05;
+
+		/// <summary>Nimmt an der freiwilligen Ganztagsschule teil.</summary>
+		[ColumnMember(DisplayName = "FGTS")]
+		public virtual bool? FGTS
+		{
+			get { return fgts; }
+			set { Set(() => FGTS, ref fgts, value); }
+		}
+
+		/// <summary>Die Bewegung wurde beim Schülerimport angelegt.</summary>
+		[ColumnMember(IsVisible = false)]
+		public virtual bool? IsImportiert
+		{
+			get { return isImportiert; }
+			set { Set(() => IsImportiert, ref isImportiert, value); }
+		}
+
+		[StammdatenEintragMember("Familiensprache")]
+		public virtual StammdatenEintrag Familiensprache
+		{
+			get { return familiensprache; }
+			set { Set(() => Familiensprache, ref familiensprache, value); }
+		}
+
+		[StammdatenEintragMember("Fremdsprache")]
+		public virtual StammdatenEintrag Pflichtfremdsprache
+		{
+			get { return pflichtfremdsprache; }
+			set { Set(() => Pflichtfremdsprache, ref pflichtfremdsprache, value); }
+		}
+
+		[StammdatenEintragMember("Fremdsprache", DisplayName = "Freiwillige Fremdsprache")]
+		public virtual StammdatenEintrag FreiwilligeFremdsprache
+		{
+			get { return freiwilligeFremdsprache; }
+			set { Set(() => FreiwilligeFremdsprache, ref freiwilligeFremdsprache, value); }
+		}
+
+		/// <summary>Die schulische Herkunft (Statistik, Klassenstufe 1 bis 4).</summary>
+		[StammdatenEintragMember("SchulischeHerkunftKA05", DisplayName = "Schulische Herkunft")]
+		public virtual StammdatenEintrag SchulischeHerkunftKA05
+		{
+			get { return schulischeHerkunftKA05; }
+			set { Set(() => SchulischeHerkunftKA05, ref schulischeHerkunftKA05, value); }
 		}
 
 		public virtual event EventHandler SchulischeHerkunftChanged;
