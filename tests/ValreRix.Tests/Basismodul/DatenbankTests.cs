@@ -139,6 +139,18 @@ namespace ValreRix.Tests.Basismodul
                     Assert.Equal(context.Schule, bewegung.Mandant);
                     Assert.Equal(context.Schule, bewegung.Klasse.Mandant);
                 }
+
+                // the administration deletes a school with all its data
+                using (var context = BasismodulFactory.CreateContext(ziel))
+                {
+                    context.Schule.DeleteWithProgress(new DummyProgressInfo());
+                    context.Save();
+                    using (var tx = context.BeginTransaction())
+                    {
+                        Assert.Empty(tx.QueryDirect<Schule>().ToList());
+                        Assert.Empty(tx.QueryDirect<SchülerBewegung>().ToList());
+                    }
+                }
             }
             finally
             {

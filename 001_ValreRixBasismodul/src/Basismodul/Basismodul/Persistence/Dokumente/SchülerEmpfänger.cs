@@ -1,0 +1,31 @@
+namespace RenriNex.ValreRix.Basismodul
+{
+	/// <summary>
+	/// Ein Schüler als Empfänger eines Formulars; adressiert an einen Erziehungsberechtigten oder, ohne ihn, an die Familie.
+	/// </summary>
+	public class SchülerEmpfänger
+	{
+		public SchülerEmpfänger(SchülerBewegung schülerBewegung, ErzbPerson erziehungsberechtigter = null)
+		{
+			SchülerBewegung = schülerBewegung;
+			Erziehungsberechtigter = erziehungsberechtigter;
+		}
+
+		public SchülerBewegung SchülerBewegung { get; }
+
+		public Schüler Schüler => SchülerBewegung.Schüler;
+
+		public ErzbPerson Erziehungsberechtigter { get; }
+
+		public string Adressblock => Erziehungsberechtigter != null
+			? PersonEmpfänger.GetAdressblock(Erziehungsberechtigter.Vollname, Erziehungsberechtigter)
+			: PersonEmpfänger.GetAdressblock("Familie " + Schüler.Name, Schüler);
+
+		public string Briefanrede => Erziehungsberechtigter != null
+			? PersonEmpfänger.GetBriefanrede(Erziehungsberechtigter)
+			: "Liebe Eltern,";
+
+		/// <summary>Die Klassenstufe im folgenden Schuljahr.</summary>
+		public string KlassenstufePlus1AsString => (SchülerBewegung.Klassenstufe + 1).ToString();
+	}
+}
