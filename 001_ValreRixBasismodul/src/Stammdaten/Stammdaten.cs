@@ -8,14 +8,44 @@ namespace RenriNex.ValreRix.Basismodul
 {
     /// <summary>
     /// Die Stammdaten (Daten/stammdaten.xml, gelesen mit dem XmlSerializer): das Bundesland der Installation,
-    /// die Stammdatentabellen und die Gemeinden; dazu das Schulbezirksverzeichnis (Daten/Schulbezirksverzeichnis.csv).
+    /// die Stammdatentabellen und die Gemeinden; dazu als Adressdatenbank das Schulbezirksverzeichnis
+    /// (Daten/Schulbezirksverzeichnis.csv: Straße;von Hausnummer;bis Hausnummer;Ortsteil;Schule;PLZ, erste Zeile Überschrift).
     /// </summary>
     [Serializable]
     [XmlRoot("Stammdaten")]
-    public class Stammdaten
+    public class Stammdaten : IAdressdatenbank
     {
         private BundeslandInfo bundeslandInfo;
         private List<string[]> schulbezirke;
+
+        private IEnumerable<string[]> Schulbezirke
+        {
+            get
+            {
+                if (schulbezirke == null)
+                {
+                    var file = new FileSystemService().SchulbezirksverzeichnisFile;
+                    schulbezirke = File.Exists(file)
+                        ? File.ReadAllLines(file).Skip(1).Select(line => line.Split(';')).Where(parts => parts.Length >= 6).ToList()
+                        : new List<string[]>();
+                }
+                return schulbezirke;
+            }
+        }
+
+        private static bool IsGleich(string a, string b)
+        {
+            return string.Equals(a, b, StringComparison.CurrentCultureIgnoreCase);
+        }
+
+        private IEnumerable<string[]> GetBezirke(string strasse, string hausnummer, string ortsteil)
+        {
+            int.TryParse(new string((hausnummer ?? string.Empty).TakeWhile(char.IsDigit).ToArray()), out var nummer);
+            return Schulbezirke.Where(b => IsGleich(b[0], strasse)
+                                           && (string.IsNullOrEmpty(b[3]) || IsGleich(b[3], ortsteil))
+                                           && (!int.TryParse(b[1], out var von) || nummer >= von)
+                                           && (!int.TryParse(b[2], out var bis) || nummer <= bis));
+        }
 
         [XmlElement]
         public Bundesland Bundesland { get; set; }
@@ -66,27 +96,40 @@ namespace RenriNex.ValreRix.Basismodul
             return Gemeinden.Any(g => !g.Bundesland && !g.Land && string.Equals(g.Gemeinde, ort, StringComparison.CurrentCultureIgnoreCase));
         }
 
-        /// <summary>
-        /// Das Kürzel der Stammschule des Schulbezirks der Adresse (Schulbezirksverzeichnis: Straße;von Hausnummer;bis Hausnummer;Ortsteil;Schule), null wenn unbekannt.
-        /// </summary>
-        public string GetSchulbezirkByAdresse(string strasse, string hausnummer, string ortsteil)
+        /// <summary>Das Kürzel der Stammschule des Schulbezirks der Adresse, null wenn unbekannt.</summary>
+        public string GetSchulbezirkByAdresse(string strasseOhneHausnummer, string hausnummer, string ortsteil)
         {
-            if (schulbezirke == null)
-            {
-                var file = new FileSystemService().SchulbezirksverzeichnisFile;
-                schulbezirke = File.Exists(file)
-                    ? File.ReadAllLines(file).Skip(1).Select(line => line.Split(';')).Where(parts => parts.Length >= 5).ToList()
-                    : new List<string[]>();
-            }
+            return GetBezirke(strasseOhneHausnummer, hausnummer, ortsteil).Select(b => b[4]).FirstOrDefault();
+        }
 
-            int.TryParse(new string((hausnummer ?? string.Empty).TakeWhile(char.IsDigit).ToArray()), out var nummer);
-            return schulbezirke
-                .Where(b => string.Equals(b[0], strasse, StringComparison.CurrentCultureIgnoreCase)
-                            && (string.IsNullOrEmpty(b[3]) || string.Equals(b[3], ortsteil, StringComparison.CurrentCultureIgnoreCase))
-                            && (!int.TryParse(b[1], out var von) || nummer >= von)
-                            && (!int.TryParse(b[2], out var bis) || nummer <= bis))
-                .Select(b => b[4])
-                .FirstOrDefault();
+        public IEnumerable<string> GetPlzsByStrasseAndHausnummerAndOrtsteil(string strasseOhneHausnummer, string hausnummer, string ortsteil)
+        {
+            return GetBezirke(strasseOhneHausnummer, hausnummer, ortsteil).Select(b => b[5]).Distinct().ToList();
+        }
+
+        public IEnumerable<string> GetOrtsteileByStrasse(string strasseOhneHausnummer)
+        {
+            return Schulbezirke.Where(b => IsGleich(b[0], strasseOhneHausnummer)).Select(b => b[3]).Distinct().ToList();
+        }
+
+        public IEnumerable<string> GetStrasseByOrtsteil(string ortsteil)
+        {
+            return Schulbezirke.Where(b => IsGleich(b[3], ortsteil)).Select(b => b[0]).Distinct().ToList();
+        }
+
+        public IEnumerable<string> GetOrtsteileByOrt(string ort)
+        {
+            return Gemeinden.Where(g => !g.Bundesland && !g.Land && IsGleich(g.Gemeinde, ort) && !string.IsNullOrEmpty(g.Gemeindeteil)).Select(g => g.Gemeindeteil).ToList();
+        }
+
+        public string GetOrtByOrtsteil(string value)
+        {
+            return Gemeinden.FirstOrDefault(g => !g.Bundesland && !g.Land && IsGleich(g.Gemeindeteil, value))?.Gemeinde;
+        }
+
+        public IEnumerable<string> GetOrte()
+        {
+            return Gemeinden.Where(g => !g.Bundesland && !g.Land && g != GemeindeSonstige && g != GemeindeSonstigesAusland).Select(g => g.Gemeinde).Distinct().ToList();
         }
     }
 }
