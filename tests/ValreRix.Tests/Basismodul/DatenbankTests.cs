@@ -52,6 +52,37 @@ namespace ValreRix.Tests.Basismodul
         }
 
         [Fact]
+        public void ÄltereDatenbankWirdMitDenSqlSkriptenAktualisiert()
+        {
+            var cd = db.ConnectionDescription;
+            var sql = new FileSystemService().SqlDirectory;
+            Directory.CreateDirectory(sql);
+            File.WriteAllText(Path.Combine(sql, "update-sql-53to54.sql"), "UPDATE \"Version\" SET \"ContentGuid\" = 'aktualisiert'\n");
+            try
+            {
+                cd.ExecuteInTransaction(cd.ConnectionString, tx => cd.SetVersion(tx, 52));
+                Assert.Throws<FileNotFoundException>(() => BasismodulFactory.CheckForDatenbankanpassung(cd)); // no script 52 to 53
+
+                cd.ExecuteInTransaction(cd.ConnectionString, tx => cd.SetVersion(tx, 53));
+                BasismodulFactory.CheckForDatenbankanpassung(cd);
+                int version = 0;
+                object guid = null;
+                cd.ExecuteInTransaction(cd.ConnectionString, tx =>
+                {
+                    version = cd.GetVersion(tx);
+                    guid = new FirebirdSql.Data.FirebirdClient.FbCommand("SELECT \"ContentGuid\" FROM \"Version\"", (FirebirdSql.Data.FirebirdClient.FbConnection)tx.Connection, (FirebirdSql.Data.FirebirdClient.FbTransaction)tx).ExecuteScalar();
+                });
+                Assert.Equal(FbBasismodulDatenbankanpassung.DatabaseCurrentVersion, version);
+                Assert.Equal("aktualisiert", guid);
+            }
+            finally
+            {
+                cd.ExecuteInTransaction(cd.ConnectionString, tx => cd.SetVersion(tx, FbBasismodulDatenbankanpassung.DatabaseCurrentVersion));
+                Directory.Delete(sql, true);
+            }
+        }
+
+        [Fact]
         public void AutosicherungWirdWiederhergestellt()
         {
             var ordner = Path.Combine(Path.GetTempPath(), "valrerix-autosicherungen-" + Guid.NewGuid().ToString("N"));
