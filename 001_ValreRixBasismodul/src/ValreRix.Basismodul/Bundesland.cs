@@ -2,10 +2,9 @@ namespace RenriNex.ValreRix.Basismodul
 {
   public enum Bundesland
   {
-    Saar,
+    Saarland = Saar, MV = Saar, // the other names: placed so that ToString gives Saar
+    Saar = 0,
     RLP,
     ALL,
-    Saarland = Saar,
-    MV = Saar,
   }
 }

@@ -5,10 +5,10 @@ namespace RenriNex.ValreRix.Basismodul
 {
   public enum LizenzStatus
   {
-    Activated,
+    Pfui = Activated, // the other names: placed so that ToString gives the first ones
+    Activated = 0,
     PeriodOfGrace,
     Expired,
-    Pfui = Activated,
     Active = Activated,
     Ok = PeriodOfGrace,
     Abgelaufen = Expired,

@@ -4,7 +4,8 @@ namespace RenriNex.Interop.Gender
 {
     public enum GenderResult
     {
-        Male,
+        MaleUsually = MostlyMale, // the other names: placed so that ToString gives the first ones
+        Male = 0,
         Female,
 	    Unisex,
 	    MostlyMale,
@@ -12,7 +13,7 @@ namespace RenriNex.Interop.Gender
 	    NameUnknown,
 	    InternalError,
         UnknwonResultValue,
-        MaleUsually = MostlyMale, FemaleUsually = MostlyFemale, NotFound = NameUnknown, Ambigious = Unisex
+        FemaleUsually = MostlyFemale, NotFound = NameUnknown, Ambigious = Unisex
     }
 
 	public class GenderHelper : System.ComponentModel.Component

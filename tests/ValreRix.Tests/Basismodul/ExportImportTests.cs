@@ -95,6 +95,7 @@ namespace ValreRix.Tests.Basismodul
                 var schüler = context.Create<Schüler>();
                 schüler.Geschlecht = (Gender)geschlechtGelesen.GetValue(geschlechtGelesen.GetTarget("weiblich").Id, context);
                 schüler.Nationalität = (StammdatenEintrag)staatGelesen.GetValue(staatGelesen.GetTarget("F").Id, context);
+                Assert.Equal("w", geschlechtGelesen.GetTarget("weiblich").Id); // the enum's own name, not one of its aliases
                 Assert.Equal(Gender.w, schüler.Geschlecht);
                 Assert.Equal("Frankreich", schüler.Nationalität.Bezeichnung);
                 Assert.Equal("000", staatGelesen.GetTarget("Deutschland").Id);

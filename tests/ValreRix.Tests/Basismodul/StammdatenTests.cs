@@ -36,6 +36,7 @@ namespace ValreRix.Tests.Basismodul
             Assert.Same(stammdaten.GemeindeSonstige, stammdaten.GetGemeindeOrSonstige("Homburg", "Mitte"));
             Assert.True(stammdaten.IsOrtValid("saarbrücken"));
             Assert.Null(stammdaten["Gibt es nicht"]);
+            Assert.Equal("Saar", stammdaten.Bundesland.ToString()); // remoted by name: not one of its aliases
         }
     }
 }

@@ -6,9 +6,10 @@ namespace RenriNex.ValreRix.Basismodul
 
   public enum Gender
   {
+    Männlich = m, Weiblich = w, Male = m, // the other names: placed so that ToString gives m and w
     m = 0,
     w = 1,
-    Männlich = m, Weiblich = w, Male = m, Female = w
+    Female = w
   }
 
   #endregion
