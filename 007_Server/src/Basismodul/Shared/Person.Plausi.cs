@@ -7,7 +7,7 @@ namespace RenriNex.ValreRix.Basismodul
 {
   public class AbwesenheitPlausiFehlerViewModel : PlausiFehlerViewModel
   {
-    public AbwesenheitPlausiFehlerViewModel(ViewModels.ViewModel owner, Lehrer lehrer, Abwesenheit abwesenheit, string message)
+    public AbwesenheitPlausiFehlerViewModel(RenriNex.ViewModels.ViewModel owner, Lehrer lehrer, Abwesenheit abwesenheit, string message)
       : base(owner)
     {
       this.Lehrer = lehrer;

@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 using RenriNex.Entities;
 using RenriNex.ViewModels;

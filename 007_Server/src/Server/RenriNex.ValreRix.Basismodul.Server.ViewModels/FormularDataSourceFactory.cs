@@ -1,4 +1,4 @@
-using RenriNex.ValreRix.Entities;
+using RenriNex.Entities;
 using RenriNex.ObjectAccess;
 using System;
 using System.Collections.Generic;

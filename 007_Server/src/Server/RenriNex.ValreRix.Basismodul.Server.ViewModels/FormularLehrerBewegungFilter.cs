@@ -1,5 +1,4 @@
 using RenriNex.Entities;
-using RenriNex.ValreRix.Entities;
 using RenriNex.Remoting.Server;
 using RenriNex.ViewModels;
 using System;

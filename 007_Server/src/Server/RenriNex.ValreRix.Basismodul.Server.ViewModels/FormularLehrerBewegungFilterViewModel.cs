@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows.Input;
 using RenriNex.Bind;
-using RenriNex.ValreRix.Entities;
 using RenriNex.ValreRix.Platform;
 using RenriNex.Remoting.Server;
 using RenriNex.ViewModels;

@@ -2,7 +2,6 @@ using RenriNex.Bind;
 using RenriNex.Entities;
 using RenriNex.ValreRix.Platform;
 using RenriNex.ObjectAccess;
-using RenriNex.System;
 using RenriNex.ViewModels;
 using System;
 using System.Collections.Generic;

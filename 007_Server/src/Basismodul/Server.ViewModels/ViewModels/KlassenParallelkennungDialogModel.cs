@@ -1,6 +1,5 @@
 using RenriNex.ValreRix.Platform;
 using RenriNex.ObjectAccess;
-using RenriNex.System;
 using RenriNex.ViewModels;
 
 namespace RenriNex.ValreRix.Basismodul

@@ -1,5 +1,4 @@
 using RenriNex.ValreRix.Basismodul;
-using RenriNex.System;
 using System;
 using System.Linq;
 

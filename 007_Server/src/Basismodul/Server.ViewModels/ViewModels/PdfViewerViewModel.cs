@@ -2,7 +2,6 @@ using RenriNex.Ambassador.Platform;
 using RenriNex.ValreRix.Platform;
 using RenriNex.Remoting.Server;
 using RenriNex.Reporting.PDFGhostscript;
-using RenriNex.System;
 using RenriNex.ViewModels;
 using GenericParsing;
 using Newtonsoft.Json;

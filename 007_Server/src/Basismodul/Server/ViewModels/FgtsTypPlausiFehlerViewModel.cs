@@ -6,7 +6,7 @@ namespace RenriNex.ValreRix.Basismodul
 {
   public class FgtsTypPlausiFehlerViewModel : SimpleSchulePlausiFehlerViewModel
   {
-    public FgtsTypPlausiFehlerViewModel(ViewModels.ViewModel owner, Schule schule)
+    public FgtsTypPlausiFehlerViewModel(RenriNex.ViewModels.ViewModel owner, Schule schule)
       : base(owner, schule)
     {
       this.Editor = new RenriNex.ViewModels.EnumComboBoxModel(this, typeof(FgtsTyp));

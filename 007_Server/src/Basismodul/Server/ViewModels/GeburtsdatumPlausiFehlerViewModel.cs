@@ -6,7 +6,7 @@ namespace RenriNex.ValreRix.Basismodul
 {
   public class GeburtsdatumPlausiFehlerViewModel : SimpleSchülerPlausiFehlerViewModel
   {
-    public GeburtsdatumPlausiFehlerViewModel(ViewModels.ViewModel owner, Schüler schüler)
+    public GeburtsdatumPlausiFehlerViewModel(RenriNex.ViewModels.ViewModel owner, Schüler schüler)
       :base(owner, schüler)
     {
       this.Editor = new RenriNex.ViewModels.NullableDatePickerModel(this);

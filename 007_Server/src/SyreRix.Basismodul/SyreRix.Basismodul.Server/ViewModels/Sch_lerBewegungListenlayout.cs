@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RenriNex.Ambassador.System.Portable;
 using RenriNex.Ambassador.ViewModels.Server;
 using RenriNex.Entities;
+using RenriNex.ViewModels;
 using RenriNex.Extensions;
 
 namespace RenriNex.ValreRix.Basismodul

@@ -1,4 +1,3 @@
-using RenriNex.Ambassador.System.Portable;
 using RenriNex.Bind;
 using RenriNex.Remoting.Server;
 using RenriNex.ViewModels;

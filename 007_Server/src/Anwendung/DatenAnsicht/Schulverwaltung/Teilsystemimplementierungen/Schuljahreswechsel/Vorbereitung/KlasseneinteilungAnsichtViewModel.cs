@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Input;
 using RenriNex.ValreRix.Platform;
 using RenriNex.Remoting.Server;
+using RenriNex.Entities;
 using RenriNex.ViewModels;
 
 namespace RenriNex.ValreRix.Basismodul
