@@ -35,3 +35,4 @@ namespace RenriNex.Ambassador.ViewModels.Server { }
 namespace RenriNex.Ambassador.Platform.Server { }
 namespace RenriNex.Ambassador.Messaging.Server { }
 namespace RenriNex.Ambassador.ComponentModel { }
+namespace ReportCarry.RemotingService { }

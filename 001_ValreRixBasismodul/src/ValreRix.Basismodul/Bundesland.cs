@@ -7,5 +7,7 @@ namespace RenriNex.ValreRix.Basismodul
     ALL,
     Saarland = Saar,
     MV = Saar,
+    NRW = 3,
+    Hessen = 4,
   }
 }

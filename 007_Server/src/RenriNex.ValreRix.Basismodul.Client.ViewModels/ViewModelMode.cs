@@ -5,6 +5,9 @@ namespace RenriNex.ValreRix.Basismodul
         Ansicht,
         Neu,
         Teil,
-        NoLinks
+        NoLinks,
+        View = Ansicht,
+        Edit = Ansicht,
+        Bearbeiten = Ansicht,
     }
 }

@@ -33,6 +33,11 @@ namespace RenriNex.ValreRix.Basismodul
 			listLookup = new ListLookupModel<T, StammdatenEintrag>(this, item, propertyName, "Bezeichnung");
 		}
 
+		public void EnumRemoteFetchPaths(RemoteFetchPathCollection remoteFetchPaths)
+		{
+			remoteFetchPaths.Add("BezeichnungLookup");
+		}
+
 		public LookupBoxModel<StammdatenEintrag> BezeichnungLookup { get { return listLookup.LookupBox; } }
 
 		private readonly ListLookupModel<T, StammdatenEintrag> listLookup;

@@ -18,7 +18,7 @@ namespace RenriNex.ValreRix.Platform
 
             foreach (Assembly asm in assemblies)
             {
-                foreach (Type type in asm.GetTypes())
+                foreach (Type type in Discoverer.GetLoadableTypes(asm)) // unter Mono fehlen die Typen mit WPF-Membern
                 {
                     if (type.FindAttribute<IWorkflowAttribute>() != null)
                     {

@@ -19,7 +19,7 @@ namespace RenriNex.ValreRix.Platform
 
 		public virtual Type GetWorkflowType(Type type)
 		{
-			return GetWorkflowType(genericWorkflowDefinitions, type);
+			return GetWorkflowType(genericWorkflowDefinitions.Where(definition => definition.IsGenericTypeDefinition), type); // ein Redirector (nicht generisch) wird nicht umhüllt
 		}
 
 		public IEnumerable<Type> GetArgsType(Type type)

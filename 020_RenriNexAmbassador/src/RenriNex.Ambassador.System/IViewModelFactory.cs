@@ -6,7 +6,14 @@ namespace RenriNex.ViewModels
     {
         None,
         Read,
-        ReadWriteExec
+        ReadWriteExec,
+        Update = ReadWriteExec,
+        Edit = ReadWriteExec,
+        Editable = ReadWriteExec,
+        UpdateDisabled = Read,
+        ReadOnly = Read,
+        Key = Read,
+        Egal = None,
     }
 
     public interface IViewModelFactory

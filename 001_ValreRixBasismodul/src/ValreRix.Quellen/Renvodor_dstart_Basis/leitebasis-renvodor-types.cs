@@ -35,6 +35,7 @@ namespace RenriNex.ValreRix.Basismodul
   {
     None,
     Cell,
-    Row
+    Row,
+    All = Cell,
   }
 }

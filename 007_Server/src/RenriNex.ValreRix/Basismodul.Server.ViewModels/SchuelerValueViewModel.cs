@@ -10,7 +10,7 @@ namespace RenriNex.ValreRix.Basismodul
 	{
 		private readonly Schüler schüler;
 
-		public SchülerValueViewModel(ViewModelCollection<SchulleitungsvermerkViewModel, Schulleitungsvermerk> schulleitungsvermerks, Schüler schüler, bool isEingeschult)
+		public SchülerValueViewModel(ViewModel owner, Schüler schüler) : base(owner, schüler) // wie SchülerBewegungValueViewModel ihn erzeugt
 		{
 			this.schüler = schüler;
 		}

@@ -1,7 +1,9 @@
 using RenriNex.ViewModels;
 using System.ComponentModel;
 using RenriNex.Remoting.Server;
+using System.Linq;
 using System.Linq.Expressions;
+using RenriNex.Entities;
 
 namespace RenriNex.ValreRix.Basismodul
 {
@@ -54,6 +56,29 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			isFetched = false;
 			UpdateItemsSource();
+		}
+
+		public override void UpdateItemsSource()
+		{
+			if (!isFetched)
+			{
+				isFetched = true;
+				using (var transaction = context.BeginTransaction())
+				{
+					var bewegungs = transaction.Query<LehrerBewegung>();
+					bewegungs = selectedSchuljahr == null ? bewegungs.WhereEhemalig(transaction) : bewegungs.Where(bew => bew.Schuljahr == selectedSchuljahr);
+					if (selectedAbgegangenPartition != null)
+						bewegungs = selectedAbgegangenPartition.Value ? bewegungs.Where(bew => bew.Lehrer.Abgangsdatum != null) : bewegungs.Where(bew => bew.Lehrer.Abgangsdatum == null);
+
+					gridControl.ItemsSource = bewegungs
+						.OrderBy(bew => bew.Lehrer.Name)
+						.ThenBy(bew => bew.Lehrer.Vorname)
+						.Fetch(bew => bew.Lehrer).ThenFetch(l => l.Adresse)
+						.ToArray()
+						.Select(CreateRow)
+						.ToList();
+				}
+			}
 		}
 
 		private GridRowViewModel CreateRow(LehrerBewegung bew)

@@ -1,5 +1,7 @@
 using System.ComponentModel;
 using System.Windows.Input;
+using System.Linq;
+using RenriNex.Entities;
 using RenriNex.ViewModels;
 using RenriNex.Remoting.Server;
 
@@ -20,6 +22,11 @@ namespace RenriNex.ValreRix.Basismodul
             this.mode = mode;
             this.CommandSchuelerbogen = new RelayCommand(p => NavigationContextHelper.BrowseTo<Schülerbogenansicht>(this.Resolve<RenriNex.ValreRix.Platform.INavigationService>(), new ItemReferenceArgs(bewegung)));
             this.CommandImpfschutzansicht = new RelayCommand(p => NavigationContextHelper.BrowseTo<Impfschutzansicht>(this.Resolve<RenriNex.ValreRix.Platform.INavigationService>(), new ItemReferenceArgs(bewegung)));
+        }
+
+        public void EnumRemoteFetchPaths(RemoteFetchPathCollection remoteFetchPaths)
+        {
+            remoteFetchPaths.Add("Schüler");
         }
 
         public SchüleransichtViewModel Schüler
@@ -49,6 +56,17 @@ namespace RenriNex.ValreRix.Basismodul
     {
         public SchülerBewegungansichtFetcher()
         {
+        }
+
+        public ItemBase Fetch(ItemContextTransaction<BasisItemContext> tx, ItemReference reference)
+        {
+            return tx.Query<SchülerBewegung>()
+                .Where(bew => bew.Id == reference.Id)
+                .Fetch(bew => bew.Klasse)
+                .Fetch(bew => bew.Schüler).ThenFetch(s => s.Adresse)
+                .Fetch(bew => bew.Schüler).ThenFetch(s => s.FotoBitmap)
+                .Fetch(bew => bew.Schüler).ThenFetch(s => s.PersonNotiz)
+                .FirstOrDefault();
         }
     }
 }

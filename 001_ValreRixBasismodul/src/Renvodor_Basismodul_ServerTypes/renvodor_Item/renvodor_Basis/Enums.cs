@@ -20,7 +20,8 @@ namespace RenriNex.ValreRix.Basismodul
   {
     Gebunden = 0,
     Freiwillig = 1,
-    Keine = 2
+    Keine = 2,
+    Teilgebundener = Gebunden,
   }
   
   public enum KlassenstufenTyp
@@ -39,7 +40,9 @@ namespace RenriNex.ValreRix.Basismodul
   public enum LLSQuelle
   {
     Naechstes = 0,
-    Aktuell = 1
+    Aktuell = 1,
+    Ou = Aktuell,
+    OuFollow = Naechstes,
   }
 
   public enum Einschulung
@@ -49,7 +52,11 @@ namespace RenriNex.ValreRix.Basismodul
     Verspätet = 2,
     Wiederholt = 3,
     NichtEingeschult = 4,
-    Undefiniert = 5
+    Undefiniert = 5,
+    mit_6_Jahren = Fristgemäß,
+    mit_7_Jahren = Verspätet,
+    mit_8_Jahren = 6,
+    mit_9_Jahren = 7,
   }
 
 

@@ -35,6 +35,13 @@ namespace RenriNex.ValreRix.Basismodul
 			this.fileSystemService = this.Resolve<FileSystemService>();
 		}
 
+		public void EnumRemoteFetchPaths(RemoteFetchPathCollection remoteFetchPaths)
+		{
+			remoteFetchPaths.Add("User");
+			remoteFetchPaths.Add("SchülerBewegungenAktuell?[]");
+			remoteFetchPaths.Add("SchülerBewegungenAbgegangen?[]");
+		}
+
 		public Klasse Klasse
 		{
 			get { return this.klasse; }

@@ -58,6 +58,13 @@ namespace RenriNex.ValreRix.Basismodul
 			}
 		}
 
+		public void EnumRemoteFetchPaths(RemoteFetchPathCollection remoteFetchPaths)
+		{
+			remoteFetchPaths.Add("User");
+			remoteFetchPaths.Add("Stufen?[]");
+			remoteFetchPaths.Add("LinkSection");
+		}
+
 		[Remote(Fetch = true)]
 		public KlasseneinteilungViewModel Bewerber
 		{

@@ -84,6 +84,12 @@ namespace RenriNex.ValreRix.Basismodul
 
         #region Properties
 
+        public void EnumRemoteFetchPaths(RemoteFetchPathCollection remoteFetchPaths)
+        {
+            remoteFetchPaths.Add("Gruppen?[].Bezeichnung");
+            remoteFetchPaths.Add("Gruppen?[].Foto");
+        }
+
         [Remote(Fetch = true)]
         public String Klassenstufe => this.klasseneinteilung.Klassenstufe.ToString();
 
