@@ -18,6 +18,10 @@ namespace RenriNex.ValreRix.Basismodul
         [XmlAttribute]
         public string Gemeindeteil { get; set; }
 
+        /// <summary>Der amtliche Gemeindeschlüssel (Statistik).</summary>
+        [XmlAttribute]
+        public string Kennziffer { get; set; }
+
         [XmlAttribute]
         public bool Bundesland { get; set; }
 

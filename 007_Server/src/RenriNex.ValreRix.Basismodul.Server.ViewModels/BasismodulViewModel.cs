@@ -1,3 +1,4 @@
+using RenriNex.Entities;
 using System;
 using RenriNex.Bind;
 using RenriNex.ValreRix.Platform;

@@ -1,3 +1,4 @@
+using RenriNex.Entities;
 using System;
 using System.IO;
 using System.Windows;

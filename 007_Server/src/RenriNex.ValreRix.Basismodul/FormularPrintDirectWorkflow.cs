@@ -1,3 +1,5 @@
+using System;
+using RenriNex.Entities;
 using System.Windows;
 using RenriNex.Ambassador.Platform;
 using RenriNex.ViewModels;

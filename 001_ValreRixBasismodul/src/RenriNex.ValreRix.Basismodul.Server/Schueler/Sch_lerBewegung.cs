@@ -17,6 +17,15 @@ namespace RenriNex.ValreRix.Basismodul
 		private Klassenstufe klassenstufeWennKlasseNull;
 		private StammdatenEintrag nichtVersetzt;
 		private StammdatenEintrag teilnReligion;
+		private StammdatenEintrag familiensprache;
+		private StammdatenEintrag pflichtfremdsprache;
+		private StammdatenEintrag freiwilligeFremdsprache;
+		private StammdatenEintrag schulischeHerkunftKA05;
+		private SchulischeHerkunftKA12 schulischeHerkunftKA12;
+		private bool? fgts;
+		private bool? sprachförderung;
+		private bool? isImportiert;
+		private bool isFreiwilligZurückgetreten;
 
 		protected SchülerBewegung()
 		{
@@ -59,6 +68,89 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			add { Events.AddHandler(() => Klasse, value); }
 			remove { Events.RemoveHandler(() => Klasse, value); }
+		}
+
+		/// <summary>Die in der Familie gesprochene Sprache (Statistik).</summary>
+		[StammdatenEintragMember("Sprachkenntnis", DisplayName = "Familiensprache")]
+		public virtual StammdatenEintrag Familiensprache
+		{
+			get { return familiensprache; }
+			set { Set(() => Familiensprache, ref familiensprache, value); }
+		}
+
+		[StammdatenEintragMember("Fremdsprache", DisplayName = "Pflichtfremdsprache")]
+		public virtual StammdatenEintrag Pflichtfremdsprache
+		{
+			get { return pflichtfremdsprache; }
+			set { Set(() => Pflichtfremdsprache, ref pflichtfremdsprache, value); }
+		}
+
+		[StammdatenEintragMember("Fremdsprache", DisplayName = "Freiwillige Fremdsprache")]
+		public virtual StammdatenEintrag FreiwilligeFremdsprache
+		{
+			get { return freiwilligeFremdsprache; }
+			set { Set(() => FreiwilligeFremdsprache, ref freiwilligeFremdsprache, value); }
+		}
+
+		/// <summary>Die schulische Herkunft der Zugänge (Statistik, Klassenbogen KA05).</summary>
+		[StammdatenEintragMember("Herkunft", DisplayName = "Schulische Herkunft")]
+		public virtual StammdatenEintrag SchulischeHerkunftKA05
+		{
+			get { return schulischeHerkunftKA05; }
+			set { Set(() => SchulischeHerkunftKA05, ref schulischeHerkunftKA05, value); }
+		}
+
+		/// <summary>Die schulische Herkunft der Nichtversetzten (Statistik, Klassenbogen KA12).</summary>
+		[ColumnMember(DisplayName = "Schulische Herkunft (Nichtversetzte)")]
+		public virtual SchulischeHerkunftKA12 SchulischeHerkunftKA12
+		{
+			get { return schulischeHerkunftKA12; }
+			set { Set(() => SchulischeHerkunftKA12, ref schulischeHerkunftKA12, value); }
+		}
+
+		/// <summary>Teilnahme an der Ganztagsschule.</summary>
+		[ColumnMember(DisplayName = "FGTS")]
+		public virtual bool? FGTS
+		{
+			get { return fgts; }
+			set { Set(() => FGTS, ref fgts, value); }
+		}
+
+		[ColumnMember(ColumnName = "Sprachfoerderung", DisplayName = "Sprachförderung")]
+		public virtual bool? Sprachförderung
+		{
+			get { return sprachförderung; }
+			set { Set(() => Sprachförderung, ref sprachförderung, value); }
+		}
+
+		/// <summary>Die Bewegung kam durch den Schülerimport.</summary>
+		[ColumnMember(IsVisible = false)]
+		public virtual bool? IsImportiert
+		{
+			get { return isImportiert; }
+			set { Set(() => IsImportiert, ref isImportiert, value); }
+		}
+
+		[ColumnMember(ColumnName = "IsFreiwilligZurueckgetreten", DisplayName = "Freiwillig zurückgetreten")]
+		public virtual bool IsFreiwilligZurückgetreten
+		{
+			get { return isFreiwilligZurückgetreten; }
+			set { Set(() => IsFreiwilligZurückgetreten, ref isFreiwilligZurückgetreten, value); }
+		}
+
+		/// <summary>Nicht versetzt: ein Eintrag für den Erfolg ist gesetzt.</summary>
+		public virtual bool IsNichtVersetzt => NichtVersetzt != null;
+
+		/// <summary>Neu an der Schule: die erste Bewegung des Schülers.</summary>
+		public virtual bool IsNeuzugang => Schüler != null && !Schüler.SchülerBewegungen.Any(bew => bew.Schuljahr < Schuljahr);
+
+		/// <summary>Die Klasseneinteilung der Klassenstufe in diesem Schuljahr.</summary>
+		public virtual Klasseneinteilung Klasseneinteilung => Context.GetKlasseneinteilung(Klassenstufe, Schuljahr.Value);
+
+		public virtual event EventHandler KlassenstufeChanged
+		{
+			add { KlasseChanged += value; Events.AddHandler(() => KlassenstufeWennKlasseNull, value); }
+			remove { KlasseChanged -= value; Events.RemoveHandler(() => KlassenstufeWennKlasseNull, value); }
 		}
 
 		/// <summary>Die Klassenstufe eines Schülers ohne Klasse (ohne Wert: Bewerber).</summary>

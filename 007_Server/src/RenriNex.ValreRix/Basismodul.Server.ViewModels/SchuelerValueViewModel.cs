@@ -1,4 +1,5 @@
 #pragma warning disable 108 // [cil-ignore]
+using System;
 using System.Linq;
 using System.Linq.Expressions;
 using RenriNex.Entities;

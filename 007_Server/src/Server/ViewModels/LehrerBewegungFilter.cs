@@ -1,3 +1,4 @@
+using System;
 using RenriNex.ViewModels;
 using System.ComponentModel;
 using RenriNex.Remoting.Server;

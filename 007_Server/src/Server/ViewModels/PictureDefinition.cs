@@ -1,3 +1,4 @@
+using RenriNex.Entities;
 using RenriNex.Remoting;
 using System;
 #if !NETSTANDARD

@@ -1,3 +1,4 @@
+using RenriNex.ObjectAccess;
 using RenriNex.ValreRix.Basismodul;
 using System;
 using System.Linq;

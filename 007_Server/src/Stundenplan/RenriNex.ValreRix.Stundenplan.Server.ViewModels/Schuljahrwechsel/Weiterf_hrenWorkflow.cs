@@ -1,3 +1,4 @@
+using RenriNex.Entities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

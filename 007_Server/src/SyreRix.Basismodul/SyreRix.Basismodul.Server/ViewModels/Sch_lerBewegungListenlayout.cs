@@ -55,9 +55,9 @@ namespace RenriNex.ValreRix.Basismodul
 			{
 				excludedFields.AddRange(new[]
 				{
-					nameof(Schüler.LlsVertragsgegenstand),
-					nameof(Schüler.LlsGeschaeftspartnerSb),
-					nameof(Schüler.EwoMerkmalSb)
+					nameof(Schüler.LlsVertragsgegenstandObsolete),
+					nameof(Schüler.LlsGeschaeftspartnerSbObsolete),
+					nameof(Schüler.EwoMerkmalSbObsolete)
 				});
 			}
 			var standardTypes = new List<Type>

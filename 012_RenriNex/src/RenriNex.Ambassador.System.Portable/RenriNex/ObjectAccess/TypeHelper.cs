@@ -29,5 +29,37 @@ namespace RenriNex.ObjectAccess
         {
             return type.GetCachedProperties().Find(propertyName, false);
         }
+
+        /// <summary>
+        /// Der Typ ohne Nullable, z. B. int für int?
+        /// </summary>
+        public static Type GetNonNullableType(this Type type)
+        {
+            return Nullable.GetUnderlyingType(type) ?? type;
+        }
+
+        /// <summary>
+        /// Ein Zahlentyp (auch als Nullable)
+        /// </summary>
+        public static bool IsNumeric(this Type type)
+        {
+            switch (Type.GetTypeCode(type.GetNonNullableType()))
+            {
+                case TypeCode.Byte:
+                case TypeCode.SByte:
+                case TypeCode.Int16:
+                case TypeCode.UInt16:
+                case TypeCode.Int32:
+                case TypeCode.UInt32:
+                case TypeCode.Int64:
+                case TypeCode.UInt64:
+                case TypeCode.Single:
+                case TypeCode.Double:
+                case TypeCode.Decimal:
+                    return true;
+                default:
+                    return false;
+            }
+        }
     }
 }

@@ -176,6 +176,10 @@ namespace RenriNex.ViewModels
 	public class LinkSectionModel :
 		ObservableCollection<LinkModel>
 	{
+		public LinkSectionModel(ViewModel owner)
+		{
+		}
+
 		public LinkSectionModel(ViewModel owner, params LinkModelDescription[] links)
 		{
 			foreach (var tempLink in links)

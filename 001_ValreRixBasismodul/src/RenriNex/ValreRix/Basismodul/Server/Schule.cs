@@ -40,6 +40,13 @@ namespace RenriNex.ValreRix.Basismodul
         private bool? isSaarbruecken;
         private bool? isActivationPending;
         private readonly ItemCollection<User> users = new ItemCollection<User>();
+        private string schulname2;
+        private FgtsTyp? fgtsTyp;
+        private int? dsLoeschjahr;
+        private Arzt notfallmediziner;
+        private decimal? llsLeihentgelt;
+        private Bitmap briefkopfBitmap = new Bitmap();
+        private Bitmap fusszeileBitmap = new Bitmap();
 
         [ColumnMember(100)]
         public virtual string Schulname
@@ -194,6 +201,115 @@ namespace RenriNex.ValreRix.Basismodul
         {
             get { return isSaarbruecken; }
             set { Set(() => IsSaarbruecken, ref isSaarbruecken, value); }
+        }
+
+        /// <summary>Zweite Zeile des Schulnamens.</summary>
+        [ColumnMember(100)]
+        public virtual string Schulname2
+        {
+            get { return schulname2; }
+            set { Set(() => Schulname2, ref schulname2, value); }
+        }
+
+        /// <summary>Die Form der Ganztagsschule (FGTS).</summary>
+        [ColumnMember]
+        public virtual FgtsTyp? FgtsTyp
+        {
+            get { return fgtsTyp; }
+            set { Set(() => FgtsTyp, ref fgtsTyp, value); }
+        }
+
+        /// <summary>Datenschutz: Schuljahr, bis zu dem Ehemalige aufbewahrt werden.</summary>
+        [ColumnMember]
+        public virtual int? DSLoeschjahr
+        {
+            get { return dsLoeschjahr; }
+            set { Set(() => DSLoeschjahr, ref dsLoeschjahr, value); }
+        }
+
+        [ManyToOneMember("FK_Schule_Notfallmediziner", ColumnName = "Notfallmediziner")]
+        public virtual Arzt Notfallmediziner
+        {
+            get { return notfallmediziner; }
+            set { Set(() => Notfallmediziner, ref notfallmediziner, value); }
+        }
+
+        /// <summary>Das Leihentgelt der Lernmittelausleihe (LLS).</summary>
+        [ColumnMember]
+        public virtual decimal? LLSLeihentgelt
+        {
+            get { return llsLeihentgelt; }
+            set { Set(() => LLSLeihentgelt, ref llsLeihentgelt, value); }
+        }
+
+        [CompositionMember("FK_Schule_Briefkopf", Fetch = false)]
+        public virtual Bitmap BriefkopfBitmap
+        {
+            get { return briefkopfBitmap; }
+            protected set { briefkopfBitmap = value; }
+        }
+
+        [CompositionMember("FK_Schule_Fusszeile", Fetch = false)]
+        public virtual Bitmap FusszeileBitmap
+        {
+            get { return fusszeileBitmap; }
+            protected set { fusszeileBitmap = value; }
+        }
+
+        /// <summary>Das Bild des Briefkopfs der Formulare.</summary>
+        [PropertyMember]
+        public virtual Picture Briefkopf => briefkopfBitmap.Blob;
+
+        /// <summary>Das Bild der Fußzeile der Formulare.</summary>
+        [PropertyMember]
+        public virtual Picture Fusszeile => fusszeileBitmap.Blob;
+
+        public virtual event EventHandler BriefkopfChanged;
+
+        public virtual event EventHandler FusszeileChanged;
+
+        public virtual void LoadBriefkopf(Stream stream)
+        {
+            briefkopfBitmap.Blob = new Picture(ReadAll(stream));
+            BriefkopfChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        public virtual void RemoveBriefkopf()
+        {
+            briefkopfBitmap.Blob = null;
+            BriefkopfChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        public virtual void LoadFusszeile(Stream stream)
+        {
+            fusszeileBitmap.Blob = new Picture(ReadAll(stream));
+            FusszeileChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        public virtual void RemoveFusszeile()
+        {
+            fusszeileBitmap.Blob = null;
+            FusszeileChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        private static byte[] ReadAll(Stream stream)
+        {
+            using (var memory = new MemoryStream())
+            {
+                stream.CopyTo(memory);
+                return memory.ToArray();
+            }
+        }
+
+        /// <summary>Der Hinweis, den Ausdrucke ohne gültige Lizenz tragen (sonst null).</summary>
+        public virtual string LizenzInfo
+        {
+            get
+            {
+                if (IsDemo == true)
+                    return "Demoversion";
+                return LizenzStatus == LizenzStatus.Expired ? "Lizenz abgelaufen" : null;
+            }
         }
 
         /// <summary>Die Aktivierung (das Laden der Lizenz) steht noch aus.</summary>

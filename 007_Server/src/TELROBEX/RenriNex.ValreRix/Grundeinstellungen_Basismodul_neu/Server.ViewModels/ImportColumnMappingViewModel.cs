@@ -1,3 +1,4 @@
+using System;
 using RenriNex.ValreRix.Platform;
 using RenriNex.Remoting.Server;
 using RenriNex.ViewModels;

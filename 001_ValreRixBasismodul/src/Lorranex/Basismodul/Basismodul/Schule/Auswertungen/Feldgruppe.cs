@@ -8,7 +8,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 		}
 
-		public Feldgruppe( string name, Feld[] felder )
+		public Feldgruppe( string name, params Feld[] felder )
 			: this( name, felder, new Feld[] { } )
 		{
 

@@ -1,3 +1,4 @@
+using RenriNex.ValreRix.Platform;
 using System;
 using System.Windows.Input;
 using RenriNex.Remoting.Server;
