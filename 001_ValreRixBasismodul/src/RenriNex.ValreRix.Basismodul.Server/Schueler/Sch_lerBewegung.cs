@@ -21,11 +21,11 @@ namespace RenriNex.ValreRix.Basismodul
 		private StammdatenEintrag pflichtfremdsprache;
 		private StammdatenEintrag freiwilligeFremdsprache;
 		private StammdatenEintrag schulischeHerkunftKA05;
-		private SchulischeHerkunftKA12 schulischeHerkunftKA12;
+		private int? schulischeHerkunftKA12;
 		private bool? fgts;
 		private bool? sprachförderung;
 		private bool? isImportiert;
-		private bool isFreiwilligZurückgetreten;
+		private bool? isFreiwilligZurückgetreten;
 
 		protected SchülerBewegung()
 		{
@@ -101,11 +101,17 @@ namespace RenriNex.ValreRix.Basismodul
 		}
 
 		/// <summary>Die schulische Herkunft der Nichtversetzten (Statistik, Klassenbogen KA12).</summary>
-		[ColumnMember(DisplayName = "Schulische Herkunft (Nichtversetzte)")]
-		public virtual SchulischeHerkunftKA12 SchulischeHerkunftKA12
+		[ColumnMember(ColumnName = "SchulischeHerkunftKA12", DisplayName = "Schulische Herkunft (Nichtversetzte)", IsVisible = false)]
+		public virtual int? SchulischeHerkunftKA12Wert
 		{
 			get { return schulischeHerkunftKA12; }
-			set { Set(() => SchulischeHerkunftKA12, ref schulischeHerkunftKA12, value); }
+			set { Set(() => SchulischeHerkunftKA12Wert, ref schulischeHerkunftKA12, value); }
+		}
+
+		public virtual SchulischeHerkunftKA12 SchulischeHerkunftKA12
+		{
+			get { return (SchulischeHerkunftKA12)(schulischeHerkunftKA12 ?? 0); }
+			set { SchulischeHerkunftKA12Wert = (int)value; }
 		}
 
 		/// <summary>Teilnahme an der Ganztagsschule.</summary>
@@ -132,11 +138,13 @@ namespace RenriNex.ValreRix.Basismodul
 		}
 
 		[ColumnMember(ColumnName = "IsFreiwilligZurueckgetreten", DisplayName = "Freiwillig zurückgetreten")]
-		public virtual bool IsFreiwilligZurückgetreten
+		public virtual bool? FreiwilligZurückgetreten
 		{
 			get { return isFreiwilligZurückgetreten; }
-			set { Set(() => IsFreiwilligZurückgetreten, ref isFreiwilligZurückgetreten, value); }
+			set { Set(() => FreiwilligZurückgetreten, ref isFreiwilligZurückgetreten, value); }
 		}
+
+		public virtual bool IsFreiwilligZurückgetreten => isFreiwilligZurückgetreten == true;
 
 		/// <summary>Nicht versetzt: ein Eintrag für den Erfolg ist gesetzt.</summary>
 		public virtual bool IsNichtVersetzt => NichtVersetzt != null;

@@ -212,7 +212,7 @@ namespace RenriNex.ValreRix.Basismodul
         }
 
         /// <summary>Die Form der Ganztagsschule (FGTS).</summary>
-        [ColumnMember]
+        [ConvertedColumnMember(typeof(FgtsTypConverter))]
         public virtual FgtsTyp? FgtsTyp
         {
             get { return fgtsTyp; }
