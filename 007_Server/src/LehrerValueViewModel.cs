@@ -17,6 +17,12 @@ namespace RenriNex.ValreRix.Basismodul
     {
         private readonly Lehrer lehrer;
 
+        public LehrerValueViewModel(ViewModel owner, Lehrer lehrer)
+            : base(owner, lehrer)
+        {
+            this.lehrer = lehrer;
+        }
+
         public string Lehrämter
         {
             get

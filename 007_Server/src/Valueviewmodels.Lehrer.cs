@@ -11,6 +11,12 @@ namespace RenriNex.ValreRix.Basismodul
     {
         private readonly LehrerBewegung bewegung;
 
+        public LehrerBewegungValueViewModel(ViewModel owner, LehrerBewegung bewegung)
+            : base(owner, bewegung)
+        {
+            this.bewegung = bewegung;
+        }
+
         public LehrerBewegung Bewegung
         {
             get { return bewegung; }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml.Serialization;
 
 namespace RenriNex.ValreRix.Basismodul
@@ -15,5 +16,11 @@ namespace RenriNex.ValreRix.Basismodul
 
         [XmlElement("Eintrag")]
         public List<StammdatenEintrag> Einträge { get; set; } = new List<StammdatenEintrag>();
+
+        /// <summary>Der Eintrag mit der Id; null, wenn es ihn nicht gibt.</summary>
+        public StammdatenEintrag this[string id]
+        {
+            get { return Einträge.FirstOrDefault(eintrag => eintrag.Id == id); }
+        }
     }
 }

@@ -1,3 +1,4 @@
+using static RenriNex.Bind.ValueBindingHelper;
 using RenriNex.Bind;
 using RenriNex.ValreRix.Platform;
 using RenriNex.ViewModels;
@@ -31,7 +32,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			get
 			{
-				return GetConst(() => IsNeuerSchüler,
+				return Store.GetConst(() => IsNeuerSchüler,
 					() => Resolve<ViewModelMode>() == ViewModelMode.Neu);
 			}
 		}
@@ -39,7 +40,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			get
 			{
-				return GetCommand(() => CommandGoTo,
+				return Store.GetCommand(() => CommandGoTo,
 					() => NavigationContext.BrowseTo<SchülerBewegungansichtViewModel>(new ItemReferenceArgs(bewegung)));
 			}
 		}
@@ -47,7 +48,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			get
 			{
-				return GetConst(() => Klasse,
+				return Store.GetConst(() => Klasse,
 					() =>
 					{
 						if (Resolve<ViewModelMode>() == ViewModelMode.Ansicht)
@@ -78,7 +79,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			get
 			{
-				return GetCommand(() => CommandZurKlassenansicht,
+				return Store.GetCommand(() => CommandZurKlassenansicht,
 					() =>
 					{
 						if (bewegung.Klasse != null)
@@ -96,7 +97,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			get
 			{
-				return GetCommand(() => CommandKlasseneinteilung,
+				return Store.GetCommand(() => CommandKlasseneinteilung,
 					() =>
 					{
 						this.NavigationContext.BrowseTo<KlasseneinteilungWorkflow>(new KlassenstufePartitionArgs(bewegung.Klassenstufe));
@@ -107,7 +108,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			get
 			{
-				return GetCommand(() => CommandHochstufen,
+				return Store.GetCommand(() => CommandHochstufen,
 					() =>
 					{
 						using (var tx = bewegung.Context.BeginTransaction(IsolationLevel.ReadCommitted))
@@ -151,7 +152,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			get
 			{
-				return GetCommand(() => CommandHerabstufen,
+				return Store.GetCommand(() => CommandHerabstufen,
 					() =>
 					{
 						using (var tx = bewegung.Context.BeginTransaction(IsolationLevel.ReadCommitted))
@@ -218,7 +219,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			get
 			{
-				return GetConst(() => Extension,
+				return Store.GetConst(() => Extension,
 					() =>
 					{
 						return new ExtensionViewModel(this, bewegung.Extension);
@@ -229,7 +230,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			get
 			{
-				return GetConst(() => Formulare,
+				return Store.GetConst(() => Formulare,
 					() =>
 					{
 						if (Resolve<ViewModelMode>() != ViewModelMode.Ansicht)
@@ -253,7 +254,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			get
 			{
-				return GetConst(() => LinkSection,
+				return Store.GetConst(() => LinkSection,
 					() =>
 					{
 						var linkSection = new LinkSectionModel(this);
@@ -302,7 +303,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			get
 			{
-				return GetCommand(() => CommandLLSAnmeldeformular, () => this.Resolve<INavigationService>().BrowseTo<LLSAnmeldeformularWorkflow>(
+				return Store.GetCommand(() => CommandLLSAnmeldeformular, () => this.Resolve<INavigationService>().BrowseTo<LLSAnmeldeformularWorkflow>(
 					new LLSAnmeldeformularWorkflowArgs(
 						new object[] { Model }))); //Schüler wird versendet als Liste von einem Element
 			}

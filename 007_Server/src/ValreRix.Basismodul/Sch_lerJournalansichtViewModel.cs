@@ -58,7 +58,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			get
 			{
-				return GetConst(() => Journaleinträge,
+				return Store.GetConst(() => Journaleinträge,
 					() =>
 					{
 						return new ViewModelCollection<Journaleintrag>(this, schüler.Journaleinträge,
@@ -74,7 +74,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			get
 			{
-				return GetCommand(() => CommandAddTextnotiz,
+				return Store.GetCommand(() => CommandAddTextnotiz,
 					() =>
 					{
 						var textnotiz = schüler.Context.Create<Textnotiz>();
@@ -88,7 +88,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			get
 			{
-				return GetCommand(() => CommandAddAnhang, () =>
+				return Store.GetCommand(() => CommandAddAnhang, () =>
 				{
 					// We need to use a workflow related dialog service to show File Dialogs
 					var fileDialog = new OpenFileDialogModel(this);

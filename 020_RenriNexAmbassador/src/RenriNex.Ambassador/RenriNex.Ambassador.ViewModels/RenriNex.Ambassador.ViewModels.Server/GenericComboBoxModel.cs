@@ -22,6 +22,28 @@ namespace RenriNex.ViewModels
 		{
 		}
 
+		public GenericComboBoxModel(ViewModel owner, IEnumerable<T> values)
+			: this(owner, values.Select(value => (ComboBoxCandidate)new SimpleComboBoxCandidate(value)))
+		{
+		}
+
+		/// <summary>
+		/// Der Kandidat des Werts
+		/// </summary>
+		public ComboBoxCandidate SelectedCandidate
+		{
+			get { return candidates.FirstOrDefault(candidate => Equals(candidate.Value, Value)); }
+			set { Value = value?.Value; }
+		}
+
+		/// <summary>
+		/// Der Wert als T
+		/// </summary>
+		public T SelectedValue
+		{
+			get { return Value is T value ? value : default(T); }
+		}
+
 		public override IEnumerable<ComboBoxCandidate> Candidates
 		{
 			get { return candidates; }

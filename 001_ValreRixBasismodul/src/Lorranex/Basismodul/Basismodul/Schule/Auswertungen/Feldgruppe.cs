@@ -14,7 +14,7 @@ namespace RenriNex.ValreRix.Basismodul
 
 		}
 
-		public Feldgruppe( string name, Feld[] felder, Feld[] restFelder )
+		public Feldgruppe( string name, Feld[] felder, params Feld[] restFelder )
 		{
 			this.Name = name;
 			this.Felder = felder;
