@@ -105,10 +105,10 @@ namespace RenriNex.ValreRix.Basismodul
         {
             using (var tx = context.BeginTransaction())
             {
-                schülerBewegungenToDelete = tx.Query<SchülerBewegung>().WhereEhemalig().Fetch(bew => bew.Schüler)
+                schülerBewegungenToDelete = tx.Query<SchülerBewegung>().WhereEhemalig(tx).Fetch(bew => bew.Schüler)
                     .ToList().Where(ehemaliger => ehemaliger.Schuljahr + DeleteNowLoeschjahr < context.Schule.LaufendesSchuljahr.Value)
                     .ToList();
-                lehrerBewegungenToDelete = tx.Query<LehrerBewegung>().WhereEhemalig().Fetch(bew => bew.Lehrer)
+                lehrerBewegungenToDelete = tx.Query<LehrerBewegung>().WhereEhemalig(tx).Fetch(bew => bew.Lehrer)
                     .ToList().Where(ehemaliger => ehemaliger.Schuljahr + DeleteNowLoeschjahr < context.Schule.LaufendesSchuljahr.Value)
                     .ToList();
             }

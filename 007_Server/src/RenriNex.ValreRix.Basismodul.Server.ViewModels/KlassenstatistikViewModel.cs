@@ -26,7 +26,7 @@ namespace RenriNex.ValreRix.Basismodul
             this.context = context;
             this.bewegungen = Resolve<IEnumerable<SchülerBewegung>>();
             this.Datum = DateTime.Now.ToShortDateString();
-            this.Schuljahr = context.Schule.Schuljahr;
+            this.Schuljahr = context.Schule.Schuljahr?.ToString();
             this.Schule = context.Schule.Schulname;
             this.Schulleitung = ((Person)context.Schule.Rektor)?.Vollname;
             Update();

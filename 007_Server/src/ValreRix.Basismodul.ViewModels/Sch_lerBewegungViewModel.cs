@@ -1,4 +1,3 @@
-using static RenriNex.Bind.ValueBindingHelper;
 using RenriNex.Bind;
 using RenriNex.ValreRix.Platform;
 using RenriNex.ViewModels;
@@ -18,7 +17,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			this.bewegung = bewegung;
 
-			BindAction(this,
+			this.BindAction(
 				() => RaisePropertyChanged(() => VisibilityZurKlassenansicht))
 				.ToSource(bewegung, x => x.Klasse);
 		}
@@ -242,8 +241,7 @@ namespace RenriNex.ValreRix.Basismodul
 						   {
 							   EmpfängerIds = bewegung.Id.ToString(),
 						   });
-					},
-					allowNull: true);
+					}); // null erlaubt: der Store nimmt auch null
 			}
 		}
 		public System.Windows.Visibility VisibilityLinkSection

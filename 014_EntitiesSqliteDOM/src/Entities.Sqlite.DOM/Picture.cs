@@ -33,5 +33,19 @@ namespace RenriNex.Entities
       {
          get { return this.bytes; }
       }
+
+      /// <summary>
+      /// The image decoded (frozen, usable on any thread).
+      /// </summary>
+      public BitmapSource GetAsBitmapSource()
+      {
+         var image = new BitmapImage();
+         image.BeginInit();
+         image.CacheOption = BitmapCacheOption.OnLoad;
+         image.StreamSource = new MemoryStream(this.bytes);
+         image.EndInit();
+         image.Freeze();
+         return image;
+      }
    }
 }

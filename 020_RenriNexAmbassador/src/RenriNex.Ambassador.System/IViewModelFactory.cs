@@ -14,6 +14,7 @@ namespace RenriNex.ViewModels
         ReadOnly = Read,
         Key = Read,
         Egal = None,
+        Lesezugriff = Read,
     }
 
     public interface IViewModelFactory

@@ -146,6 +146,14 @@ namespace RenriNex.ValreRix.Basismodul
 
 		public virtual bool IsFreiwilligZurückgetreten => isFreiwilligZurückgetreten == true;
 
+		/// <summary>Die Fremdsprachen des Schülers in diesem Schuljahr.</summary>
+		[OneToManyMember("FK_Fremdsprache_SchuelerBewegung")]
+		public virtual ItemCollection<Fremdsprache> Fremdsprachen
+		{
+			get { return fremdsprachen; }
+		}
+		private readonly ItemCollection<Fremdsprache> fremdsprachen = new ItemCollection<Fremdsprache>();
+
 		/// <summary>Nicht versetzt: ein Eintrag für den Erfolg ist gesetzt.</summary>
 		public virtual bool IsNichtVersetzt => NichtVersetzt != null;
 

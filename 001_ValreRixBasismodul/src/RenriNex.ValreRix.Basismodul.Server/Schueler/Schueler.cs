@@ -1697,6 +1697,28 @@ namespace RenriNex.ValreRix.Basismodul {
 
 		public virtual event EventHandler LookupSuccessful;
 
+		/// <summary>
+		/// Sucht die private Telefonnummer der Adresse im Telefonbuch und übernimmt Adresse und Eltern (neu oder vorhanden).
+		/// </summary>
+		public virtual void LookupTelefon(Action<ErzbPerson> setNewMutter, Action<ErzbPerson> setNewVater,
+			Action<ErzbPerson> setExistingMutter, Action<ErzbPerson> setExistingVater) {
+			var telefonnummer = this.Adresse.TelefonPrivat;
+			if (string.IsNullOrWhiteSpace(telefonnummer) || this.Mutter != null || this.Vater != null) {
+				return;
+			}
+			IsLookupInProgress = true;
+			IsLookupInProgressChanged?.Invoke(this, EventArgs.Empty);
+			try {
+				var telefonbucheintrag = Telefonbucheintrag.Lookup(telefonnummer);
+				using (var tx = this.Context.BeginTransaction()) {
+					ProcessTelefonbucheintrag(tx, telefonbucheintrag, setNewMutter, setNewVater, setExistingMutter, setExistingVater);
+				}
+			} finally {
+				IsLookupInProgress = false;
+				IsLookupInProgressChanged?.Invoke(this, EventArgs.Empty);
+			}
+		}
+
 		private void ProcessTelefonbucheintrag(ItemContextTransaction<BasisItemContext> tx, Telefonbucheintrag telefonbucheintrag, Action<ErzbPerson> setNewMutter, Action<ErzbPerson> setNewVater,
 			Action<ErzbPerson> setExistingMutter, Action<ErzbPerson> setExistingVater) {
 

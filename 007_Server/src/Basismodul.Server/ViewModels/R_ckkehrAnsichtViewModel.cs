@@ -1,3 +1,4 @@
+using RenriNex.Bind;
 using RenriNex.Entities;
 using RenriNex.ValreRix.Platform;
 using RenriNex.Remoting.Server;

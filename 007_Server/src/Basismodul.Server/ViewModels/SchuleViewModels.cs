@@ -3,6 +3,7 @@ using RenriNex.ValreRix.Platform;
 using RenriNex.Remoting.Server;
 using RenriNex.ViewModels;
 using System.ComponentModel;
+using System.Linq;
 using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Input;
@@ -14,6 +15,29 @@ namespace RenriNex.ValreRix.Basismodul
     [DisplayName("Schulstammdaten")]
     public class SchuleStammdatenAnsichtViewModel : ViewViewModel
     {
+        public SchuleStammdatenAnsichtViewModel(ViewModel owner)
+            : base(owner)
+        {
+            var context = this.Resolve<BasisItemContext>();
+            using (var tx = context.BeginTransaction())
+            {
+                var schüler = tx.Query<Schüler>().ToList();
+                this.ErzbPersonCount = tx.Query<ErzbPerson>().Count();
+                this.ErzbPersonVerwaistCount = tx.Query<ErzbPerson>().WhereVerwaist().Count();
+                this.ErzbPersonDuplikatCount = tx.Query<ErzbPerson>().CountDuplikat();
+                var krankenkassen = tx.Query<Krankenkasse>().ToList();
+                this.KrankenkasseCount = krankenkassen.Count;
+                this.KrankenkasseVerwaistCount = krankenkassen.Count(k => !schüler.Any(s => s.Krankenkasse == k));
+                var ärzte = tx.Query<Arzt>().ToList();
+                this.ArztCount = ärzte.Count;
+                this.ArztVerwaistCount = ärzte.Count(a => !schüler.Any(s => s.Arzt == a) && context.Schule.Notfallmediziner != a);
+                var fremdschulen = tx.Query<Fremdschule>().ToList();
+                this.FremdschuleCount = fremdschulen.Count;
+                this.FremdschuleVerwaistCount = fremdschulen.Count(f => !schüler.Any(s => s.WeiterfuehrendeSchule == f));
+            }
+            this.CommandDatenschutz = new RelayCommand(p => this.Resolve<INavigationService>().BrowseTo(typeof(DatenschutzViewModel)));
+        }
+
         public int ErzbPersonCount { get;}
 
         public int ErzbPersonVerwaistCount { get; }

@@ -1,4 +1,5 @@
 #pragma warning disable 108 // [cil-ignore]
+using RenriNex.ViewModels;
 using System.Windows.Input;
 
 using RenriNex.Entities;
@@ -31,7 +32,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			get
 			{
-				return this.Store.GetCommandBrowseTo(() => CommandGoTo, NavigationContext, typeof(KlassenansichtViewModel), new ItemReferenceArgs(klasse), allowAlternatives: false);
+				return this.Store.GetCommandBrowseTo(() => CommandGoTo, NavigationContext, typeof(KlassenansichtViewModel), new ItemReferenceArgs(klasse));
 			}
 		}
 	}

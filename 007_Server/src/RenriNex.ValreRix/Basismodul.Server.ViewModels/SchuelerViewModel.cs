@@ -26,21 +26,21 @@ namespace RenriNex.ValreRix.Basismodul
 		public ErzbPersonLookupModel Mutter {
 			get {
 				return Store.GetConst(() => Mutter,
-					() => new ErzbPersonLookupModel(this, schüler, x => x.Mutter, x => x.IsMutterErziehungsberechtigt, x => x.IsMutterAnschreiben, x => x.HatMutterAufenthaltsbestimmungsrecht, x => x.IsMutterZahlungspflichtig, autoCreateErzb: true));
+					() => new ErzbPersonLookupModel(this, schüler, x => x.Mutter, x => x.IsMutterErziehungsberechtigt, x => x.IsMutterAnschreiben, x => x.HatMutterAufenthaltsbestimmungsrecht, x => x.IsMutterZahlungspflichtig, isGeschlechtHidden: true));
 			}
 		}
 
 		public ErzbPersonLookupModel Vater {
 			get {
 				return Store.GetConst(() => Vater,
-					() => new ErzbPersonLookupModel(this, schüler, x => x.Vater, x => x.IsVaterErziehungsberechtigt, x => x.IsVaterAnschreiben, x => x.HatVaterAufenthaltsbestimmungsrecht, x => x.IsVaterZahlungspflichtig, autoCreateErzb: true));
+					() => new ErzbPersonLookupModel(this, schüler, x => x.Vater, x => x.IsVaterErziehungsberechtigt, x => x.IsVaterAnschreiben, x => x.HatVaterAufenthaltsbestimmungsrecht, x => x.IsVaterZahlungspflichtig, isGeschlechtHidden: true));
 			}
 		}
 
 		public ErzbPersonLookupModel Sonstige {
 			get {
 				return Store.GetConst(() => Sonstige,
-					() => new ErzbPersonLookupModel(this, schüler, x => x.Sonstige, x => x.IsSonstigeErziehungsberechtigt, x => x.IsSonstigeAnschreiben, x => x.HatSonstigeAufenthaltsbestimmungsrecht, x => x.IsSonstigeZahlungspflichtig, autoCreateErzb: false));
+					() => new ErzbPersonLookupModel(this, schüler, x => x.Sonstige, x => x.IsSonstigeErziehungsberechtigt, x => x.IsSonstigeAnschreiben, x => x.HatSonstigeAufenthaltsbestimmungsrecht, x => x.IsSonstigeZahlungspflichtig, isGeschlechtHidden: false));
 			}
 		}
 		

@@ -25,7 +25,7 @@ namespace RenriNex.ValreRix.Basismodul
 			}
 			else
 			{
-				Grund = new StammdatenLookupModel<Zeitabwesenheitsgrund>(this, abwesenheit, nameof(abwesenheit.Grund));
+				Grund = new StammdatenLookupModel<Abwesenheit>(this, abwesenheit, nameof(abwesenheit.Grund));
 				VonDatum = new NullableDatePickerModel(this);
 				VonDatum.ValueChanged += (sender, e) =>
 				{

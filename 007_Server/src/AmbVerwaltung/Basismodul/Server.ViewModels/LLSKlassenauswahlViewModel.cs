@@ -157,7 +157,7 @@ namespace RenriNex.ValreRix.Basismodul {
         private void UpdateKlasseCandidates() {
             suppressUpdateSelectedKlassen++;
             SelectedKlassen.Clear();
-            RaisePropertyChanged(nameof(KlasseCandidates));
+            RaisePropertyChanged(new System.ComponentModel.PropertyChangedEventArgs(nameof(KlasseCandidates)));
             foreach (Gruppe g in KlasseCandidates.Where(g => g.Klasse?.IsNichtFürStatistik != true && !g.IsEhemalige))
                 SelectedKlassen.Add(g);
             suppressUpdateSelectedKlassen--;

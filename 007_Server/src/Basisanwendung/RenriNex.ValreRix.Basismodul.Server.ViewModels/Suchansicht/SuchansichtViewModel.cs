@@ -24,6 +24,25 @@ namespace RenriNex.ValreRix.Basismodul
         private readonly IEnumerable<SchülerBewegung> schülerBewegungenEhemalige;
         private readonly IEnumerable<MitarbeiterBewegung> mitarbeiterBewegungenEhemalige;
         private string q;
+
+        public SuchansichtViewModel(ViewModel owner)
+            : base(owner)
+        {
+            this.context = Resolve<BasisItemContext>();
+            this.Q = context.Variables.TryGetValue("Q", out var value) ? (string)value : null;
+            using (var tx = context.BeginTransaction())
+            {
+                var qSchüler = Truncate<Schüler>(s => s.Name, this.q);
+                this.schülerBewegungen = SucheQuery.SchülerBewegungen(tx, qSchüler);
+                this.schülerBewegungenEhemalige = SucheQuery.SchülerBewegungenEhemalige(tx, qSchüler);
+                this.erzbPersonen = SucheQuery.ErzbPersonen(tx, Truncate<ErzbPerson>(e => e.Name, this.q));
+                this.journaleinträge = SucheQuery.Journaleinträge(tx, Truncate<Journaleintrag>(j => j.Titel, this.q));
+                this.mitarbeiterBewegungen = SucheQuery.MitarbeiterBewegungen(tx, this.q);
+                this.mitarbeiterBewegungenEhemalige = SucheQuery.MitarbeiterBewegungenEhemalige(tx, this.q);
+                this.ärzte = SucheQuery.Institutionen<Arzt>(tx, Truncate<Arzt>(a => a.Name1, this.q));
+                this.krankenkassen = SucheQuery.Institutionen<Krankenkasse>(tx, Truncate<Krankenkasse>(k => k.Name1, this.q));
+            }
+        }
         string Truncate<T>(Expression<Func<T, string>> expression, string q) where T : ItemBase
         {
             if (q == null) return null;

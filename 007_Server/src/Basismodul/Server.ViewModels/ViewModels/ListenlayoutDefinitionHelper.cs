@@ -7,7 +7,7 @@ namespace RenriNex.ValreRix.Basismodul
 {
     public static class ListenlayoutDefinitionHelper
     {
-        public static ListenlayoutColumnDefinition Create(string header, string path, string propertyName, Type type)
+        public static ListenlayoutColumnDefinition Create(string header, string path, string propertyName = null, Type type = null)
         {
             if ((new[] { typeof(bool), typeof(bool?) }).Contains(type))
             {

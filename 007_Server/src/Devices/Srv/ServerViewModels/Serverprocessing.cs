@@ -72,20 +72,20 @@ namespace RenriNex.ValreRix.Basismodul
 		}
 		void grid_ClearSelectionRequested(object sender, System.EventArgs e)
 		{
-			Proxy.RequestClearSelection();
+			((dynamic)Proxy).RequestClearSelection();
 		}
 		void grid_BestFitRequested(object sender, System.EventArgs e)
 		{
-			Proxy.RequestBestFit();
+			((dynamic)Proxy).RequestBestFit();
 		}
 		void grid_ExpandAllGroupsRequested(object sender, System.EventArgs e)
 		{
-			Proxy.RequestExpandAllGroups();
+			((dynamic)Proxy).RequestExpandAllGroups();
 		}
 		void grid_LayoutRequested(object sender, System.ResultEventArgs<GridLayout> e)
 		{
 			RenriNex.Remoting.Server.ServerDispatcher.Instance.SuppressMessagesIfReachable++;
-			Proxy.RequestLayout();
+			((dynamic)Proxy).RequestLayout();
 			Repository.MessageQueue.PushFrame();
 			RenriNex.Remoting.Server.ServerDispatcher.Instance.SuppressMessagesIfReachable--;
 			if(gridLayout != null)

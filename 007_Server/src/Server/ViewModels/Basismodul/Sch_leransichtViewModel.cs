@@ -429,7 +429,7 @@ namespace RenriNex.ValreRix.Basismodul
 			{
 				return Store.GetConst(() => Journaleinträge,
 							 () => new ViewModelCollection(this, new ObservableView<Journaleintrag, Journaleintrag>(schüler.Journaleinträge,
-									js => js.OrderByDescending(j => j.CreationTime))), true);
+									js => js.OrderByDescending(j => j.CreationTime))), null, true);
 			}
 		}
 
@@ -441,7 +441,7 @@ namespace RenriNex.ValreRix.Basismodul
 			get
 			{
 				return Store.GetConst(() => BisherigeSchulen,
-							 () => new BisherigeSchulenViewModel(this, schüler.BisherigeSchulen), true);
+							 () => new BisherigeSchulenViewModel(this, schüler.BisherigeSchulen), null, true);
 			}
 		}
 
@@ -454,7 +454,7 @@ namespace RenriNex.ValreRix.Basismodul
 			get
 			{
 				return Store.GetConst(() => Schullaufbahns,
-							 () => new SchullaufbahnsViewModel(this, schüler.Schullaufbahns), true);
+							 () => new SchullaufbahnsViewModel(this, schüler.Schullaufbahns), null, true);
 			}
 		}
 

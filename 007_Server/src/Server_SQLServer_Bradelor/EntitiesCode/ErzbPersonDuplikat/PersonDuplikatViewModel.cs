@@ -362,7 +362,7 @@ namespace RenriNex.ValreRix.Basismodul
 			{
 				get
 				{
-					return field.HasConflict;
+					return this.field.HasConflict;
 				}
 			}
 		}

@@ -60,7 +60,7 @@ namespace RenriNex.ValreRix.Basismodul
                         var fields = RichEditorAbstractionLayer.Instance.GetFields(formular, briefbogen);
                         var impersonateService = Resolve<FormularFilter>();
 
-                        foreach (var empfänger in impersonateService.GetItemsSource(fields))
+                        foreach (IEmpfänger empfänger in impersonateService.GetItemsSource(fields))
                         {
                             if (empfänger != null)
                             {
@@ -122,7 +122,7 @@ namespace RenriNex.ValreRix.Basismodul
 
                         var impersonateService = Resolve<FormularFilter>();
 
-                        foreach (var empfänger in impersonateService.GetItemsSource(fields))
+                        foreach (IEmpfänger empfänger in impersonateService.GetItemsSource(fields))
                         {
                             if (empfänger != null)
                             {
@@ -132,7 +132,7 @@ namespace RenriNex.ValreRix.Basismodul
                                 anhang.Titel = AnhangTemplate.Titel;
                                 anhang.FileType = Path.GetExtension(".pdf");
 
-                                var dataSource = dataSourceFactory.CreateDataSource(empfänger);
+                                var dataSource = dataSourceFactory.CreateDataSource(new object[] { empfänger });
 
                                 anhang.Blob.SetBlob(RichEditorAbstractionLayer.Instance.CreatePdf(formular, briefbogen, dataSource));
 

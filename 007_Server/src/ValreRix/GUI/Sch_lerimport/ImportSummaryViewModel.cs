@@ -20,7 +20,7 @@ namespace RenriNex.ValreRix.Basismodul
         {
             CommandBrowseBack = new RelayCommand(p => { Resolve<INavigationService>().BrowseBack(); });
             
-            var dataContext = Resolve<ItemPersistenceService<BasisItemContext>>().CreateContext(this);
+            dataContext = Resolve<ItemPersistenceService<BasisItemContext>>().CreateContext(this);
             CommandNextPage = new RelayCommand(p =>
             {
                 dataContext.Save(IsolationLevel.ReadCommitted);

@@ -101,7 +101,7 @@ namespace RenriNex.ValreRix.Basismodul
         private readonly IObservableView<SchülerBewegung> schülerBewegungenAktuell;
 
         [PropertyMember]
-        public virtual IOverridableCollection<SchülerBewegung> SchülerBewegungenAktuell
+        public virtual IObservableView<SchülerBewegung> SchülerBewegungenAktuell
         {
             get { return schülerBewegungenAktuell; }
         }
@@ -113,7 +113,7 @@ namespace RenriNex.ValreRix.Basismodul
         private readonly IObservableView<SchülerBewegung> schülerBewegungenAbgegangen;
 
         [PropertyMember]
-        public virtual IOverridableCollection<SchülerBewegung> SchülerBewegungenAbgegangen
+        public virtual IObservableView<SchülerBewegung> SchülerBewegungenAbgegangen
         {
             get { return schülerBewegungenAbgegangen; }
         }

@@ -111,13 +111,13 @@ namespace RenriNex.ValreRix.Basismodul
         }
 
         [Remote]
-        public IOverridableCollection<SchülerBewegung> KlassenloseSchülerBewegungenAktuell
+        public IObservableView<SchülerBewegung> KlassenloseSchülerBewegungenAktuell
         {
             get { return this.klassenloseSchülerBewegungenAktuell; }
         }
 
         [Remote]
-        public IOverridableCollection<SchülerBewegung> KlassenloseSchülerBewegungenAbgegangen
+        public IObservableView<SchülerBewegung> KlassenloseSchülerBewegungenAbgegangen
         {
             get { return this.klassenloseSchülerBewegungenAbgegangen; }
         }

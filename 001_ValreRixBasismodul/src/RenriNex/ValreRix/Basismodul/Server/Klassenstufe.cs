@@ -19,6 +19,9 @@ namespace RenriNex.ValreRix.Basismodul
         /// <summary>Die höchste Klassenstufe.</summary>
         public static readonly Klassenstufe Max = Vier;
 
+        /// <summary>Die Stufe neu angelegter Klassen des kommenden Schuljahrs (die Eingangsklasse).</summary>
+        public static readonly Klassenstufe Klasse05 = Eins;
+
         /// <summary>Alle Klassenstufen, Bewerber zuerst.</summary>
         public static IEnumerable<Klassenstufe> All => Enumerable.Range(0, Max.Wert + 1).Select(i => new Klassenstufe(i));
 

@@ -11,6 +11,18 @@ namespace RenriNex.ValreRix.Basismodul
     [AclWorkflow("SchuelerLesen", Aendern = "SchuelerAendern")]
     public class Impfschutzansicht : ViewModel, IRemoteFetchHint
     {
+        public Impfschutzansicht(ViewModel owner, ItemReferenceArgs args)
+            : base(owner)
+        {
+            var context = Resolve<BasisItemContext>();
+            using (var tx = context.BeginTransaction())
+            {
+                var bewegung = tx.GetItem<SchülerBewegung>(args.GetReference());
+                Bewegung = new SchülerBewegungViewModel(this, bewegung);
+                Schüler = new SchüleransichtViewModel(this, bewegung.Schüler, ViewModelMode.Ansicht);
+            }
+        }
+
         [Remote(Fetch = true)]
         public ICommand CommandClose
         {

@@ -384,6 +384,117 @@ namespace RenriNex.ValreRix.Basismodul
             }
         }
 
+        /// <summary>
+        /// Legt je Zeile der Tabelle eine Schülerbewegung im laufenden Schuljahr an (mit Schüler, Mutter und Vater,
+        /// soweit Spalten ihnen zugeordnet sind) und setzt die zugeordneten Felder: über die Wertezuordnung
+        /// (Stammdaten, Geschlecht, Klasse, ...) oder den Zellwert, umgewandelt in den Typ des Felds.
+        /// </summary>
+        public IList<SchülerBewegung> Import(BasisItemContext context)
+        {
+            var bewegungen = new List<SchülerBewegung>();
+            foreach (DataRow row in Table.Rows)
+            {
+                var bewegung = context.Create<SchülerBewegung>();
+                bewegung.Schüler = context.Create<Schüler>();
+                bewegung.Schuljahr = context.Schule.LaufendesSchuljahr;
+                bewegung.IsImportiert = true;
+
+                foreach (var item in ColumnMappingInstance.MappingItems)
+                {
+                    var path = item.Target.Id;
+                    var cell = GetCell(row, item.Source);
+                    if (string.IsNullOrEmpty(cell))
+                    {
+                        continue;
+                    }
+                    if (path.StartsWith("Schüler.Mutter.") && bewegung.Schüler.Mutter == null)
+                    {
+                        bewegung.Schüler.Mutter = context.Create<ErzbPerson>();
+                        bewegung.Schüler.Mutter.Geschlecht = Gender.w;
+                    }
+                    if (path.StartsWith("Schüler.Vater.") && bewegung.Schüler.Vater == null)
+                    {
+                        bewegung.Schüler.Vater = context.Create<ErzbPerson>();
+                        bewegung.Schüler.Vater.Geschlecht = Gender.m;
+                    }
+                    if (path.StartsWith("Schüler.Sonstige.") && bewegung.Schüler.Sonstige == null)
+                    {
+                        bewegung.Schüler.Sonstige = context.Create<ErzbPerson>();
+                    }
+
+                    if (path.EndsWith(".OrtOrtsteil"))
+                    {
+                        SplitOrtOrtsteil(cell, bewegung.GetPathValue<Adresse>(path.Substring(0, path.Length - ".OrtOrtsteil".Length)));
+                    }
+                    else if (path.StartsWith("Klasse."))
+                    {
+                        bewegung.Klasse = (Klasse)GetMappedValue("Klasse", cell, context);
+                    }
+                    else if (GetDataMappingInstance(path) != null)
+                    {
+                        bewegung.SetPathValue(path, GetMappedValue(path, cell, context));
+                    }
+                    else if (bewegung.GetPathHeadValue(path) != null && !bewegung.IsPathReadOnly(path))
+                    {
+                        bewegung.SetPathValue(path, ConvertCell(cell, bewegung.GetPathType(path)));
+                    }
+                }
+                bewegungen.Add(bewegung);
+            }
+            return bewegungen;
+        }
+
+        /// <summary>
+        /// Der Fehler des Zellwerts für sein Zielfeld (kein zugeordneter Wert, kein Datum, keine Zahl), sonst null.
+        /// </summary>
+        public string GetCellError(DataRow row, string source, string path)
+        {
+            var cell = GetCell(row, source);
+            if (string.IsNullOrEmpty(cell) || path.EndsWith(".OrtOrtsteil"))
+            {
+                return null;
+            }
+            var instance = GetDataMappingInstance(path.StartsWith("Klasse.") ? "Klasse" : path);
+            if (instance != null)
+            {
+                return instance.GetTarget(cell) == null ? "Dem Wert ist kein Eintrag zugeordnet." : null;
+            }
+            var type = GetBewegungPathType(path);
+            if (type != null && type.GetNonNullableType() != typeof(string) && ConvertCell(cell, type) == null)
+            {
+                return type.GetNonNullableType() == typeof(DateTime) ? "Der Wert ist kein gültiges Datum." : "Der Wert hat nicht das Format des Felds.";
+            }
+            return null;
+        }
+
+        private object GetMappedValue(string path, string cell, BasisItemContext context)
+        {
+            var instance = GetDataMappingInstance(path);
+            var target = instance?.GetTarget(cell);
+            return target == null ? null : instance.GetValue(target.Id, context);
+        }
+
+        private static object ConvertCell(string cell, Type type)
+        {
+            var targetType = type.GetNonNullableType();
+            if (targetType == typeof(string))
+            {
+                return cell;
+            }
+            if (targetType == typeof(DateTime))
+            {
+                return DateTime.TryParse(cell, System.Globalization.CultureInfo.GetCultureInfo("de-DE"), System.Globalization.DateTimeStyles.None, out var datum) ? (object)datum : null;
+            }
+            try
+            {
+                return Convert.ChangeType(cell, targetType, System.Globalization.CultureInfo.GetCultureInfo("de-DE"));
+            }
+            catch (FormatException)
+            {
+                return null;
+            }
+        }
+
         public void SaveMapping()
         {
             using (var context = persistenceService.CreateContext())

@@ -25,7 +25,7 @@ namespace RenriNex.ValreRix.Basismodul
         }
 
         [Remote]
-        public string DisplayName => field.DisplayName;
+        public string DisplayName => @field.DisplayName;
 
         public StringTextBoxModel Value => value;
 
@@ -33,23 +33,23 @@ namespace RenriNex.ValreRix.Basismodul
         public ICommand CommandDeleteEntityField =>
             Store.GetCommand(() => CommandDeleteEntityField, () =>
        {
-           var bqd = new BestätigungDialogModel(this, $"Wollen Sie wirklich das Feld '{field.DisplayName}' unwiderruflich löschen? Alle in diesem Feld eingebenen Daten in allen Schülern gehen verloren!");
+           var bqd = new BestätigungDialogModel(this, $"Wollen Sie wirklich das Feld '{@field.DisplayName}' unwiderruflich löschen? Alle in diesem Feld eingebenen Daten in allen Schülern gehen verloren!");
 
            var result = Resolve<IDialogService>().ShowDialog(bqd);
 
            if (result == true)
-               extension.DeleteField(field.Name);
+               extension.DeleteField(@field.Name);
        });
 
         public ICommand CommandRenameEntityField =>
             Store.GetCommand(() => CommandRenameEntityField, () =>
             {
                 var dialog = new EntityFieldNameDialogModel(this);
-                dialog.EntityFieldName = extension.GetDisplayName(field.Name);
+                dialog.EntityFieldName = extension.GetDisplayName(@field.Name);
                 var result = Resolve<IDialogService>().ShowDialog(dialog);
 
                 if (result == true)
-                    extension.RenameField(field.Name, dialog.EntityFieldName);
+                    extension.RenameField(@field.Name, dialog.EntityFieldName);
             });
     }
 }

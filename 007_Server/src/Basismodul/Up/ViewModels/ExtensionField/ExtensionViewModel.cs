@@ -40,6 +40,6 @@ namespace RenriNex.ValreRix.Basismodul
             });
 
         public IEnumerable<ExtensionFieldViewModel> Fields =>
-            extension.Fields.Select(field => new ExtensionFieldViewModel(this, field, extension)).ToList();
+            extension.Fields.Select(@field => new ExtensionFieldViewModel(this, @field, extension)).ToList();
     }
 }

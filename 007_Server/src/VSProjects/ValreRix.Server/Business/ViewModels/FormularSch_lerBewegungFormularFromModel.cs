@@ -173,7 +173,7 @@ namespace RenriNex.ValreRix.Basismodul
 				owner.Resolve<FileSystemService>(),
 				"Schüler"
 			);
-			var layout = layoutService.Load(new ListenlayoutId(staticRessource: true, name: "Allgemeine Schülerliste"));
+			var layout = layoutService.Load(new ListenlayoutId(isSystem: true, name: "Allgemeine Schülerliste"));
 			var filter = new SchülerBewegungFilter(owner, this.context, layout, new ListenlayoutWorkflowArgs());
 			filter.SelectedSchuljahr = this.selectedSchuljahr;
 			filter.SelectedKlassenstufe = this.selectedKlassenstufe;

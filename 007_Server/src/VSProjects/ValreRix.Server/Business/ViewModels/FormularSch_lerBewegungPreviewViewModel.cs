@@ -11,7 +11,7 @@ namespace RenriNex.ValreRix.Basismodul
 			var filter = this.Resolve<FormularFilter>();
 
 			var storageService = new FormularStorageService(this, this.Resolve<ItemPersistenceService<BasisItemContext>>(), this.Resolve<FileSystemService>(), FormularDefinition.GetDefinition("Schule").Ordner);
-			var sourceFormularId = new FormularId(staticRessource: !((IDokumentStorage)storageService.DBStorage).Exists("Briefbogen"), name: "Briefbogen");
+			var sourceFormularId = new FormularId(isSystem: !((IDokumentStorage)storageService.DBStorage).Exists("Briefbogen"), name: "Briefbogen");
 			var sourceFormular = storageService.Load(sourceFormularId);
 
 			var formular = this.Resolve<Formular>();
