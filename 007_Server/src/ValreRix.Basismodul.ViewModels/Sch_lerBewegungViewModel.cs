@@ -17,7 +17,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			this.bewegung = bewegung;
 
-			BindAction(this,
+			this.BindAction(
 				() => RaisePropertyChanged(() => VisibilityZurKlassenansicht))
 				.ToSource(bewegung, x => x.Klasse);
 		}
@@ -31,7 +31,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			get
 			{
-				return GetConst(() => IsNeuerSchüler,
+				return Store.GetConst(() => IsNeuerSchüler,
 					() => Resolve<ViewModelMode>() == ViewModelMode.Neu);
 			}
 		}
@@ -39,7 +39,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			get
 			{
-				return GetCommand(() => CommandGoTo,
+				return Store.GetCommand(() => CommandGoTo,
 					() => NavigationContext.BrowseTo<SchülerBewegungansichtViewModel>(new ItemReferenceArgs(bewegung)));
 			}
 		}
@@ -47,7 +47,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			get
 			{
-				return GetConst(() => Klasse,
+				return Store.GetConst(() => Klasse,
 					() =>
 					{
 						if (Resolve<ViewModelMode>() == ViewModelMode.Ansicht)
@@ -78,7 +78,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			get
 			{
-				return GetCommand(() => CommandZurKlassenansicht,
+				return Store.GetCommand(() => CommandZurKlassenansicht,
 					() =>
 					{
 						if (bewegung.Klasse != null)
@@ -96,7 +96,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			get
 			{
-				return GetCommand(() => CommandKlasseneinteilung,
+				return Store.GetCommand(() => CommandKlasseneinteilung,
 					() =>
 					{
 						this.NavigationContext.BrowseTo<KlasseneinteilungWorkflow>(new KlassenstufePartitionArgs(bewegung.Klassenstufe));
@@ -107,7 +107,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			get
 			{
-				return GetCommand(() => CommandHochstufen,
+				return Store.GetCommand(() => CommandHochstufen,
 					() =>
 					{
 						using (var tx = bewegung.Context.BeginTransaction(IsolationLevel.ReadCommitted))
@@ -151,7 +151,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			get
 			{
-				return GetCommand(() => CommandHerabstufen,
+				return Store.GetCommand(() => CommandHerabstufen,
 					() =>
 					{
 						using (var tx = bewegung.Context.BeginTransaction(IsolationLevel.ReadCommitted))
@@ -218,7 +218,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			get
 			{
-				return GetConst(() => Extension,
+				return Store.GetConst(() => Extension,
 					() =>
 					{
 						return new ExtensionViewModel(this, bewegung.Extension);
@@ -229,7 +229,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			get
 			{
-				return GetConst(() => Formulare,
+				return Store.GetConst(() => Formulare,
 					() =>
 					{
 						if (Resolve<ViewModelMode>() != ViewModelMode.Ansicht)
@@ -241,8 +241,7 @@ namespace RenriNex.ValreRix.Basismodul
 						   {
 							   EmpfängerIds = bewegung.Id.ToString(),
 						   });
-					},
-					allowNull: true);
+					}); // null erlaubt: der Store nimmt auch null
 			}
 		}
 		public System.Windows.Visibility VisibilityLinkSection
@@ -253,7 +252,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			get
 			{
-				return GetConst(() => LinkSection,
+				return Store.GetConst(() => LinkSection,
 					() =>
 					{
 						var linkSection = new LinkSectionModel(this);
@@ -302,7 +301,7 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			get
 			{
-				return GetCommand(() => CommandLLSAnmeldeformular, () => this.Resolve<INavigationService>().BrowseTo<LLSAnmeldeformularWorkflow>(
+				return Store.GetCommand(() => CommandLLSAnmeldeformular, () => this.Resolve<INavigationService>().BrowseTo<LLSAnmeldeformularWorkflow>(
 					new LLSAnmeldeformularWorkflowArgs(
 						new object[] { Model }))); //Schüler wird versendet als Liste von einem Element
 			}

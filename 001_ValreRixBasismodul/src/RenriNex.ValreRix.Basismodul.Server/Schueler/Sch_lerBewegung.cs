@@ -272,6 +272,51 @@ namespace RenriNex.ValreRix.Basismodul
 		public virtual string LLSBemerkungSchuljahrFollow => FolgendeBewegung?.LLSBemerkungSchuljahr;
 		public virtual DateTime? LLSBezahldatumFollow => FolgendeBewegung?.LLSBezahldatum;
 
+		private int? schulischeHerkunftKA12;
+		private bool? sprachförderung;
+		private bool? isFreiwilligZurückgetreten;
+
+		/// <summary>Die schulische Herkunft der Nichtversetzten (Statistik, Klassenbogen KA12).</summary>
+		[ColumnMember(ColumnName = "SchulischeHerkunftKA12", DisplayName = "Schulische Herkunft (Nichtversetzte)", IsVisible = false)]
+		public virtual int? SchulischeHerkunftKA12Wert
+		{
+			get { return schulischeHerkunftKA12; }
+			set { Set(() => SchulischeHerkunftKA12Wert, ref schulischeHerkunftKA12, value); }
+		}
+
+		public virtual SchulischeHerkunftKA12 SchulischeHerkunftKA12
+		{
+			get { return (SchulischeHerkunftKA12)(schulischeHerkunftKA12 ?? 0); }
+			set { SchulischeHerkunftKA12Wert = (int)value; }
+		}
+
+		[ColumnMember(ColumnName = "Sprachfoerderung", DisplayName = "Sprachförderung")]
+		public virtual bool? Sprachförderung
+		{
+			get { return sprachförderung; }
+			set { Set(() => Sprachförderung, ref sprachförderung, value); }
+		}
+
+		[ColumnMember(ColumnName = "IsFreiwilligZurueckgetreten", DisplayName = "Freiwillig zurückgetreten")]
+		public virtual bool? FreiwilligZurückgetreten
+		{
+			get { return isFreiwilligZurückgetreten; }
+			set { Set(() => FreiwilligZurückgetreten, ref isFreiwilligZurückgetreten, value); }
+		}
+
+		public virtual bool IsFreiwilligZurückgetreten => isFreiwilligZurückgetreten == true;
+
+		/// <summary>Die Fremdsprachen des Schülers in diesem Schuljahr.</summary>
+		[OneToManyMember("FK_Fremdsprache_SchuelerBewegung")]
+		public virtual ItemCollection<Fremdsprache> Fremdsprachen
+		{
+			get { return fremdsprachen; }
+		}
+		private readonly ItemCollection<Fremdsprache> fremdsprachen = new ItemCollection<Fremdsprache>();
+
+		/// <summary>Die Klasseneinteilung der Klassenstufe in diesem Schuljahr.</summary>
+		public virtual Klasseneinteilung Klasseneinteilung => Context.GetKlasseneinteilung(Klassenstufe, Schuljahr.Value);
+
 		#endregion
 	}
 }

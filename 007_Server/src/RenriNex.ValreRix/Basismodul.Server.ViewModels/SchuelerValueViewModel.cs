@@ -1,4 +1,5 @@
 #pragma warning disable 108 // [cil-ignore]
+using System;
 using System.Linq;
 using System.Linq.Expressions;
 using RenriNex.Entities;
@@ -10,7 +11,7 @@ namespace RenriNex.ValreRix.Basismodul
 	{
 		private readonly Schüler schüler;
 
-		public SchülerValueViewModel(ViewModelCollection<SchulleitungsvermerkViewModel, Schulleitungsvermerk> schulleitungsvermerks, Schüler schüler, bool isEingeschult)
+		public SchülerValueViewModel(ViewModel owner, Schüler schüler) : base(owner, schüler) // wie SchülerBewegungValueViewModel ihn erzeugt
 		{
 			this.schüler = schüler;
 		}

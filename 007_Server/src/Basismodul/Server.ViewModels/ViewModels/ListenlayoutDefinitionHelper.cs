@@ -1,5 +1,5 @@
+using RenriNex.ObjectAccess;
 using RenriNex.ValreRix.Basismodul;
-using RenriNex.System;
 using System;
 using System.Linq;
 
@@ -7,7 +7,7 @@ namespace RenriNex.ValreRix.Basismodul
 {
     public static class ListenlayoutDefinitionHelper
     {
-        public static ListenlayoutColumnDefinition Create(string header, string path, string propertyName, Type type)
+        public static ListenlayoutColumnDefinition Create(string header, string path, string propertyName = null, Type type = null)
         {
             if ((new[] { typeof(bool), typeof(bool?) }).Contains(type))
             {

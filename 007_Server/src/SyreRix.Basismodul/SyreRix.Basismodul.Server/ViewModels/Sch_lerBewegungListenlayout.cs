@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RenriNex.Ambassador.System.Portable;
 using RenriNex.Ambassador.ViewModels.Server;
 using RenriNex.Entities;
+using RenriNex.ViewModels;
 using RenriNex.Extensions;
 
 namespace RenriNex.ValreRix.Basismodul
@@ -55,9 +55,9 @@ namespace RenriNex.ValreRix.Basismodul
 			{
 				excludedFields.AddRange(new[]
 				{
-					nameof(Schüler.LlsVertragsgegenstand),
-					nameof(Schüler.LlsGeschaeftspartnerSb),
-					nameof(Schüler.EwoMerkmalSb)
+					nameof(Schüler.LlsVertragsgegenstandObsolete),
+					nameof(Schüler.LlsGeschaeftspartnerSbObsolete),
+					nameof(Schüler.EwoMerkmalSbObsolete)
 				});
 			}
 			var standardTypes = new List<Type>

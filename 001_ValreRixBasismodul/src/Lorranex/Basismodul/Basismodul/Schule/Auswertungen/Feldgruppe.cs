@@ -8,13 +8,13 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 		}
 
-		public Feldgruppe( string name, Feld[] felder )
+		public Feldgruppe( string name, params Feld[] felder )
 			: this( name, felder, new Feld[] { } )
 		{
 
 		}
 
-		public Feldgruppe( string name, Feld[] felder, Feld[] restFelder )
+		public Feldgruppe( string name, Feld[] felder, params Feld[] restFelder )
 		{
 			this.Name = name;
 			this.Felder = felder;

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Input;
 using RenriNex.ValreRix.Platform;
 using RenriNex.Remoting.Server;
+using RenriNex.Entities;
 using RenriNex.ViewModels;
 
 namespace RenriNex.ValreRix.Basismodul
@@ -82,6 +83,12 @@ namespace RenriNex.ValreRix.Basismodul
         #endregion
 
         #region Properties
+
+        public void EnumRemoteFetchPaths(RemoteFetchPathCollection remoteFetchPaths)
+        {
+            remoteFetchPaths.Add("Gruppen?[].Bezeichnung");
+            remoteFetchPaths.Add("Gruppen?[].Foto");
+        }
 
         [Remote(Fetch = true)]
         public String Klassenstufe => this.klasseneinteilung.Klassenstufe.ToString();
