@@ -100,7 +100,7 @@ public class AdminStartseiteViewModel : ViewViewModel
     public bool IsOffline => serverState.UserServerStatus == UserServerStatus.NotRunning;
 
     public UpdateViewModel Update => Store.GetConst(() => Update, () => new UpdateViewModel(this, serverState.Update));
-    public ICommand? CommandShutdown => Store.GetCommand(() => CommandShutdown, delegate
+    public ICommand? CommandShutdown => Store.GetCommand(() => CommandShutdown, delegate()
     {
         serverState.RequestShutdown();
     });
@@ -115,7 +115,7 @@ public class AdminStartseiteViewModel : ViewViewModel
     public ICommand? GoToSessionÜbersicht => Store.GetCommandBrowseTo(() => GoToSessionÜbersicht, Resolve<INavigationService>()!, typeof(SessionÜbersichtViewModel));
     #endregion
 
-    public ICommand? CommandRestart => Store.GetCommand(() => CommandRestart, delegate
+    public ICommand? CommandRestart => Store.GetCommand(() => CommandRestart, delegate()
     {
         this.serverState.RequestShutdown();
     });

@@ -33,7 +33,7 @@ public class AdminTraceMemoryViewModel : ViewViewModel
         set => Store.Set(() => DisposedObjects, value);
     }
 
-    public ICommand? CommandGC => Store.GetCommand(() => CommandGC, delegate
+    public ICommand? CommandGC => Store.GetCommand(() => CommandGC, delegate()
     {
         for (int i = 0; i < 10; i++)
         {
@@ -44,7 +44,7 @@ public class AdminTraceMemoryViewModel : ViewViewModel
         UpdateDisposedObjects();
     });
 
-    public ICommand? CommandUpdateDisposedObjects => Store.GetCommand(() => CommandUpdateDisposedObjects, delegate
+    public ICommand? CommandUpdateDisposedObjects => Store.GetCommand(() => CommandUpdateDisposedObjects, delegate()
     {
         UpdateMemory();
         UpdateDisposedObjects();

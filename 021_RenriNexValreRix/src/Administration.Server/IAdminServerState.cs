@@ -16,7 +16,7 @@ public interface IAdminServerState
 
     event EventHandler UserServerStatusChanged;
 
-    // Update Update { get; }  -- sobald 021s Update (RenriNex.ValreRix.Basismodul.Update) übersetzt wird
+    RenriNex.ValreRix.Basismodul.Update Update { get; }
 
     DisposedObjectCollectionProvider MemoryState { get; }
 

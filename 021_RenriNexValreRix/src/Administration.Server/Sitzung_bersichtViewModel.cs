@@ -218,7 +218,7 @@ public class SessionÜbersichtViewModel : ViewViewModel
     }
 
     public bool IsOffline => serverState.UserServerStatus == UserServerStatus.NotRunning;
-    public ICommand? CommandStartUserServer => Store.GetCommand(() => CommandStartUserServer, delegate
+    public ICommand? CommandStartUserServer => Store.GetCommand(() => CommandStartUserServer, delegate()
     {
         serverState.StartUserServer();
     });

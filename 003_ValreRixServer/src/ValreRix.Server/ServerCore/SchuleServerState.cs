@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using log4net;
 using RenriNex.Remoting.Server;
 using RenriNex.ValreRix.Administration;
+using RenriNex.ValreRix.Basismodul;
 using SchuleConfig = ValreRix.Configurator.Config;
 
 namespace ValreRix.ServerCore {
@@ -17,12 +18,16 @@ namespace ValreRix.ServerCore {
         public SchuleServerState(ServerCommandLineOptions options, SchuleConfig config) {
             Options = options;
             ConfigurationService = new ConfigurationService(config);
-            // sobald 021 übersetzt wird: Update = new Update(options, ConfigurationService); Update.StartBackGroundThread();
+            Update = new Update(options, ConfigurationService);
+            Update.StartBackGroundThread();
         }
 
         public ServerCommandLineOptions Options { get; }
 
         public ConfigurationService ConfigurationService { get; }
+
+        /// <summary>Automatisches Update (fragt den Update-Server der Option UpdateUrl)</summary>
+        public Update Update { get; }
 
         /// <summary>Beenden wurde angefordert (Administration)</summary>
         public event EventHandler ShutdownExecuted;

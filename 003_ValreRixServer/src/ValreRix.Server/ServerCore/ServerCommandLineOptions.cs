@@ -1,13 +1,14 @@
 using Plossum.CommandLine;
 using RenriNex.Remoting.Server;
+using RenriNex.ValreRix.Basismodul;
 
 namespace ValreRix.ServerCore {
     /// <summary>
     /// Optionen der Befehlszeile des Servers (z.B. /UserName=admin /Password=… für eine automatische Anmeldung beim Entwickeln).
-    /// IFormularOptions (007) und IAutoUpdateCommandLineOptions (021) kommen hinzu, sobald diese Teile übersetzt werden.
+    /// IFormularOptions (007) kommt hinzu, sobald dieser Teil übersetzt wird.
     /// </summary>
     [CommandLineManager]
-    public class ServerCommandLineOptions : IRemoteOptions {
+    public class ServerCommandLineOptions : IRemoteOptions, IAutoUpdateCommandLineOptions {
         [CommandLineOption(Description = "Benutzername für die automatische Anmeldung")]
         public string UserName { get; set; }
 

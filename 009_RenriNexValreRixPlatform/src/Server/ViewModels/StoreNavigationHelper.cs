@@ -11,7 +11,7 @@ namespace RenriNex.ViewModels
     /// Der Befehl (einmal je Eigenschaft erzeugt), der zum Workflow des Typs navigiert.
     /// allowAlternatives: der Navigationsdienst kennt je Typ genau einen Workflow, es gibt keine Alternativen zur Wahl.
     /// </summary>
-    public static ICommand GetCommandBrowseTo(this ViewPropertyStoreFront store, Expression<Func<ICommand>> expression, INavigationService navigationContext, Type type, IWorkflowArgs args = null, bool allowAlternatives = true)
+    public static ICommand GetCommandBrowseTo(this ViewPropertyStoreFront store, Expression<Func<ICommand>> expression, INavigationService navigationContext, Type type, IWorkflowArgs args, bool allowAlternatives)
     {
       return store.GetCommand(expression, () => navigationContext.BrowseTo(type, args));
     }

@@ -12,7 +12,7 @@ using System.Linq;
 using System.Net;
 using System.Windows;
 using System.Windows.Input;
-using Users = RenriNex.ValreRix.Basismodul.UserServerHelper;
+using Users = RenriNex.ValreRix.Administration.UserServerHelper;
 
 namespace RenriNex.ValreRix.Administration
 {

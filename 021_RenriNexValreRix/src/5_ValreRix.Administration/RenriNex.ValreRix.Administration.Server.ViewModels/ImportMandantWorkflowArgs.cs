@@ -1,6 +1,6 @@
 using RenriNex.ValreRix.Platform;
 using System.IO;
-using Users = RenriNex.ValreRix.Basismodul.UserServerHelper;
+using Users = RenriNex.ValreRix.Administration.UserServerHelper;
 
 namespace RenriNex.ValreRix.Administration
 {

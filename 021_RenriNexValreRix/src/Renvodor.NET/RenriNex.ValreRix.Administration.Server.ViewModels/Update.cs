@@ -53,7 +53,7 @@ namespace RenriNex.ValreRix.Basismodul
                 urlBase = options.UpdateUrl;
             }
 
-            currentVersion = Assembly.GetEntryAssembly().GetName().Version;
+            currentVersion = (Assembly.GetEntryAssembly() ?? typeof(Update).Assembly).GetName().Version; // ohne Programm (Testlauf): die Version der Bibliothek
             installedVersion = currentVersion;
 
             persistenceService = configurationService.CreatePersistenceServiceFactory(null).CreatePersistenceService(conflictSolver: null);
