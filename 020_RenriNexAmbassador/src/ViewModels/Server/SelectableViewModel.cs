@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using RenriNex.Remoting.Server;
 
@@ -24,14 +26,25 @@ namespace RenriNex.ViewModels
 		public bool IsSelected
 		{
 			get { return this.Store.Get(() => this.IsSelected); }
-			set { this.Store.Set(() => this.IsSelected, value); }
+			set
+			{
+				var e = new CancelEventArgs();
+				this.IsSelectedChanging?.Invoke(this, e);
+				if (!e.Cancel)
+				{
+					this.Store.Set(() => this.IsSelected, value);
+				}
+			}
 		}
+
+		/// <summary>Vor dem An- oder Abwählen; Cancel verhindert es (z.B. nach einer Rückfrage)</summary>
+		public event CancelEventHandler IsSelectedChanging;
 	}
 
 	/// <summary>
 	/// Mehrfachauswahl aus festen Elementen; Selected (bindbar) sind die angewählten Elemente
 	/// </summary>
-	public class SelectableCollectionViewModel<T> : ViewViewModel
+	public class SelectableCollectionViewModel<T> : ViewViewModel, IEnumerable<SelectableViewModel<T>>
 	{
 		private readonly SelectableViewModel<T>[] items;
 
@@ -67,5 +80,9 @@ namespace RenriNex.ViewModels
 				}
 			}
 		}
+
+		public IEnumerator<SelectableViewModel<T>> GetEnumerator() => ((IEnumerable<SelectableViewModel<T>>)this.items).GetEnumerator();
+
+		IEnumerator IEnumerable.GetEnumerator() => this.GetEnumerator();
 	}
 }
