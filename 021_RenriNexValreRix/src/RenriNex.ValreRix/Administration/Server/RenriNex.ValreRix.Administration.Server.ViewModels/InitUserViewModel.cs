@@ -4,7 +4,6 @@ using System.Diagnostics.Contracts;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using RenriNex.Application;
 using RenriNex.Entities;
 using RenriNex.Entities.Queryable;
 using RenriNex.ValreRix.Basismodul;

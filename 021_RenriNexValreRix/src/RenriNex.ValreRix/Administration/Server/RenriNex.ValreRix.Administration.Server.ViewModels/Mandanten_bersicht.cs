@@ -6,7 +6,6 @@ using System.Linq;
 using System.Net;
 using System.Windows;
 using System.Windows.Input;
-using RenriNex.Application;
 using RenriNex.Entities;
 using RenriNex.Entities.Queryable;
 using RenriNex.ValreRix.Basismodul;
