@@ -39,10 +39,14 @@ namespace RenriNex.ObjectAccess
         }
 
         /// <summary>
-        /// Ein Zahlentyp (auch als Nullable)
+        /// Ein Zahlentyp (auch als Nullable); kein Typ (null) ist keiner
         /// </summary>
         public static bool IsNumeric(this Type type)
         {
+            if (type == null)
+            {
+                return false;
+            }
             switch (Type.GetTypeCode(type.GetNonNullableType()))
             {
                 case TypeCode.Byte:
