@@ -4,7 +4,8 @@ namespace RenriNex.ValreRix.Basismodul
 {
     public enum ListenlayoutColumnType
     {
-        Text,
+        Decimal = 3, // the grid's name of Numeric: placed so that ToString gives Numeric
+        Text = 0,
         Bool,
         DateTime,
         Numeric,

@@ -29,7 +29,8 @@ namespace RenriNex.ValreRix.Basismodul
     Min,
     Max,
     Count,
-    Average
+    Average,
+    Maximum = Max, Minimum = Min // the grid's names: placed so that ToString gives Max and Min
   }
   public enum GridControlNavigationStyle
   {

@@ -358,6 +358,7 @@ namespace RenriNex.ValreRix.Basismodul
         }
     }
 
+#if DX_TEMPLATE_REGION_005 // a copy of 006's DxTemplateRegion (Model/DxTemplateDocument.cs), which is built
     public class DxTemplateRegion
     {
         public DxTemplateRegion(DocumentRange beginRange, string name, DocumentRange endRange)
@@ -378,4 +379,5 @@ namespace RenriNex.ValreRix.Basismodul
         public DocumentRange EndRange { get; private set; }
         public string Name { get; private set; }
     }
+#endif
 }
