@@ -8,6 +8,7 @@ using DevExpress.XtraRichEdit;
 using DevExpress.XtraRichEdit.API.Native;
 using DevExpress.XtraRichEdit.Commands;
 using RenriNex.ValreRix.Basismodul;
+using RenriNex.Entities;
 using ValreRix.Desktop;
 using Microsoft.Win32;
 using Newtonsoft.Json;
