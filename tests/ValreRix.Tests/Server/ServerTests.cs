@@ -40,6 +40,12 @@ namespace ValreRix.Tests.Server
                 ?? Regex.Match(File.ReadAllText("/etc/firebird/3.0/SYSDBA.password"), "ISC_PASSWORD=\"?([^\"\\n]*)").Groups[1].Value
         });
 
+        public static void DropDatabase(Config config)
+        {
+            FbConnection.ClearAllPools();
+            FbConnection.DropDatabase($"User={config.DbNetworkUser};Password={config.DbNetworkPassword};DataSource={config.DbNetworkServer};Port={config.DbNetworkPort};Database={config.DbNetworkAlias}");
+        }
+
         [Fact]
         public void AutosicherungWirdÜberDieAdministrationWiederhergestellt()
         {
@@ -76,8 +82,7 @@ namespace ValreRix.Tests.Server
             finally
             {
                 if (sicherung != null) File.Delete(sicherung);
-                FbConnection.ClearAllPools();
-                FbConnection.DropDatabase($"User={config.DbNetworkUser};Password={config.DbNetworkPassword};DataSource={config.DbNetworkServer};Port={config.DbNetworkPort};Database={config.DbNetworkAlias}");
+                DropDatabase(config);
             }
         }
 
@@ -101,9 +106,9 @@ namespace ValreRix.Tests.Server
             var baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
             var webRoot = Path.Combine(Path.GetTempPath(), "valrerix-wwwroot-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(webRoot, "Desktop", "Modules"));
-            // ValreRix.Server.dll stands for the shipped desktop files: its ProductVersion is a plain 18.10.0.0
-            File.Copy(Path.Combine(baseDirectory, "ValreRix.Server.dll"), Path.Combine(webRoot, "Desktop", "ValreRix.Desktop.exe"));
-            File.Copy(Path.Combine(baseDirectory, "ValreRix.Server.dll"), Path.Combine(webRoot, "Desktop", "Modules", "ValreRix.FormularEditor.dll"));
+            // ValreRix.Server.exe stands for the shipped desktop files: its ProductVersion is a plain 18.10.0.0
+            File.Copy(Path.Combine(baseDirectory, "ValreRix.Server.exe"), Path.Combine(webRoot, "Desktop", "ValreRix.Desktop.exe"));
+            File.Copy(Path.Combine(baseDirectory, "ValreRix.Server.exe"), Path.Combine(webRoot, "Desktop", "Modules", "ValreRix.FormularEditor.dll"));
             var sockets = new RequestSocketServer();
             var desktopService = new DesktopService(sockets, webRoot);
 
