@@ -4,15 +4,19 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using log4net;
 using log4net.Config;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using RenriNex.Ambassador.Platform;
 using RenriNex.Remoting.Server;
 using ValreRix.Desktop;
+using ValreRix.ServerCore.Controllers;
 using Xunit;
 
 namespace ValreRix.Tests.Desktop
@@ -57,7 +61,10 @@ namespace ValreRix.Tests.Desktop
         [Fact]
         public void ServerAppenderSchicktEinenProtokolliertenFehlerAnApiLogexception()
         {
-            using (var server = new TestServer())
+            var gemeldet = new System.Collections.Concurrent.ConcurrentQueue<Exception>();
+            EventHandler<ValueEventArgs<Exception>> melden = (s, e) => gemeldet.Enqueue(e.Value);
+            new AppServer(new RequestSocketServer()); // wie beim Serverstart: setzt den AssembliesProvider, den ServerRepository braucht
+            using (var server = StarteServer(new RequestSocketServer(), out var uri))
             {
                 var repository = LogManager.CreateRepository(Guid.NewGuid().ToString());
                 GlobalContext.Properties["ExeFileName"] = "ValreRix.Tests";
@@ -66,32 +73,36 @@ namespace ValreRix.Tests.Desktop
                     XmlConfigurator.Configure(repository, config);
                 }
 
-                var token = Guid.NewGuid().ToString();
-                ServerAppender.UriBase = server.Uri;
-                ServerAppender.Token = token;
+                // das Token, das der Server dem Modul mitgibt (FormularClientEditorViewModel → DesktopModuleInstance)
+                ServerAppender.UriBase = uri;
+                ServerAppender.Token = AppToken.Guid.ToString();
+                ServerRepository.ExceptionThrown += melden;
                 var log = LogManager.GetLogger(repository.Name, "FormularEditor");
                 log.Info("nur eine Info");
                 log.Error("Speichern fehlgeschlagen", new IOException("Datenträger voll"));
+                ServerAppender.Token = Guid.NewGuid().ToString();
+                log.Error("mit fremdem Token abgewiesen");
                 ServerAppender.UriBase = null;
-
-                var anfrage = Assert.Single(server.Anfragen);
-                Assert.Equal("PUT /api/logexception?Token=" + token, anfrage.Split('\n')[0]);
-                Assert.Contains("Speichern fehlgeschlagen", anfrage);
-                Assert.Contains("System.IO.IOException: Datenträger voll", anfrage);
+                ServerRepository.ExceptionThrown -= melden;
                 repository.Shutdown();
+
+                var fehler = Assert.IsType<ClientException>(Assert.Single(gemeldet));
+                Assert.Contains("Speichern fehlgeschlagen", fehler.Message);
+                Assert.Contains("System.IO.IOException: Datenträger voll", fehler.Message);
             }
         }
 
         [Fact]
         public async Task ReceiverEmpfängtEineDesktopMessageVomDesktopsocket()
         {
-            using (var server = new TestServer())
+            var sockets = new RequestSocketServer();
+            using (var server = StarteServer(sockets, out var uri))
             {
-                var desktops = new DesktopService(server.Sockets, Path.GetTempPath());
+                var desktops = new DesktopService(sockets, Path.GetTempPath());
                 var desktopId = Guid.NewGuid();
                 var empfangen = new TaskCompletionSource<string>();
                 SynchronizationContext.SetSynchronizationContext(new PoolContext()); // wie der Dispatcher der Desktop-App
-                var receiver = new Receiver(server.Uri, new[] { desktopId });
+                var receiver = new Receiver(uri, new[] { desktopId });
                 receiver.MessageReceived += (s, e) => empfangen.TrySetResult(e.Message);
                 receiver.Start();
 
@@ -117,62 +128,22 @@ namespace ValreRix.Tests.Desktop
             public override void Post(SendOrPostCallback d, object state) => ThreadPool.QueueUserWorkItem(_ => { SetSynchronizationContext(this); d(state); });
         }
 
-        // steht für die Routen des Servers: /desktopsocket/open|receive|close auf 010's RequestSocketServer, /api/* zeichnet auf
-        private class TestServer : IDisposable
+        // die Controller des Servers (DesktopSocketController, LoggingController, …) wie in ServerTests.DesktopRoutenAntwortenDemDesktopClient
+        private static IWebHost StarteServer(RequestSocketServer sockets, out Uri uri)
         {
-            private readonly HttpListener listener = new HttpListener();
-
-            public TestServer()
-            {
-                var port = new TcpListener(IPAddress.Loopback, 0);
-                port.Start();
-                Uri = new Uri($"http://localhost:{((IPEndPoint)port.LocalEndpoint).Port}/");
-                port.Stop();
-                listener.Prefixes.Add(Uri.ToString());
-                listener.Start();
-                Task.Run(async () =>
-                {
-                    while (listener.IsListening)
-                    {
-                        var context = await listener.GetContextAsync();
-                        _ = Task.Run(() => Beantworte(context));
-                    }
-                });
-            }
-
-            public Uri Uri { get; }
-
-            public RequestSocketServer Sockets { get; } = new RequestSocketServer();
-
-            public System.Collections.Concurrent.ConcurrentQueue<string> Anfragen { get; } = new System.Collections.Concurrent.ConcurrentQueue<string>();
-
-            private async Task Beantworte(HttpListenerContext context)
-            {
-                var request = context.Request;
-                var body = new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd();
-                var pfad = request.Url.AbsolutePath.Split('/');
-                string antwort = null;
-                try
-                {
-                    switch (pfad[1] == "desktopsocket" ? pfad[2] : "api")
-                    {
-                        case "open": antwort = Sockets.ProcessRequestOpen(body, request.RemoteEndPoint.Address).ToString(); break;
-                        case "receive": antwort = await Sockets.ProcessRequestReceiveAsync(int.Parse(pfad[3])); break;
-                        case "close": Sockets.ProcessRequestClose(int.Parse(pfad[3])); break;
-                        default: Anfragen.Enqueue($"{request.HttpMethod} {request.Url.PathAndQuery}\n{body}"); break;
-                    }
-                }
-                catch (RequestSocketServer.SessionClosedException)
-                {
-                    context.Response.StatusCode = 410;
-                }
-                using (var writer = new StreamWriter(context.Response.OutputStream))
-                {
-                    writer.Write(antwort ?? "");
-                }
-            }
-
-            public void Dispose() => listener.Close();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            uri = new Uri($"http://127.0.0.1:{port}/");
+            var host = new WebHostBuilder()
+                .UseKestrel(o => o.Listen(IPAddress.Loopback, port))
+                .ConfigureServices(services => services.AddSingleton<Func<Type, RequestSocketServer>>(type => sockets)
+                    .AddSingleton<IHttpContextAccessor, HttpContextAccessor>().AddMvc().AddApplicationPart(typeof(DesktopSocketController).Assembly))
+                .Configure(app => app.UseMvc())
+                .Build();
+            host.Start();
+            return host;
         }
     }
 }
