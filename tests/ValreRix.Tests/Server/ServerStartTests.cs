@@ -115,7 +115,14 @@ namespace ValreRix.Tests.Server
                     Assert.StartsWith("c;3002;", Http("POST", Url("remoting/receive/" + id)));
                     id = Open("gibtsnicht", new Dictionary<string, string> { ["UserName"] = "lehrer", ["Password"] = "falsch" });
                     Assert.StartsWith("c;3005;", Http("POST", Url("remoting/receive/" + id)));
+                    id = Open("auswertung", new Dictionary<string, string> { ["UserName"] = "lehrer", ["Password"] = "falsch" });
+                    Assert.StartsWith("c;3002;", Http("POST", Url("remoting/receive/" + id)));
+                    Http("POST", Url("remoting/receive/" + id), expected: 410);
+                    // die Verwaltung lässt ohne Benutzer jeden ein; ihre Startseite lädt unter Mono nicht (WPF): 3005
+                    id = Open("admin", new Dictionary<string, string> { ["UserName"] = "admin", ["Password"] = "" });
+                    Assert.StartsWith("c;3005;", Http("POST", Url("remoting/receive/" + id)));
                     Http("POST", Url("remoting/receive/4711"), expected: 404);
+                    Http("POST", Url("remoting/close/4711"), expected: 404);
 
                     // Download, Protokoll und Formulare ohne das Token der Anwendung
                     Http("GET", Url("download?query=" + Guid.NewGuid()), expected: 404);
