@@ -21,7 +21,7 @@ namespace ValreRix.Tests.Dokumente
         }
 
         /// <summary>A document (.docx) with the body text and the header text; {Name} is a MERGEFIELD.</summary>
-        private static byte[] Dokument(string text, string kopf)
+        internal static byte[] Dokument(string text, string kopf)
         {
             using (var server = new RichEditDocumentServer())
             {

@@ -1,9 +1,11 @@
+using System.Collections.Generic;
+
 namespace RenriNex.ValreRix.Basismodul
 {
 	/// <summary>
 	/// Eine Person (Lehrer, Verwaltungsmitarbeiter) als Empfänger eines Formulars.
 	/// </summary>
-	public class PersonEmpfänger
+	public class PersonEmpfänger : IEmpfänger
 	{
 		public PersonEmpfänger(PersonBewegung personBewegung)
 		{
@@ -17,6 +19,11 @@ namespace RenriNex.ValreRix.Basismodul
 		public string Adressblock => GetAdressblock(Person.Vollname, Person);
 
 		public string Briefanrede => GetBriefanrede(Person);
+
+		/// <summary>Ein Anhang (z.B. das Formular als PDF) kommt in das Journal der Person.</summary>
+		public void AddAnhang(Anhang anhang) => Person.Journaleinträge.Add(anhang);
+
+		public IEnumerable<Anhang> Anhänge => Person.Anhänge;
 
 		internal static string GetAdressblock(string name, Person person)
 		{

@@ -1,9 +1,11 @@
+using System.Collections.Generic;
+
 namespace RenriNex.ValreRix.Basismodul
 {
 	/// <summary>
 	/// Ein Schüler als Empfänger eines Formulars; adressiert an einen Erziehungsberechtigten oder, ohne ihn, an die Familie.
 	/// </summary>
-	public class SchülerEmpfänger
+	public class SchülerEmpfänger : IErzbEmpfänger, IEmpfänger
 	{
 		public SchülerEmpfänger(SchülerBewegung schülerBewegung, ErzbPerson erziehungsberechtigter = null)
 		{
@@ -27,5 +29,10 @@ namespace RenriNex.ValreRix.Basismodul
 
 		/// <summary>Die Klassenstufe im folgenden Schuljahr.</summary>
 		public string KlassenstufePlus1AsString => (SchülerBewegung.Klassenstufe + 1).ToString();
+
+		/// <summary>Ein Anhang (z.B. das Formular als PDF) kommt in das Journal des Schülers.</summary>
+		public void AddAnhang(Anhang anhang) => Schüler.Journaleinträge.Add(anhang);
+
+		public IEnumerable<Anhang> Anhänge => Schüler.Anhänge;
 	}
 }

@@ -89,6 +89,7 @@ namespace RenriNex.ValreRix.Basismodul
             set { Set(() => LaufendesSchuljahr, ref laufendesSchuljahr, value); }
         }
 
+        [PropertyMember]
         public virtual int? LaufendesSchuljahrPlus1
         {
             get { return LaufendesSchuljahr + 1; }
@@ -196,6 +197,7 @@ namespace RenriNex.ValreRix.Basismodul
         }
 
         /// <summary>Das folgende Schuljahr, voll geschrieben (z.B. 2025/2026).</summary>
+        [PropertyMember]
         public virtual string SchuljahrPlus1
         {
             get { return LaufendesSchuljahrPlus1.HasValue ? string.Format("{0}/{1}", LaufendesSchuljahrPlus1, LaufendesSchuljahrPlus1 + 1) : null; }
@@ -218,12 +220,14 @@ namespace RenriNex.ValreRix.Basismodul
         }
 
         /// <summary>Das Bild des Briefkopfs der Formulare (null: keins).</summary>
+        [PropertyMember]
         public virtual Picture Briefkopf
         {
             get { return BriefkopfBitmap.Blob; }
         }
 
         /// <summary>Das Bild der Fußzeile der Formulare (null: keins).</summary>
+        [PropertyMember]
         public virtual Picture Fusszeile
         {
             get { return FusszeileBitmap.Blob; }
