@@ -64,7 +64,7 @@ namespace ValreRix.Tests.Server007
             Assert.Equal(fenster, geschlossen);
         }
 
-        /// <summary>Mia Brandt (1st year, her movement's id returned), the school's letterhead pictures and its Briefbogen in the database (no system Briefbogen.fsdoc ships).</summary>
+        /// <summary>Mia Brandt (1st year, her movement's id returned), the school's letterhead pictures and the shipped system Briefbogen (Daten/Formulare/Schule/Briefbogen.fsdoc).</summary>
         internal string SchülerMitBriefbogen()
         {
             RichEditorAbstractionLayer.Instance = new DxRichEditorAbstractionLayer(); // as Program.Main sets it
@@ -75,8 +75,6 @@ namespace ValreRix.Tests.Server007
                 var bewegung = Server007Daten.NeuerSchüler(context, "Brandt", "Mia");
                 bewegung.KlassenstufeWennKlasseNull = Klassenstufe.Eins;
                 context.Save();
-                service.PutFormular(new FormularClientEditorArgs { MandantId = db.SchuleId, Definition = "Schule", Name = "Briefbogen" },
-                    new Formular("Schule", FormularDokumentTests.Dokument("", "Briefbogen"), ".docx"));
                 return bewegung.Id.ToString();
             }
         }
