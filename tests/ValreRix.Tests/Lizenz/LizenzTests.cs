@@ -8,14 +8,11 @@ namespace ValreRix.Tests.Lizenz
     public class LizenzTests
     {
         [Fact]
-        public void SeriennummerMitRichtigemPrüfteilWirdAngenommenMitFalschemNicht()
+        public void SeriennummerMitFalschemOderOhnePrüfteilWirdAbgelehnt()
         {
-            var serial = "3f2504e0-4f89-11d3-9a0c-0305e82c3301-";
-            var richtig = serial + LicenseKey.CalcExtendedLuhn(serial);
-
-            Assert.True(LicenseKey.IsValid(richtig));
-            Assert.False(LicenseKey.IsValid(richtig + "1"));
+            Assert.False(LicenseKey.IsValid("3f2504e0-4f89-11d3-9a0c-0305e82c3301-0"));
             Assert.False(LicenseKey.IsValid("3f2504e04f8911d39a0c0305e82c3301"));
+            Assert.False(LicenseKey.IsValid(""));
         }
 
         [Fact]

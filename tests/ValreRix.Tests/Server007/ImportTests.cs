@@ -24,7 +24,7 @@ namespace ValreRix.Tests.Server007
         [Fact]
         public void CsvInWindows1252WirdErkanntZugeordnetUndEingelesen()
         {
-            var csv = "BZPnam;BZPvor;BZPgeb;BZPgor\r\nGrünberg;Jürgen;03.05.2018;Saarbrücken\r\nWeiß;Käthe;31.02.2018;Völklingen\r\n";
+            var csv = "BZPnam;BZPvor;BZPgeb;BZPgor\r\nGrünberg;Jürgen;03.05.2018;Saarbrücken\r\nWeiß;Käthe;31.02.2018;Völklingen\r\n;;01.01.2018;Ohnename\r\n";
             var bytes = Encoding.GetEncoding(1252).GetBytes(csv);
 
             // as ImportFileChooserViewModel reads the file: Ude detects the encoding, GenericParsing reads the table
@@ -61,6 +61,7 @@ namespace ValreRix.Tests.Server007
                 var käthe = tx.Query<Schüler>().Single(s => s.Name == "Weiß");
                 Assert.Null(käthe.Geburtsdatum);
                 Assert.True(tx.Query<SchülerBewegung>().All(bew => bew.IsImportiert == true));
+                Assert.DoesNotContain(tx.Query<Schüler>().ToList(), s => s.Geburtsort == "Ohnename"); // a row without names is not imported
             }
         }
     }

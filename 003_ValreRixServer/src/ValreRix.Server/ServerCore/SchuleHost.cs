@@ -79,7 +79,7 @@ namespace ValreRix.ServerCore {
                     var formularService = new FormularService(serverState.ConfigurationService, options);
 
                     schuleServer.RegisterApp(new UserApp(serverState, options, Environment.CommandLine, downloadService, desktopService, formularService));
-                    schuleServer.RegisterApp(new AuswertungApp(serverState, options, Environment.CommandLine, downloadService, desktopService), "auswertung");
+                    schuleServer.RegisterApp(new AuswertungApp(serverState, options, Environment.CommandLine, downloadService, desktopService, formularService), "auswertung");
                     schuleServer.RegisterApp(new AdminApp(serverState, options, Environment.CommandLine, downloadService, desktopService), "admin");
 
                     services.AddSingleton<IConfigurationService>(serverState.ConfigurationService);

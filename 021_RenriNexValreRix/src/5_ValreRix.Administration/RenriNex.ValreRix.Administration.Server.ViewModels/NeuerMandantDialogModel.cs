@@ -80,7 +80,7 @@ namespace RenriNex.ValreRix.Administration
 
         internal static void SendLizenzRequest(Schule schule)
         {
-            var requestUriBase = new Uri("https://licenses.example/lizenzen/schule/");
+            var requestUriBase = Schule.UriLicenseBase;
             var request = WebRequestFactory.CreateWebRequest(new Uri(requestUriBase, string.Format("sendlicinfo.php?serial={0}&guid={1}", Uri.EscapeDataString(schule.Serial), Uri.EscapeDataString(schule.Guid.ToString()))));
             using (var response = request.GetResponse())
             {

@@ -11,16 +11,25 @@ namespace ValreRix.ServerCore {
     /// </summary>
     public class AuswertungApp : SchuleApp {
         readonly BrowserSessionCollection sessions = new BrowserSessionCollection();
+        readonly FormularService formularService;
 
-        public AuswertungApp(SchuleServerState serverState, ServerCommandLineOptions options, string commandLine, DownloadService downloadService, DesktopService desktopService)
+        public AuswertungApp(SchuleServerState serverState, ServerCommandLineOptions options, string commandLine, DownloadService downloadService, DesktopService desktopService, FormularService formularService)
             : base(serverState, options, commandLine, downloadService, desktopService) {
+            this.formularService = formularService;
         }
 
         public override BrowserSessionCollection Sessions => sessions;
 
-        public override IRemoteRootFactory Create(BrowserSessionState browserSessionState, Dictionary<string, string> args) =>
-            serverState.UserServerStatus == UserServerStatus.NotRunning
-                ? null
-                : CreateTopicFactory(browserSessionState, new LicensingCheckRedirector(), typeof(StartseiteAuswertungViewModel), FindUser(browserSessionState));
+        public override IRemoteRootFactory Create(BrowserSessionState browserSessionState, Dictionary<string, string> args) {
+            if (serverState.UserServerStatus == UserServerStatus.NotRunning) {
+                return null;
+            }
+
+            var topicFactory = CreateTopicFactory(browserSessionState, new MandantRedirector(new LicensingCheckRedirector()), typeof(StartseiteAuswertungViewModel), FindUser(browserSessionState));
+
+            topicFactory.AddService(formularService, typeof(IFormularService));
+
+            return topicFactory;
+        }
     }
 }

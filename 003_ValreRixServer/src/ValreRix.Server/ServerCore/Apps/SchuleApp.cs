@@ -53,10 +53,7 @@ namespace ValreRix.ServerCore {
             topicFactory.AddService(userSessionState, typeof(UserSessionState));
             topicFactory.AddService(userOptions, typeof(UserCommandLineOptions));
             topicFactory.AddService(serverState, typeof(IAdminServerState));
-
-            if (user != null) {
-                topicFactory.AddService(new UserService(configurationService, user), typeof(IUserService));
-            }
+            topicFactory.AddService(new UserService(configurationService, user), typeof(IUserService));
 
             return topicFactory;
         }

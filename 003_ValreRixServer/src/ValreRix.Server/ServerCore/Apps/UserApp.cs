@@ -25,7 +25,7 @@ namespace ValreRix.ServerCore {
                 return null;
             }
 
-            var topicFactory = CreateTopicFactory(browserSessionState, new UserInitRedirector(new LicensingCheckRedirector()), typeof(StartseiteInitViewModel), FindUser(browserSessionState));
+            var topicFactory = CreateTopicFactory(browserSessionState, new MandantRedirector(new UserInitRedirector(new LicensingCheckRedirector())), typeof(StartseiteInitViewModel), FindUser(browserSessionState));
 
             topicFactory.AddService(formularService, typeof(IFormularService));
 

@@ -8,6 +8,7 @@ using RenriNex.ValreRix.Basismodul;
 namespace ValreRix.ServerCore {
     /// <summary>
     /// Der angemeldete Benutzer (Tabelle User der Datenbank): Anmeldung, Anzeigename, Passwort ändern.
+    /// Ohne Benutzer (erster Start der Administration) kein Anzeigename und kein Passwort zu ändern.
     /// </summary>
     public class UserService : IUserService {
         readonly IConfigurationService configurationService;
@@ -15,13 +16,13 @@ namespace ValreRix.ServerCore {
 
         public UserService(IConfigurationService configurationService, User user) {
             this.configurationService = configurationService;
-            userName = user.UserName;
-            DisplayName = string.IsNullOrEmpty(user.DisplayName) ? user.UserName : user.DisplayName;
+            userName = user?.UserName;
+            DisplayName = string.IsNullOrEmpty(user?.DisplayName) ? userName : user.DisplayName;
         }
 
         public string DisplayName { get; }
 
-        public bool CanChangePassword => true;
+        public bool CanChangePassword => userName != null;
 
         public void ChangePassword(string newPassword) {
             using (var context = CreateContext()) {

@@ -16,10 +16,9 @@ namespace RenriNex.ValreRix.Basismodul
     public class Schule : BasisItem, IStandardConstructable, ILizenz
     {
         /// <summary>
-        /// Die Adresse des Lizenzservers (eine Einstellung: appSettings "UriLicenseBase"); ohne sie wird keine Lizenz geladen.
+        /// Die Adresse des Lizenzservers (Lizenzen, Aktivierungsanfragen).
         /// </summary>
-        public static Uri UriLicenseBase { get; set; } =
-            System.Configuration.ConfigurationManager.AppSettings["UriLicenseBase"] is string uri && uri.Length > 0 ? new Uri(uri) : null;
+        public static readonly Uri UriLicenseBase = new Uri("https://licenses.example/lizenzen/schule/");
 
         private string schulname;
         private string schulname2;
@@ -432,8 +431,8 @@ namespace RenriNex.ValreRix.Basismodul
         }
 
         /// <summary>
-        /// Aktiviert, wenn die Signatur gilt und die Lizenz das laufende Schuljahr umfasst; im Schuljahr danach noch
-        /// eine Karenzzeit; sonst abgelaufen.
+        /// Aktiviert, wenn die Signatur gilt und die Lizenz das laufende Schuljahr umfasst (nicht früher als das
+        /// Schuljahr von heute); im Schuljahr danach noch eine Karenzzeit; sonst abgelaufen.
         /// </summary>
         public virtual LizenzStatus LizenzStatus
         {
@@ -441,7 +440,8 @@ namespace RenriNex.ValreRix.Basismodul
             {
                 if (Signatur == null || !this.IsSignaturValid() || !Schuljahr.HasValue)
                     return LizenzStatus.Expired;
-                var laufendes = LaufendesSchuljahr ?? Context.BundeslandInfo.GetSchuljahrByDate(DateTime.Today);
+                var heute = Context.BundeslandInfo.GetSchuljahrByDate(DateTime.Today);
+                var laufendes = Math.Max(LaufendesSchuljahr ?? heute, heute);
                 if (laufendes <= Schuljahr.Value)
                     return LizenzStatus.Activated;
                 if (laufendes == Schuljahr.Value + 1)
@@ -473,8 +473,6 @@ namespace RenriNex.ValreRix.Basismodul
         /// </summary>
         public virtual void DownloadAndInstallLicense()
         {
-            if (UriLicenseBase == null)
-                throw new InvalidOperationException("Es ist kein Lizenzserver eingestellt (UriLicenseBase).");
             string text;
             using (var client = WebRequestFactory.CreateWebClient())
                 text = client.DownloadString(new Uri(UriLicenseBase, "license.php?serial=" + Uri.EscapeDataString(Serial ?? string.Empty)));

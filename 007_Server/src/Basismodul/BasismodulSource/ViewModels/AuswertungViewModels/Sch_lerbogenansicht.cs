@@ -14,6 +14,8 @@ namespace RenriNex.ValreRix.Basismodul
         public Schülerbogenansicht(ViewModel owner, ItemReferenceArgs args)
             : base(owner)
         {
+            RegisterInstance(ViewModelMode.Ansicht);
+
             var context = Resolve<BasisItemContext>();
             using (var tx = context.BeginTransaction())
             {

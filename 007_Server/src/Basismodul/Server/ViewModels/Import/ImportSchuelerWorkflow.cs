@@ -251,6 +251,17 @@ namespace RenriNex.ValreRix.Basismodul
             }
         }
 
+        /// <summary>
+        /// Zeilen ohne Name und Vorname werden nicht eingelesen.
+        /// </summary>
+        public bool IsNichtEingelesen(DataRow row)
+        {
+            var sourceName = ColumnMappingInstance.GetSource("Schüler.Name");
+            var sourceVorname = ColumnMappingInstance.GetSource("Schüler.Vorname");
+            return (sourceName == null || string.IsNullOrEmpty(GetCellRaw(row, sourceName)))
+                && (sourceVorname == null || string.IsNullOrEmpty(GetCellRaw(row, sourceVorname)));
+        }
+
         public string GetCellRaw(DataRow row, string source)
         {
             return row[source].ToString().Trim();
@@ -394,6 +405,10 @@ namespace RenriNex.ValreRix.Basismodul
             var bewegungen = new List<SchülerBewegung>();
             foreach (DataRow row in Table.Rows)
             {
+                if (IsNichtEingelesen(row))
+                {
+                    continue;
+                }
                 var bewegung = context.Create<SchülerBewegung>();
                 bewegung.Schüler = context.Create<Schüler>();
                 bewegung.Schuljahr = context.Schule.LaufendesSchuljahr;

@@ -12,13 +12,10 @@ namespace RenriNex.ValreRix.Basismodul
         {
             this.rowErrors.Clear();
             this.nichtEingelesenCount = 0;
-            var sourceName = this.importContext.ColumnMappingInstance.GetSource("Schüler.Name");
-            var sourceVorname = this.importContext.ColumnMappingInstance.GetSource("Schüler.Vorname");
 
             foreach (DataRow row in this.importContext.Table.Rows)
             {
-                if ((sourceName == null || string.IsNullOrEmpty(this.importContext.GetCellRaw(row, sourceName)))
-                    && (sourceVorname == null || string.IsNullOrEmpty(this.importContext.GetCellRaw(row, sourceVorname))))
+                if (this.importContext.IsNichtEingelesen(row))
                 {
                     this.nichtEingelesenCount++;
                     continue;

@@ -46,6 +46,7 @@ namespace RenriNex.ValreRix.Administration
 				this.MandantenMitId = this.Mandanten.Select(m => new SchuleMitId { Id = m.Id, Schulname = m.Schulname }).ToList();
 
 				this.users = new ItemCollection<User>(context, tx.Query<User>().FetchMany(u => u.Mandanten).ToList().OrderBy(u => u.UserName).ToList());
+				this.RegisterInstance(this.users);
 			}
 		}
 
