@@ -62,13 +62,15 @@ namespace DevExpress.XtraRichEdit.Commands
 	public class PrintCommand : RichEditCommand
 	{
 		public PrintCommand(IRichEditControl control) : base(control) { }
-		public override void Execute() => throw new NotSupportedException("The DevExpress stand-in does not print.");
+		/// <summary>A printer is a device: the stand-in prints nothing, and the editor goes on.</summary>
+		public override void Execute() { }
 	}
 
 	public class PrintPreviewCommand : RichEditCommand
 	{
 		public PrintPreviewCommand(IRichEditControl control) : base(control) { }
-		public override void Execute() => throw new NotSupportedException("The DevExpress stand-in does not print.");
+		/// <summary>A printer is a device: the stand-in shows no preview, and the editor goes on.</summary>
+		public override void Execute() { }
 	}
 
 	/// <summary>Sets the text wrap of the shapes in the selection to top-and-bottom.</summary>

@@ -1,6 +1,6 @@
 // Stand-in for DevExpress.Xpf.Grid, DevExpress.Xpf.Editors(.Settings), DevExpress.Xpf.Printing, DevExpress.XtraPrinting,
 // DevExpress.Data(.Filtering) and DevExpress.Utils: not the real library. Plain WPF classes with the properties that
-// 005's DXGridControl (code and XAML) sets; the grid is a flat list (no grouping), printing links render nothing.
+// 005's DXGridControl (code and XAML) sets; the grid is a flat list (no grouping), printing links write its text only.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -130,6 +130,8 @@ namespace DevExpress.XtraPrinting
 
 namespace DevExpress.Xpf.Printing
 {
+	using DevExpress.Xpf.Grid;
+
 	public enum TargetType { None, Text }
 
 	public static class ExportSettings
@@ -156,19 +158,78 @@ namespace DevExpress.Xpf.Printing
 		public XtraPageSettingsBase PageSettings { get; } = new XtraPageSettingsBase();
 	}
 
-	/// <summary>Printing a WPF control needs DevExpress' layout and rendering: this stand-in has none, so CreateDocument and the exports throw.</summary>
+	/// <summary>
+	/// Printing a WPF control needs DevExpress' layout and rendering: this stand-in has none. It writes the grid's text:
+	/// the page header, the column titles, the rows and the page footer; the PDF as lines (cells apart by " | ",
+	/// 50 lines an A4 page, header and footer on each), the Excel export (xlsx) a row each into one worksheet.
+	/// </summary>
 	public class PrintableControlLink : IDisposable
 	{
+		const int LinesPerPage = 50;
+		string header, footer;
+		List<GridColumn> columns = new List<GridColumn>();
+		List<object[]> rows = new List<object[]>();
+
 		public PrintableControlLink(IPrintableControl control) { Control = control; }
 		public IPrintableControl Control { get; }
 		public DataTemplate PageHeaderTemplate { get; set; }
 		public DataTemplate PageFooterTemplate { get; set; }
 		public string DocumentName { get; set; }
 		public PrintingSystemBase PrintingSystem { get; } = new PrintingSystemBase();
-		public void CreateDocument(bool buildPagesInBackground) => throw new NotSupportedException("The DevExpress stand-in does not render controls for printing.");
-		public void ExportToPdf(Stream stream, PdfExportOptions options) => throw new NotSupportedException("The DevExpress stand-in does not render controls for printing.");
-		public void ExportToXls(Stream stream, XlsExportOptions options) => throw new NotSupportedException("The DevExpress stand-in does not render controls for printing.");
+
+		public void CreateDocument(bool buildPagesInBackground)
+		{
+			header = Text(PageHeaderTemplate);
+			footer = Text(PageFooterTemplate);
+			var grid = (Control as TableView)?.Grid;
+			if (grid != null)
+			{
+				columns = grid.Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex).ToList();
+				rows = grid.GetRowValues(columns);
+			}
+		}
+
+		public void ExportToPdf(Stream stream, PdfExportOptions options)
+		{
+			var lines = rows.Select(row => string.Join(" | ", row.Select(Format))).ToList();
+			var pages = new List<string>();
+			for (int i = 0; i == 0 || i < lines.Count; i += LinesPerPage)
+			{
+				var page = new[] { header, string.Join(" | ", columns.Select(c => Format(c.Header))) }.Concat(lines.Skip(i).Take(LinesPerPage)).Concat(new[] { footer });
+				pages.Add(string.Join("\n", page.Where(l => l != null)));
+			}
+			DevExpress.XtraRichEdit.DocumentStorage.WritePdf(pages, stream);
+		}
+
+		public void ExportToXls(Stream stream, XlsExportOptions options)
+		{
+			using (var workbook = new ClosedXML.Excel.XLWorkbook())
+			{
+				var sheet = workbook.AddWorksheet(string.IsNullOrEmpty(DocumentName) ? "Liste" : DocumentName);
+				var line = 1;
+				if (header != null) sheet.Cell(line++, 1).Value = header;
+				for (int c = 0; c < columns.Count; c++) sheet.Cell(line, c + 1).Value = Format(columns[c].Header);
+				foreach (var row in rows)
+				{
+					line++;
+					for (int c = 0; c < row.Length; c++) sheet.Cell(line, c + 1).Value = CellValue(row[c]);
+				}
+				if (footer != null) sheet.Cell(line + 1, 1).Value = footer;
+				workbook.SaveAs(stream);
+			}
+		}
+
 		public void Dispose() { }
+
+		/// <summary>The text of a page header or footer: the EditValue of the TextEdit that the template makes.</summary>
+		static string Text(DataTemplate template) => template == null ? null : Format((template.LoadContent() as TextEdit)?.EditValue);
+
+		/// <summary>Raw data: numbers, dates and truth values as such, the rest as text.</summary>
+		static ClosedXML.Excel.XLCellValue CellValue(object value) =>
+			value is DateTime date ? date : value is bool flag ? flag
+			: value is int || value is long || value is short || value is decimal || value is double || value is float ? Convert.ToDouble(value) : (ClosedXML.Excel.XLCellValue)Format(value);
+
+		static string Format(object value) => value is DateTime date ? (date.TimeOfDay == TimeSpan.Zero ? date.ToString("d") : date.ToString("g")) : value?.ToString() ?? "";
 	}
 }
 
@@ -308,6 +369,8 @@ namespace DevExpress.Xpf.Grid
 	public class TableView : DataViewBase, IPrintableControl
 	{
 		public DataTemplate DataRowTemplate { get; set; }
+		/// <summary>The grid whose View this is (the printing link reads its rows).</summary>
+		internal GridControl Grid { get; set; }
 	}
 
 	public abstract class DataControlBase : Control
@@ -324,7 +387,8 @@ namespace DevExpress.Xpf.Grid
 		public GridColumnCollection Columns { get; } = new GridColumnCollection();
 		public GridSummaryItemCollection TotalSummary { get; } = new GridSummaryItemCollection();
 		public GridSortInfoCollection SortInfo { get; } = new GridSortInfoCollection();
-		public DataViewBase View { get; set; }
+		DataViewBase view;
+		public DataViewBase View { get => view; set { view = value; if (value is TableView table) table.Grid = this; } }
 		public string FilterString { get; set; }
 		public CriteriaOperator FilterCriteria { get; set; }
 		public bool IsFilterEnabled { get; set; } = true;
@@ -345,5 +409,39 @@ namespace DevExpress.Xpf.Grid
 		public void ClearSorting() => SortInfo.Clear();
 		public void UnselectAll() { }
 		public void UpdateTotalSummary() { }
+
+		/// <summary>
+		/// The cells of the columns, a row each item: bound columns through their binding on the item (a path from the cell's
+		/// RowData.Row is taken from the item), unbound ones through CustomUnboundColumnData.
+		/// </summary>
+		internal List<object[]> GetRowValues(IList<GridColumn> columns)
+		{
+			var items = (ItemsSource as IEnumerable)?.Cast<object>().ToList() ?? new List<object>();
+			return items.Select((item, index) => columns.Select(column =>
+			{
+				if (column.UnboundType != UnboundColumnType.Bound)
+				{
+					var e = new GridColumnDataEventArgs { IsGetData = true, ListSourceRowIndex = index };
+					CustomUnboundColumnData?.Invoke(this, e);
+					return e.Value;
+				}
+				var binding = column.Binding as Binding;
+				var path = binding?.Path?.Path ?? column.FieldName;
+				return path == null ? null : CellValue.Of(item, path.StartsWith("RowData.Row.") ? path.Substring("RowData.Row.".Length) : path, binding?.Converter);
+			}).ToArray()).ToList();
+		}
+
+		/// <summary>Evaluates a binding path on an item with WPF's binding engine (custom type descriptors and converters included).</summary>
+		class CellValue : DependencyObject
+		{
+			static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(object), typeof(CellValue));
+
+			public static object Of(object item, string path, IValueConverter converter)
+			{
+				var cell = new CellValue();
+				BindingOperations.SetBinding(cell, ValueProperty, new Binding(path) { Source = item, Converter = converter, Mode = BindingMode.OneTime });
+				return cell.GetValue(ValueProperty);
+			}
+		}
 	}
 }

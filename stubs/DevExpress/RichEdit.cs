@@ -270,23 +270,31 @@ namespace DevExpress.XtraRichEdit
 		/// <summary>A4 pages, one a section (the body is split at \f): header, body and footer text as lines in Helvetica.</summary>
 		internal static void WritePdf(Document doc, Stream output)
 		{
-			var latin1 = Encoding.GetEncoding(28591);
 			var pages = doc.VisibleText().Split('\f');
+			WritePdf(pages.Select((page, i) =>
+			{
+				var section = doc.SectionList[Math.Min(i, doc.SectionList.Count - 1)];
+				var kind = section.DifferentFirstPage ? HeaderFooterType.First : HeaderFooterType.Primary;
+				return (section.HasHeader(kind) ? section.Headers[kind].VisibleText() + "\n" : "") + page
+					+ (section.HasFooter(kind) ? "\n" + section.Footers[kind].VisibleText() : "");
+			}).ToList(), output);
+		}
+
+		/// <summary>A4 pages, one a text: its lines in Helvetica.</summary>
+		internal static void WritePdf(IList<string> pages, Stream output)
+		{
+			var latin1 = Encoding.GetEncoding(28591);
 			var offsets = new List<long>();
 			var pdf = new MemoryStream();
 			void Write(string s) { var b = latin1.GetBytes(s); pdf.Write(b, 0, b.Length); }
 			void Obj(string body) { offsets.Add(pdf.Position); Write($"{offsets.Count} 0 obj\n{body}\nendobj\n"); }
 			Write("%PDF-1.4\n");
 			Obj("<< /Type /Catalog /Pages 2 0 R >>");
-			Obj($"<< /Type /Pages /Count {pages.Length} /Kids [{string.Join(" ", pages.Select((p, i) => $"{4 + 2 * i} 0 R"))}] >>");
+			Obj($"<< /Type /Pages /Count {pages.Count} /Kids [{string.Join(" ", pages.Select((p, i) => $"{4 + 2 * i} 0 R"))}] >>");
 			Obj("<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica /Encoding /WinAnsiEncoding >>");
-			for (int i = 0; i < pages.Length; i++)
+			for (int i = 0; i < pages.Count; i++)
 			{
-				var section = doc.SectionList[Math.Min(i, doc.SectionList.Count - 1)];
-				var kind = section.DifferentFirstPage ? HeaderFooterType.First : HeaderFooterType.Primary;
-				var text = (section.HasHeader(kind) ? section.Headers[kind].VisibleText() + "\n" : "") + pages[i]
-					+ (section.HasFooter(kind) ? "\n" + section.Footers[kind].VisibleText() : "");
-				var lines = text.Replace("\r", "").Split('\n').Select(l => "(" + l.Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)") + ") Tj T*");
+				var lines = pages[i].Replace("\r", "").Split('\n').Select(l => "(" + l.Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)") + ") Tj T*");
 				var content = "BT /F1 11 Tf 14 TL 56 790 Td\n" + string.Join("\n", lines) + "\nET";
 				Obj($"<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Resources << /Font << /F1 3 0 R >> >> /Contents {5 + 2 * i} 0 R >>");
 				Obj($"<< /Length {latin1.GetByteCount(content)} >>\nstream\n{content}\nendstream");

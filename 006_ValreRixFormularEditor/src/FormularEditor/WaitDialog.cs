@@ -17,6 +17,12 @@ namespace ValreRix.FormularEditor
             ResizeMode = ResizeMode.NoResize;
             WindowStartupLocation = WindowStartupLocation.CenterOwner;
             ShowInTaskbar = false;
+
+            // WPF macht das erste Fenster der Anwendung zu ihrem MainWindow: der Hinweis soll es nicht sein
+            if (Application.Current?.MainWindow == this)
+            {
+                Application.Current.MainWindow = null;
+            }
         }
     }
 }

@@ -29,7 +29,7 @@ namespace ValreRix.FormularEditor {
 						}
 					}
 					catch (WebException ex) {
-						if (ex.Status == WebExceptionStatus.ProtocolError && (ex.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.Forbidden) {
+						if (ex.Status == WebExceptionStatus.ProtocolError && (ex.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.Unauthorized) {
 							DXMessageBox.Show(Application.Current.MainWindow, "Die Sitzung ist abgelaufen. Bitte starten Sie den Formulareditor erneut.", "Fehler", MessageBoxButton.OK, MessageBoxImage.Error);
 						}
 						else if (ex.Response is HttpWebResponse resp) {
@@ -72,7 +72,7 @@ namespace ValreRix.FormularEditor {
 						}
 					}
 					catch (WebException ex) {
-						if (ex.Status == WebExceptionStatus.ProtocolError && (ex.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.Forbidden) {
+						if (ex.Status == WebExceptionStatus.ProtocolError && (ex.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.Unauthorized) {
 							DXMessageBox.Show(Application.Current.MainWindow, "Die Sitzung ist abgelaufen. Bitte starten Sie den Formulareditor erneut.", "Fehler", MessageBoxButton.OK, MessageBoxImage.Error);
 						}
 						else if (ex.Response is HttpWebResponse resp) {

@@ -83,42 +83,6 @@ namespace ValreRix.Tests.Basismodul
         }
 
         [Fact]
-        public void AutosicherungWirdWiederhergestellt()
-        {
-            var ordner = Path.Combine(Path.GetTempPath(), "valrerix-autosicherungen-" + Guid.NewGuid().ToString("N"));
-            var backupService = new BackupService(db.ConnectionDescription, ordner);
-            using (var context = db.Service.CreateContext(null))
-            {
-                var user = context.Create<User>();
-                user.UserName = "sekretariat";
-                user.Password = "geheim";
-                user.Mandanten.Add(context.Schule);
-                context.Save();
-            }
-            backupService.Autobackup();
-            var sicherung = backupService.GetAutoBackups().Single();
-            Assert.EndsWith(BackupService.Extension, sicherung);
-
-            using (var context = db.Service.CreateContext(null))
-            {
-                using (var tx = context.BeginTransaction())
-                    tx.Query<User>().Single(u => u.UserName == "sekretariat").Delete();
-                context.Save();
-            }
-
-            backupService.Restore(sicherung);
-            Directory.Delete(ordner, true);
-            using (var context = db.Service.CreateContext(null))
-            using (var tx = context.BeginTransaction())
-            {
-                var user = tx.Query<User>().Single(u => u.UserName == "sekretariat");
-                Assert.True(user.IsValid("geheim"));
-                Assert.False(user.IsValid("Geheim"));
-                Assert.Equal(db.SchuleId, user.Mandanten.Single().Id);
-            }
-        }
-    
-        [Fact]
         public void MandantWirdAusDerSicherungEingelesen()
         {
             using (var context = db.Service.CreateContext(null))

@@ -39,9 +39,10 @@ namespace ValreRix.Tests.Desktop
         [Fact]
         public void SettingsJsonBehältDieDesktopIdsUndNimmtDenServerDerNeuenExe()
         {
+            // eine eigene settings.json statt der des Benutzers
             var install = new InstallMySelf();
-            var settingsPath = (string)typeof(InstallMySelf).GetField("settingsPath", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(install);
-            Directory.CreateDirectory(Path.GetDirectoryName(settingsPath));
+            var settingsPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "-settings.json");
+            typeof(InstallMySelf).GetField("settingsPath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(install, settingsPath);
             var (alt, neu) = (Guid.NewGuid(), Guid.NewGuid());
             File.WriteAllText(settingsPath, JsonConvert.SerializeObject(new DesktopConfiguration { Protocol = "http", Hostname = "altserver", DesktopIds = new[] { alt } }));
             try

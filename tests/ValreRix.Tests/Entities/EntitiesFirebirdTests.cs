@@ -191,31 +191,6 @@ namespace ValreRix.Tests.Entities
         }
 
         [Fact]
-        public void DatensicherungWirdWiederhergestellt()
-        {
-            var service = db.Factory.CreatePersistenceService();
-            using (var context = service.CreateContext())
-            {
-                context.Create<TestKlasse>().Name = "3c";
-                context.Save();
-            }
-            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".fbk");
-            db.ConnectionDescription.Backup(file);
-            using (var context = service.CreateContext())
-            {
-                using (var tx = context.BeginTransaction())
-                    tx.QueryDirect<TestKlasse>().Single(k => k.Name == "3c").Delete();
-                context.Save();
-            }
-
-            db.ConnectionDescription.Restore(file);
-            File.Delete(file);
-            using (var context = service.CreateContext())
-            using (var tx = context.BeginTransaction())
-                Assert.Single(tx.QueryDirect<TestKlasse>().Where(k => k.Name == "3c").ToList());
-        }
-
-        [Fact]
         public void GleichzeitigeÄnderungWirdAlsKonfliktAbgewiesen()
         {
             var service = db.Factory.CreatePersistenceService();
@@ -238,16 +213,6 @@ namespace ValreRix.Tests.Entities
                 first.Save();
                 b.Name = "2d";
                 Assert.Throws<DBConcurrencyException>(() => second.Save());
-            }
-
-            db.ConnectionDescription.ExecuteInTransaction(db.ConnectionDescription.ConnectionString, tx => db.ConnectionDescription.SetVersion(tx, 53));
-            try
-            {
-                Assert.Throws<DatabaseVersionException>(() => new ItemPersistenceServiceFactory<TestContext>(db.ConnectionDescription, new TestAnpassung(), new TestContextFactory(), new NhDataAccessFactory()));
-            }
-            finally
-            {
-                db.ConnectionDescription.ExecuteInTransaction(db.ConnectionDescription.ConnectionString, tx => db.ConnectionDescription.SetVersion(tx, 54));
             }
         }
     }

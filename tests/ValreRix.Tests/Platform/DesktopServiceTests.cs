@@ -40,19 +40,5 @@ namespace ValreRix.Tests.Platform
             Assert.Null(desktops.GetClientState(desktopId));
         }
 
-        [Fact]
-        public void VersionenKommenAusDenDateienImWebRoot()
-        {
-            var webRoot = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
-            Directory.CreateDirectory(Path.Combine(webRoot, "Desktop", "Modules"));
-            var modul = typeof(object).Assembly.Location;
-            File.Copy(typeof(DesktopService).Assembly.Location, Path.Combine(webRoot, "Desktop", "ValreRix.Desktop.exe"));
-            File.Copy(modul, Path.Combine(webRoot, "Desktop", "Modules", "ValreRix.PdfPrinter.dll"));
-            var desktops = new DesktopService(new RequestSocketServer(), webRoot);
-
-            Assert.Equal(new Version(0, 0, 0, 0), desktops.GetDesktopVersion());
-            Assert.Equal(new Version(FileVersionInfo.GetVersionInfo(modul).ProductVersion), desktops.GetModuleVersion("ValreRix.PdfPrinter"));
-            Directory.Delete(webRoot, true);
-        }
     }
 }

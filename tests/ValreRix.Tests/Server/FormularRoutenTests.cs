@@ -65,10 +65,13 @@ namespace ValreRix.Tests.Server
                     Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(tx.Query<Anhang>().Single(a => a.Titel == "Elternbrief").FileSource, 0, 4));
 
                 var fenster = Guid.NewGuid();
+                Guid? geschlossen = null;
+                formularService.WindowClosed += (sender, e) => geschlossen = e.Guid;
                 client.UploadString($"/api/window/{fenster}/state", JsonConvert.SerializeObject(new FormularClientEditorWindowState { Error = "kein Word" }));
                 Assert.Equal("kein Word", formularService.GetWindowState(fenster).Error);
                 client.UploadString($"/api/window/{fenster}/close", "");
                 Assert.Null(formularService.GetWindowState(fenster));
+                Assert.Equal(fenster, geschlossen);
 
                 ServerRepository.ExceptionThrown += log;
                 try

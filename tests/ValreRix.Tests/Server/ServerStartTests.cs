@@ -133,6 +133,8 @@ namespace ValreRix.Tests.Server
                     var desktop = Http("POST", Url("desktopsocket/open"), JsonConvert.SerializeObject(new[] { Guid.NewGuid() }));
                     Http("POST", Url("desktopsocket/close/" + desktop));
                     Assert.Equal("18.10.0.0", Http("GET", Url("desktop/desktopversion")));
+                    Assert.Equal("18.10.0.0", Http("GET", Url("desktop/moduleversion/ValreRix.PdfPrinter")));
+                    Http("GET", Url("Desktop/log4net.dll")); // die Exe lädt ihre Referenzen vom Server (AssemblyResolver)
 
                     // beim Start wurde die Datenbank angelegt und eine Autosicherung geschrieben
                     Assert.NotEmpty(Directory.GetFiles(Path.Combine(baseDir, "Autosicherungen")));

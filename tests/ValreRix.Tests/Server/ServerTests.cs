@@ -10,7 +10,6 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
-using Plossum.CommandLine;
 using RenriNex.Ambassador.Platform;
 using RenriNex.Remoting.Server;
 using RenriNex.ValreRix.Administration;
@@ -87,30 +86,10 @@ namespace ValreRix.Tests.Server
         }
 
         [Fact]
-        public void BefehlszeileFülltDieRemotingOptionen()
+        public void DesktopClientUndPdfDruckerMeldenIhrenZustandÜberDieDesktopRouten()
         {
-            var options = new ServerCommandLineOptions();
-            var parser = new CommandLineParser(options);
-
-            parser.Parse("ValreRix.Server.exe /UserName=admin /Password=geheim /Latency=50 /SaveToVorgegebene /Port=1", parseEmptyLine: false);
-
-            IRemoteOptions remoteOptions = options;
-            Assert.Equal(("admin", "geheim", 50, 0), (remoteOptions.UserName, remoteOptions.Password, remoteOptions.Latency, remoteOptions.BandwidthUpload));
-            Assert.True(options.SaveToVorgegebene);
-            Assert.Equal(new[] { "Unknown option: Port" }, parser.Errors);
-        }
-
-        [Fact]
-        public void DesktopRoutenAntwortenDemDesktopClient()
-        {
-            var baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
-            var webRoot = Path.Combine(Path.GetTempPath(), "valrerix-wwwroot-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(webRoot, "Desktop", "Modules"));
-            // ValreRix.Server.exe stands for the shipped desktop files: its ProductVersion is a plain 18.10.0.0
-            File.Copy(Path.Combine(baseDirectory, "ValreRix.Server.exe"), Path.Combine(webRoot, "Desktop", "ValreRix.Desktop.exe"));
-            File.Copy(Path.Combine(baseDirectory, "ValreRix.Server.exe"), Path.Combine(webRoot, "Desktop", "Modules", "ValreRix.FormularEditor.dll"));
             var sockets = new RequestSocketServer();
-            var desktopService = new DesktopService(sockets, webRoot);
+            var desktopService = new DesktopService(sockets, Path.GetTempPath());
 
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -133,12 +112,19 @@ namespace ValreRix.Tests.Server
                 client.UploadString("/desktop/state", JsonConvert.SerializeObject(new DesktopClientState { DesktopIds = new[] { desktopId }, MachineName = "PC-Sekretariat" }));
 
                 Assert.Equal("PC-Sekretariat", desktopService.GetClientState(desktopId).MachineName);
-                Assert.Equal("18.10.0.0", client.DownloadString("/desktop/desktopversion"));
-                Assert.Equal("18.10.0.0", client.DownloadString("/desktop/moduleversion/ValreRix.FormularEditor"));
                 Assert.Equal("", client.DownloadString("/desktop/updateurlifnecessary/" + DesktopConfiguration.CurrentApiVersion));
                 Assert.Equal("/Desktop/ValreRix.Desktop.exe", client.DownloadString("/desktop/updateurlifnecessary/17.1.0.0"));
+
+                // der PDF-Drucker (ValreRix.PdfPrinter) meldet den Zustand seiner Instanz und ihr Ende, auf die DesktopDialogModel wartet
+                var instanceId = Guid.NewGuid();
+                DialogResultEventArgs geschlossen = null;
+                desktopService.InstanceClosed += (s, e) => geschlossen = e;
+                client.UploadString($"/desktop/instance/{instanceId}/state", JsonConvert.SerializeObject(new DesktopInstanceState { Phase = DesktopInstancePhase.DownloadData, DownloadProgressPercentage = 40 }));
+                Assert.Equal((DesktopInstancePhase.DownloadData, (int?)40), (desktopService.GetInstanceState(instanceId).Phase, desktopService.GetInstanceState(instanceId).DownloadProgressPercentage));
+                client.UploadString($"/desktop/instance/{instanceId}/close", "true");
+                Assert.Equal((instanceId, (bool?)true), (geschlossen.Guid, geschlossen.DialogResult));
+                Assert.Null(desktopService.GetInstanceState(instanceId));
             }
-            Directory.Delete(webRoot, true);
         }
     }
 }

@@ -48,22 +48,6 @@ namespace ValreRix.Tests.Server007
             Assert.Contains(service.GetEigeneFormulare(args), info => info.Name == "Elternbrief");
         }
 
-        [Fact]
-        public void FensterzustandBisZumSchließen()
-        {
-            var fenster = Guid.NewGuid();
-            Guid? geschlossen = null;
-            service.WindowClosed += (sender, e) => geschlossen = e.Guid;
-            var state = new FormularClientEditorWindowState { Error = "kein Word" };
-
-            service.SetState(fenster, state);
-            Assert.Same(state, service.GetWindowState(fenster));
-
-            service.CloseWindow(fenster);
-            Assert.Null(service.GetWindowState(fenster));
-            Assert.Equal(fenster, geschlossen);
-        }
-
         /// <summary>Mia Brandt (1st year, her movement's id returned), the school's letterhead pictures and the shipped system Briefbogen (Daten/Formulare/Schule/Briefbogen.fsdoc).</summary>
         internal string SchülerMitBriefbogen()
         {

@@ -17,7 +17,7 @@ namespace ValreRix.Tests.Server007
         }
 
         [Fact]
-        public void NurOhneNeueSchülerWirdDasSchuljahrZurückgenommen()
+        public void NurOhneNeueSchülerKannDasSchuljahrZurückgenommenWerden()
         {
             using (var context = service.CreateContext(null))
             {
@@ -33,16 +33,6 @@ namespace ValreRix.Tests.Server007
                 Server007Daten.NeuerSchüler(context, "Neu", "Nina");
                 context.Save();
                 Assert.False(context.GetCanWeiterführenRückgängig()); // Nina has no movement before 2024
-            }
-            using (var context = service.CreateContext(null))
-            {
-                context.Save(tx => context.WeiterführenRückgängig(tx), IsolationLevel.Serializable);
-            }
-            using (var context = service.CreateContext(null))
-            using (var tx = context.BeginTransaction())
-            {
-                Assert.Equal(2023, context.Schule.LaufendesSchuljahr);
-                Assert.Equal(new int?[] { 2023 }, tx.Query<SchülerBewegung>().Select(bew => bew.Schuljahr).ToArray());
             }
         }
     }

@@ -30,6 +30,26 @@ namespace ValreRix.ServerCore.Controllers {
             }
         }
 
+        // ein Desktop-Modul (der PDF-Drucker) meldet den Zustand einer Instanz, auf die ein DesktopDialogModel wartet
+        [Route("instance/{instanceId}/state"), HttpPost]
+        public IActionResult PostInstanceState(Guid instanceId) {
+            using (var reader = new StreamReader(Request.Body)) {
+                desktopService.SetInstanceState(instanceId, JsonConvert.DeserializeObject<DesktopInstanceState>(reader.ReadToEnd()));
+
+                return Ok();
+            }
+        }
+
+        // ... und ihr Ende mit dem Ergebnis des Dialogs (true, false oder null)
+        [Route("instance/{instanceId}/close"), HttpPost]
+        public IActionResult PostInstanceClose(Guid instanceId) {
+            using (var reader = new StreamReader(Request.Body)) {
+                desktopService.CloseInstance(instanceId, JsonConvert.DeserializeObject<bool?>(reader.ReadToEnd()));
+
+                return Ok();
+            }
+        }
+
         [Route("desktopversion"), HttpGet]
         public string GetDesktopVersion() => desktopService.GetDesktopVersion().ToString();
 
