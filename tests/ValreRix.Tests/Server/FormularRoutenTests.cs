@@ -53,14 +53,15 @@ namespace ValreRix.Tests.Server
             {
                 host.Start();
                 var client = new WebClient { BaseAddress = $"http://127.0.0.1:{port}", Encoding = System.Text.Encoding.UTF8 };
-                var query = $"?Token={AppToken.Guid}&MandantId={db.SchuleId}&IsSystem=false&Definition={SchülerBewegungFormularDefinition.Name}&Name=Elternbrief&EmpfaengerIds={id}";
+                // one school: the editor sends no MandantId (the session's BasisItemContext.MandantId is null)
+                var query = $"?Token={AppToken.Guid}&IsSystem=false&Definition={SchülerBewegungFormularDefinition.Name}&Name=Elternbrief&EmpfaengerIds={id}";
 
                 client.UploadString("/api/putformular" + query, "PUT", JsonConvert.SerializeObject(FormularServiceTests.Elternbrief()));
                 Assert.Contains("\"Elternbrief\"", client.DownloadString("/api/geteigeneformulare" + query));
                 var data = JObject.Parse(client.DownloadString("/api/getformular" + query)); // FormularEditorData
                 Assert.Contains("Mia", data["DataSource"]["Cells"].Single().Values<string>());
                 client.UploadString("/api/attachformular" + query, "PUT", data["Formular"].ToString());
-                using (var context = mandant.CreatePersistenceServiceFactory(db.SchuleId).CreatePersistenceService().CreateContext())
+                using (var context = mandant.CreatePersistenceServiceFactory().CreatePersistenceService().CreateContext())
                 using (var tx = context.BeginTransaction(IsolationLevel.ReadCommitted))
                     Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(tx.Query<Anhang>().Single(a => a.Titel == "Elternbrief").FileSource, 0, 4));
 

@@ -97,7 +97,7 @@ namespace ValreRix.ServerCore.Controllers {
             EmpfängerIds = (string)Request.Query["EmpfaengerIds"],
             ImportGuid = (string)Request.Query["ImportGuid"],
             ImportPath = (string)Request.Query["ImportPath"],
-            MandantId = int.Parse((string)Request.Query["MandantId"]),
+            MandantId = int.TryParse((string)Request.Query["MandantId"], out var mandantId) ? mandantId : (int?)null, // ohne bei einer Schule (MandantId null)
             Token = new Guid((string)Request.Query["Token"])
         };
     }
