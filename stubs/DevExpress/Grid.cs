@@ -212,7 +212,7 @@ namespace DevExpress.Xpf.Printing
 				foreach (var row in rows)
 				{
 					line++;
-					for (int c = 0; c < row.Length; c++) sheet.Cell(line, c + 1).Value = CellValue(row[c]);
+					for (int c = 0; c < row.Length; c++) sheet.Cell(line, c + 1).Value = ExcelValue(row[c]);
 				}
 				if (footer != null) sheet.Cell(line + 1, 1).Value = footer;
 				workbook.SaveAs(stream);
@@ -225,7 +225,7 @@ namespace DevExpress.Xpf.Printing
 		static string Text(DataTemplate template) => template == null ? null : Format((template.LoadContent() as TextEdit)?.EditValue);
 
 		/// <summary>Raw data: numbers, dates and truth values as such, the rest as text.</summary>
-		static ClosedXML.Excel.XLCellValue CellValue(object value) =>
+		static ClosedXML.Excel.XLCellValue ExcelValue(object value) =>
 			value is DateTime date ? date : value is bool flag ? flag
 			: value is int || value is long || value is short || value is decimal || value is double || value is float ? Convert.ToDouble(value) : (ClosedXML.Excel.XLCellValue)Format(value);
 
