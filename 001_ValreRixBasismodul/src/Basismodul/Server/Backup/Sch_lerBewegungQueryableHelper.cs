@@ -31,7 +31,7 @@ namespace RenriNex.ValreRix.Basismodul
 
         public static IQueryable<SchülerBewegung> WhereKlassenstufe(this IQueryable<SchülerBewegung> bewegungen, IEnumerable<Klassenstufe> klassenstufen)
         {
-            var klassenstufenLinq = klassenstufen.Where(ks => ks != Klassenstufe.Bewerber).ToArray(); // Sonderfall Bewerber folgt
+            var klassenstufenLinq = klassenstufen.ToArray(); // Sonderfall Bewerber folgt
 
             if (klassenstufen.Contains(Klassenstufe.Bewerber)) // Sonderfall: Bewerber ist in der Query-Collection enthalten
             {
@@ -72,7 +72,7 @@ namespace RenriNex.ValreRix.Basismodul
 
         public static IEnumerable<SchülerBewegung> WhereKlassenstufePartition(this IEnumerable<SchülerBewegung> bewegungen, KlassenstufePartition ksp)
         {
-            return bewegungen.Where(bewegung => bewegung.Klasse == null && bewegung.KlassenstufeWennKlasseNull == ksp.Klassenstufe && bewegung.Schuljahr == ksp.Schuljahr);
+            return bewegungen.Where(bewegung => bewegung.Klasse == null && (bewegung.KlassenstufeWennKlasseNull == ksp.Klassenstufe || (ksp.Klassenstufe == Klassenstufe.Bewerber && bewegung.KlassenstufeWennKlasseNull == null)) && bewegung.Schuljahr == ksp.Schuljahr);
         }
 
         public static IQueryable<SchülerBewegung> WhereKlassePartition(this IQueryable<SchülerBewegung> bewegungen, KlassePartition kp)
