@@ -17,7 +17,7 @@ namespace RenriNex.ValreRix.Basismodul
 				if (schuelerNichtVersetzung != null)
 				{
 					SchülerBewegung schuelerBewegungFolgende = (SchülerBewegung)schuelerBewegung.CreateFolgendeBewegung();
-					bool herabgestuft = schuelerNichtVersetzung.NichtVersetzungsart?.Id == "1";
+					bool herabgestuft = schuelerNichtVersetzung.NichtVersetzungsart?.Id == (context.Bundesland == Bundesland.RLP ? "6" : "1");
 					bool wiederholend = schuelerNichtVersetzung.NichtVersetzungsart?.Id == "2";
 
 					Schullaufbahn currentSchullaufbahn = context.Create<Schullaufbahn>();
