@@ -6,6 +6,9 @@ namespace RenriNex.ValreRix.Basismodul
 {
     class IconExtractor
     {
+        [DllImport( "user32.dll" )]
+        private static extern bool DestroyIcon( IntPtr hIcon );
+
         public static Icon GetFileIcon( string fileName, IconSize iconSize )
         {
             try
@@ -14,7 +17,9 @@ namespace RenriNex.ValreRix.Basismodul
 
                 Win32.SHGetFileInfo( fileName, 0, ref shfi, (uint) Marshal.SizeOf( shfi ), (uint) ( Win32.SHGFI_ICON | Win32.SHGFI_USEFILEATTRIBUTES | ( iconSize == IconSize.Large ? Win32.SHGFI_LARGEICON : Win32.SHGFI_SMALLICON ) ) );
 
-                return Icon.FromHandle( shfi.hIcon );
+                Icon icon = (Icon) Icon.FromHandle( shfi.hIcon ).Clone();
+                DestroyIcon( shfi.hIcon );
+                return icon;
             }
             catch
             {
