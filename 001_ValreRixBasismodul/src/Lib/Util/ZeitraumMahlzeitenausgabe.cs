@@ -250,7 +250,7 @@ namespace RenriNex.ValreRix.Basismodul
                 (from schüler in
                   (from ausgabe in mahlzeitenausgaben where ausgabe.IsErfasst( zeitraum ) select ausgabe.Schüler).Union(
                      from bew in bewegungen
-                     where ( bew.Schüler.Abgangsdatum == null || bew.Schüler.Abgangsdatum <= zeitraum.Start ) && bew.Schüler.MahlzeitenNimmtTeilInZeitraum( zeitraum )
+                     where ( bew.Schüler.Abgangsdatum == null || bew.Schüler.Abgangsdatum >= zeitraum.Start ) && bew.Schüler.MahlzeitenNimmtTeilInZeitraum( zeitraum )
                      select bew.Schüler ).Distinct().ToList()
                  select new ZeitraumMahlzeitenausgabe(
                      zeitraum,
