@@ -1,21 +1,23 @@
+using System.IO;
 using System.Text;
 
 namespace RenriNex.ValreRix.Basismodul
 {
 	/// <summary>
 	/// Wandelt Dokumentnamen in gültige Dateipfade um und zurück: Zeichen, die in Dateinamen nicht erlaubt sind
-	/// (und '%'), werden als %XX geschrieben; Verzeichnistrenner bleiben.
+	/// (und '%'), werden als %XX geschrieben; Verzeichnistrenner und das Laufwerk (C:) bleiben.
 	/// </summary>
 	public static class FilePathConverter
 	{
-		private const string invalid = "%\"*?<>|";
+		private const string invalid = "%\"*?<>|:";
 
 		public static string ConvertStringToValidPath(string s)
 		{
 			var sb = new StringBuilder();
 			foreach (var c in s)
 			{
-				if (invalid.IndexOf(c) >= 0 || c < ' ')
+				bool laufwerk = c == Path.VolumeSeparatorChar && sb.Length == 1;
+				if (invalid.IndexOf(c) >= 0 && !laufwerk || c < ' ')
 					sb.AppendFormat("%{0:X2}", (int)c);
 				else
 					sb.Append(c);
