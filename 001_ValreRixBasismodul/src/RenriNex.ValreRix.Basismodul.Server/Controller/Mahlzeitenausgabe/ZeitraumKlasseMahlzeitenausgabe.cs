@@ -120,7 +120,7 @@ namespace RenriNex.ValreRix.Basismodul
 
         int? GetAnzahl(Schüler schüler)
         {
-            var ausgabe = ausgaben.FirstOrDefault(a => a.Schüler == schüler);
+            var ausgabe = ausgaben.FirstOrDefault(a => a != null && a.Schüler == schüler);
 
             if (ausgabe != null)
             {
