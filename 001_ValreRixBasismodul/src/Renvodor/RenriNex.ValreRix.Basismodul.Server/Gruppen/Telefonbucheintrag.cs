@@ -135,7 +135,7 @@ namespace RenriNex.ValreRix.Basismodul
             {
                 this.Straße = address[0].Trim();
 
-                var plzOrt = address[1].Trim().Split(new[] { ' ' });
+                var plzOrt = address[1].Trim().Split(new[] { ' ' }, 2);
                 if (plzOrt.Length > 1)
                 {
                     this.PLZ = plzOrt[0];
