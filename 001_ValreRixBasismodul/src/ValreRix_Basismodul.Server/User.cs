@@ -111,7 +111,7 @@ namespace RenriNex.ValreRix.Basismodul
             set
             {
                 PasswordHash = PasswordHelper.ComputePasswordHash(value);
-                PasswordCrypt = PasswordHelper.EncryptPassword(value);
+                PasswordCrypt = null;
             }
         }
 
