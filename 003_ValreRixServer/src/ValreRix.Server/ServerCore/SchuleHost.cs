@@ -294,7 +294,11 @@ namespace ValreRix.ServerCore {
             timerAutobackup = new Timer(
                  _ => {
                      log.Info("Autobackup Timer");
-                     serverState.ConfigurationService.BackupService.Autobackup(requiredTime.ToString("HH-mm"));
+                     try {
+                         serverState.ConfigurationService.BackupService.Autobackup(requiredTime.ToString("HH-mm"));
+                     } catch (Exception ex) {
+                         log.Error(ex.Message, ex);
+                     }
                  },
                  null,
                  (long)(requiredTime - DateTime.Now).TotalMilliseconds,
