@@ -11,8 +11,7 @@ namespace RenriNex.ValreRix.Basismodul {
         public static void ExecHeadersAndFooters(this Document doc, Action<SubDocument> action) {
             foreach (Section section in doc.Sections) {
                 var types = new[] {
-                    HeaderFooterType.First, HeaderFooterType.Odd, HeaderFooterType.Even,
-                    HeaderFooterType.Odd
+                    HeaderFooterType.First, HeaderFooterType.Odd, HeaderFooterType.Even
                 };
                 foreach (var type in types) {
                     if (section.HasHeader(type)) {
@@ -24,7 +23,7 @@ namespace RenriNex.ValreRix.Basismodul {
                     if (section.HasFooter(type)) {
                         var footer = section.BeginUpdateFooter(type);
                         action(footer);
-                        section.EndUpdateHeader(footer);
+                        section.EndUpdateFooter(footer);
                     }
                 }
             }
