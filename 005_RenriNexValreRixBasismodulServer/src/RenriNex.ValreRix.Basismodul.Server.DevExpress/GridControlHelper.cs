@@ -83,6 +83,7 @@ namespace DevExpress.Xpf.Grid {
             grid.FilterCriteria = CriteriaOperator.And(
                 gridLayout.Columns.Where((c) => c.FilterValue != null).Select<GridColumnLayout, CriteriaOperator>((c) => {
                     var gridColumn = grid.Columns.FirstOrDefault((col) => col.Name == c.ColumnName);
+                    if (gridColumn == null) return new BinaryOperator(new OperandValue(1), new OperandValue(1), BinaryOperatorType.Equal);
                     switch (c.FilterOperation) {
                         case "contains":
                             return new FunctionOperator(FunctionOperatorType.Contains, new OperandProperty(gridColumn.FieldName), new OperandValue(c.FilterValue));
@@ -112,6 +113,7 @@ namespace DevExpress.Xpf.Grid {
                 }).Concat(
                 gridLayout.Columns.Where((c) => c.FilterValues != null).Select<GridColumnLayout, CriteriaOperator>((c) => {
                     var gridColumn = grid.Columns.FirstOrDefault((col) => col.Name == c.ColumnName);
+                    if (gridColumn == null) return new BinaryOperator(new OperandValue(1), new OperandValue(1), BinaryOperatorType.Equal);
                     if (c.DataType == "date") {
                         return CriteriaOperator.Or((from val in (object[])c.FilterValues
                              select (object) val
