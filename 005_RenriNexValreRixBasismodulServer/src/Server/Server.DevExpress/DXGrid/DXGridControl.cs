@@ -34,6 +34,8 @@ namespace RenriNex.ValreRix.Basismodul
 
         private IGridViewModel viewModel;
 
+        private List<GridColumn> addedColumns = new List<GridColumn>();
+
         public DXGridControl()
         {
             this.InitializeComponent();
@@ -43,12 +45,18 @@ namespace RenriNex.ValreRix.Basismodul
         private void Grid_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             viewModel = (IGridViewModel)e.NewValue;
+            if (viewModel == null)
+                return;
             viewModel.ExpandAllGroupsRequested += (sender2, e2) => grid.ExpandAllGroups();
             viewModel.ClearSelectionRequested += (sender2, e2) => ClearSelection();
+            grid.MouseDoubleClick -= grid_MouseDoubleClick;
             grid.MouseDoubleClick += grid_MouseDoubleClick;
 
             grid.Columns.BeginUpdate();
+            foreach (var oldCol in addedColumns)
+                grid.Columns.Remove(oldCol);
             var columns = viewModel.ColumnDefinitions.Select(def => CreateColumn(def)).ToList();
+            addedColumns = columns;
             foreach (var col in columns)
             {
                 grid.Columns.Add(col);
@@ -93,6 +101,7 @@ namespace RenriNex.ValreRix.Basismodul
             template2.AppendChild(detailRow);
 
             tableView.DataRowTemplate = new DataTemplate { VisualTree = template2 };
+            grid.CustomUnboundColumnData -= grid_CustomUnboundColumnData;
             grid.CustomUnboundColumnData += grid_CustomUnboundColumnData;
         }
 
