@@ -76,7 +76,7 @@ namespace RenriNex.ValreRix.Basismodul
             return
             (
                 from range in doc.FindAll(regexBeginLine)
-                let gdoc = range.BeginUpdateDocument()
+                let gdoc = doc
                 let name = regexBegin.Match(gdoc.GetText(range)).Groups[1].Value
                 let regexEnd = new Regex(@"(?:\r\n|\n)?\%End " + name + @"\%")
                 select new
