@@ -487,7 +487,7 @@ namespace ValreRix.FormularEditor
             command.Execute();
             richEditControl1.Document.Selection = temp;
 
-            subDocument.EndUpdate();
+            richEditControl1.Document.CaretPosition.EndUpdateDocument(subDocument);
 
 
             includeFeld.Update();
