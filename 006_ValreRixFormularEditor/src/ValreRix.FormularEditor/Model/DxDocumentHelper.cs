@@ -8,7 +8,7 @@ namespace RenriNex.ValreRix.Basismodul
         {
             foreach(Section item in doc.Sections)
             {
-                foreach(HeaderFooterType type in new[] { HeaderFooterType.Even, HeaderFooterType.Odd, HeaderFooterType.First, HeaderFooterType.Odd } )
+                foreach(HeaderFooterType type in new[] { HeaderFooterType.Even, HeaderFooterType.Odd, HeaderFooterType.First } )
                 {
                     if(item.HasHeader(type))
                     {
