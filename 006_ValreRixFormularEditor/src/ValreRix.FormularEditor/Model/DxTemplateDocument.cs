@@ -113,6 +113,7 @@ namespace RenriNex.ValreRix.Basismodul
                     {
                         endRange = endDocumentRange[0];
                     }
+                    range.EndUpdateDocument(rangeDoc);
                     return new { BeginRange = range, Name = name, EndRange = endRange };
                 })
                 .Where(region => region.EndRange != null && region.BeginRange.End.ToInt() <= region.EndRange.Start.ToInt() + 1)
