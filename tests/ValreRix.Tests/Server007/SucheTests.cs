@@ -36,5 +36,28 @@ namespace ValreRix.Tests.Server007
                 Assert.Empty(SucheQuery.SchülerBewegungen(tx, "  "));
             }
         }
+
+        [Fact]
+        public void EhemaligeMitarbeiterUmfassenDieVerwaltung()
+        {
+            using (var context = service.CreateContext(null))
+            {
+                foreach (var (vorname, schuljahr) in new[] { ("Eva", context.Schule.LaufendesSchuljahr - 1), ("Tom", context.Schule.LaufendesSchuljahr) })
+                {
+                    var bewegung = context.Create<VerwaltungsmitarbeiterBewegung>();
+                    bewegung.Verwaltungsmitarbeiter = context.Create<Verwaltungsmitarbeiter>();
+                    bewegung.Verwaltungsmitarbeiter.Name = "Weber";
+                    bewegung.Verwaltungsmitarbeiter.Vorname = vorname;
+                    bewegung.Schuljahr = schuljahr;
+                }
+                context.Save();
+            }
+            using (var context = service.CreateContext(null))
+            using (var tx = context.BeginTransaction())
+            {
+                var ehemalig = (VerwaltungsmitarbeiterBewegung)SucheQuery.MitarbeiterBewegungenEhemalige(tx, "weber").Single();
+                Assert.Equal("Eva", ehemalig.Verwaltungsmitarbeiter.Vorname);
+            }
+        }
     }
 }

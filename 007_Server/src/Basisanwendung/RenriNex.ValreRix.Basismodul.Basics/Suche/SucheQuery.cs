@@ -73,7 +73,12 @@ namespace RenriNex.ValreRix.Basismodul
         {
             return tx.Query<LehrerBewegung>().WhereEhemalig(tx)
                 .Where(Alle<LehrerBewegung>(q, w => bew => bew.Lehrer.Name.ToLower().Contains(w) || bew.Lehrer.Vorname.ToLower().Contains(w)))
-                .ToList().Cast<MitarbeiterBewegung>().ToList();
+                .ToList().Cast<MitarbeiterBewegung>()
+                .Concat(tx.Query<VerwaltungsmitarbeiterBewegung>()
+                    .Where(bew => bew.Schuljahr != bew.Mandant.LaufendesSchuljahr && tx.Query<VerwaltungsmitarbeiterBewegung>().All(b => b.Verwaltungsmitarbeiter.Id != bew.Verwaltungsmitarbeiter.Id || b.Schuljahr <= bew.Schuljahr))
+                    .Where(Alle<VerwaltungsmitarbeiterBewegung>(q, w => bew => bew.Verwaltungsmitarbeiter.Name.ToLower().Contains(w) || bew.Verwaltungsmitarbeiter.Vorname.ToLower().Contains(w)))
+                    .ToList())
+                .ToList();
         }
 
         public static IList<T> Institutionen<T>(ItemContextTransaction<BasisItemContext> tx, string q) where T : Institution
