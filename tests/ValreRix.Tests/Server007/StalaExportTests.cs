@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Xml.Serialization;
 using ClosedXML.Excel;
@@ -47,6 +48,7 @@ namespace ValreRix.Tests.Server007
                     var bewegung = Server007Daten.NeuerSchüler(context, name, "Kim");
                     bewegung.Schüler.Geschlecht = geschlecht;
                     bewegung.Klasse = klasse;
+                    bewegung.Schüler.Geburtsdatum = new DateTime(2018, 5, 1); // im Schuljahr 2025 sieben Jahre alt
                 }
                 context.Save();
             }
@@ -65,6 +67,7 @@ namespace ValreRix.Tests.Server007
                 Assert.Equal(1, mappe.Worksheet("Schulbogen I").Cell("E11").GetValue<int>()); // stufe 1: girls
                 Assert.Equal(1, mappe.Worksheet("Schulbogen I").Cell("F11").GetValue<int>()); // boys
                 Assert.Equal("1a", mappe.Worksheet("KL1a").Cell("I14").GetString());
+                Assert.Equal(1, mappe.Worksheet("KL1a").Cell(37, 17).GetValue<int>()); // Geburtsjahr vom Schuljahr aus, nicht vom Tag des Exports
             }
             using (var unverändert = new XLWorkbook(vorlage))
                 Assert.True(unverändert.Worksheet("Deckblatt").Cell("A14").IsEmpty());

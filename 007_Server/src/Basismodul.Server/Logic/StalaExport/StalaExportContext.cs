@@ -115,7 +115,7 @@ namespace RenriNex.ValreRix.Basismodul
                 XLWorkbook vorlage = new XLWorkbook(this.InputExcelFile);
 				string schulname = (from r in vorlage.Worksheet("HT Schulen").Rows()
                             where r.Cell("X").Value.ToStringSafe() == ((context.Schule.Schulnummer != null) ? context.Schule.Schulnummer.Id : "")
-                            select r).FirstOrDefault<IXLRow>().Cell("A").Value.ToStringSafe();
+                            select r).FirstOrDefault<IXLRow>()?.Cell("A").Value.ToStringSafe() ?? string.Empty;
 				ExportExcelSheet deckblatt = new ExportExcelSheet("Deckblatt");
 				deckblatt.Add("A14", schulname);
 				sheets.Add(deckblatt);
@@ -291,15 +291,15 @@ namespace RenriNex.ValreRix.Basismodul
 						                                                      select bew).GroupBy((SchülerBewegung bew) => bew.Schüler.Geburtsdatum.Value.Year).OrderByDescending(g => g.Key))
 						{
 							int jahr = jahrgang.Key;
-							if (jahr < DateTime.Now.Year - 22)
+							if (jahr < context.Schule.LaufendesSchuljahr.Value - 22)
 							{
-								jahr = DateTime.Now.Year - 22;
+								jahr = context.Schule.LaufendesSchuljahr.Value - 22;
 							}
-							if (jahr > DateTime.Now.Year - 6)
+							if (jahr > context.Schule.LaufendesSchuljahr.Value - 6)
 							{
-								jahr = DateTime.Now.Year - 6;
+								jahr = context.Schule.LaufendesSchuljahr.Value - 6;
 							}
-							int spalte = 18 - (DateTime.Now.Year - 6 - jahr);
+							int spalte = 18 - (context.Schule.LaufendesSchuljahr.Value - 6 - jahr);
 							klassenbogen.Add(37, spalte, (from bew in jahrgang
 							                         where bew.Schüler.Geschlecht == Gender.Weiblich
 							                         select bew).Count().ToString());
@@ -312,15 +312,15 @@ namespace RenriNex.ValreRix.Basismodul
 						                                                      select bew).GroupBy((SchülerBewegung bew) => bew.Schüler.Geburtsdatum.Value.Year).OrderByDescending(g => g.Key))
 						{
 							int jahr = jahrgang.Key;
-							if (jahr < DateTime.Now.Year - 22)
+							if (jahr < context.Schule.LaufendesSchuljahr.Value - 22)
 							{
-								jahr = DateTime.Now.Year - 22;
+								jahr = context.Schule.LaufendesSchuljahr.Value - 22;
 							}
-							if (jahr > DateTime.Now.Year - 6)
+							if (jahr > context.Schule.LaufendesSchuljahr.Value - 6)
 							{
-								jahr = DateTime.Now.Year - 6;
+								jahr = context.Schule.LaufendesSchuljahr.Value - 6;
 							}
-							int spalte = 18 - (DateTime.Now.Year - 6 - jahr);
+							int spalte = 18 - (context.Schule.LaufendesSchuljahr.Value - 6 - jahr);
 							klassenbogen.Add(45, spalte, (from bew in jahrgang
 							                         where bew.Schüler.Geschlecht == Gender.Weiblich
 							                         select bew).Count().ToString());
