@@ -20,6 +20,7 @@ namespace RenriNex.ValreRix.Basismodul
         readonly FileSystemService fileSystemService;
         readonly Klasseneinteilung klasseneinteilung;
         readonly LabelModel stufe;
+        readonly int schuljahr;
         public KlassenloseAnsichtViewModel(ViewModel owner, KlassenstufePartitionArgs args) : base(owner)
         {
             context = Resolve<BasisItemContext>();
@@ -28,7 +29,7 @@ namespace RenriNex.ValreRix.Basismodul
             stufe = new LabelModel(this);
             ValueBindingHelper.ToSource(stufe.BindValue(), klasseneinteilung, x => x.Klassenstufe);
 
-            int schuljahr = args.Schuljahr.HasValue ? args.Schuljahr.Value : context.Schule.LaufendesSchuljahr.Value;
+            schuljahr = args.Schuljahr.HasValue ? args.Schuljahr.Value : context.Schule.LaufendesSchuljahr.Value;
             Klassenstufe klassenstufe = args.Klassenstufe;
 
             using (ItemContextTransaction<BasisItemContext> tr = context.BeginTransaction(IsolationLevel.ReadCommitted))
@@ -111,7 +112,7 @@ namespace RenriNex.ValreRix.Basismodul
                 return Store.GetConst(() => Formulare, () => new FormularAuswahlCoreViewModel(this, "SchülerBewegung",
                     new FormularEditorWorkflowArgs
                     {
-                        KlassePartition = new KlassePartition(klasseneinteilung.Klassenstufe, context.Schule.LaufendesSchuljahr.Value, context.Schule).ToArgsString()
+                        KlassePartition = new KlassePartition(klasseneinteilung.Klassenstufe, schuljahr, context.Schule).ToArgsString()
                     }));
             }
         }
@@ -122,7 +123,7 @@ namespace RenriNex.ValreRix.Basismodul
                 return Store.GetConst(() => Listen, () => new ListenlayoutAuswahlCoreViewModel(this, "Schüler",
                     new ListenlayoutWorkflowArgs
                     {
-                        KlassePartition = new KlassePartition(klasseneinteilung.Klassenstufe, context.Schule.LaufendesSchuljahr.Value, context.Schule).ToArgsString()
+                        KlassePartition = new KlassePartition(klasseneinteilung.Klassenstufe, schuljahr, context.Schule).ToArgsString()
                     }));
             }
         }
