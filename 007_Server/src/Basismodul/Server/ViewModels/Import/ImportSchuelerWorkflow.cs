@@ -504,7 +504,7 @@ namespace RenriNex.ValreRix.Basismodul
             {
                 return Convert.ChangeType(cell, targetType, System.Globalization.CultureInfo.GetCultureInfo("de-DE"));
             }
-            catch (FormatException)
+            catch (Exception e) when (e is FormatException || e is OverflowException || e is InvalidCastException)
             {
                 return null;
             }
