@@ -45,11 +45,12 @@ namespace RenriNex.ValreRix.Basismodul
 
     void CheckPlausi()
     {
-      Fehlers = Check().Take(20).ToList();
+      var alleFehlers = Check().ToList();
+      Fehlers = alleFehlers.Take(20).ToList();
       RaisePropertyChanged(new PropertyChangedEventArgs(nameof(Fehlers)));
 
-      if (IsWarnungenIgnorieren || Fehlers.Count(plausiFehler => plausiFehler.FehlerTyp == PlausiFehlerTyp.Warnung) == 0 || IsWarnungenIgnorieren)
-        if (IsFehlerIgnorieren || Fehlers.Count(plausiFehler => plausiFehler.FehlerTyp == PlausiFehlerTyp.Fehler) == 0 || IsFehlerIgnorieren)
+      if (IsWarnungenIgnorieren || alleFehlers.Count(plausiFehler => plausiFehler.FehlerTyp == PlausiFehlerTyp.Warnung) == 0 || IsWarnungenIgnorieren)
+        if (IsFehlerIgnorieren || alleFehlers.Count(plausiFehler => plausiFehler.FehlerTyp == PlausiFehlerTyp.Fehler) == 0 || IsFehlerIgnorieren)
           Resolve<IGraphEdges>().BrowseNextPage();
     }
   }
