@@ -29,6 +29,8 @@ namespace RenriNex.ValreRix.Basismodul
 
     private readonly StringTextBoxModel listenTitel;
 
+    private bool lastSaveFailed;
+
     public ListenlayoutEditorViewModel(ViewModel owner)
       : base(owner)
     {
@@ -152,7 +154,7 @@ namespace RenriNex.ValreRix.Basismodul
       if (!this.layoutId.IsSystem)
       {
         this.Save(this.gridControl.Name);
-        return MessageBoxResult.Yes;
+        return this.lastSaveFailed ? MessageBoxResult.Cancel : MessageBoxResult.Yes;
       }
       else
       {
@@ -171,10 +173,12 @@ namespace RenriNex.ValreRix.Basismodul
       {
         try
         {
+          this.lastSaveFailed = false;
           this.SaveFile(name);
         }
         catch (IOException exc)
         {
+          this.lastSaveFailed = true;
           this.Resolve<IDialogService>().ShowMessageBox(exc.Message, "Fehler", MessageBoxButton.OK, MessageBoxImage.Hand);
         }
       }
