@@ -136,6 +136,7 @@ namespace RenriNex.ValreRix.Basismodul
 			set
 			{
 				this.useExtendedFilter = value;
+				this.isFetched = false;
 			}
 		}
 
