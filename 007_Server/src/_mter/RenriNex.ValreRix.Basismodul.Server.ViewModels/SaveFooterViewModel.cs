@@ -37,7 +37,7 @@ namespace RenriNex.ValreRix.Basismodul
 
 				this.ButtonSave = new TextButtonViewModel("Speichern", () =>
 				{
-					behaviorProvider.SaveBehavior.Save();
+					behaviorProvider.SaveBehavior?.Save();
 				});
 			}
 		}
