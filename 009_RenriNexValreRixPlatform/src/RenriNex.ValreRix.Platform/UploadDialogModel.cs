@@ -8,7 +8,7 @@ namespace RenriNex.ValreRix.Platform
 		private readonly Stream stream;
 		private long length;
 		private string fileName;
-		private int uploadedLength;
+		private long uploadedLength;
 
 		internal UploadDialogModel(ViewModel owner, Stream stream)
 			: base(owner)
