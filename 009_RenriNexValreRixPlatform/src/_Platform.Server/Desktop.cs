@@ -410,7 +410,7 @@ namespace RenriNex.Ambassador.Platform
       {
         lock (sync)
         {
-          if (state.ModuleStates.ContainsKey(moduleName))
+          if (state != null && state.ModuleStates.ContainsKey(moduleName))
             return state.ModuleStates[moduleName];
           else
             return new DesktopModuleState();
