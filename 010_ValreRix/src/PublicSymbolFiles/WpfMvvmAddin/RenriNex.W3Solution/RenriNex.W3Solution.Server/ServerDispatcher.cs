@@ -140,7 +140,7 @@ namespace RenriNex.Remoting.Server
 					{
 						if (methodInfo.GetParameters()[index].ParameterType == typeof(Dictionary<string, string>) && arg != null && arg.GetType() == typeof(Dictionary<string, object>))
 						{
-							return ((Dictionary<string, object>)arg).ToDictionary(pair => pair.Key, pair => pair.Value.ToString());
+							return ((Dictionary<string, object>)arg).ToDictionary(pair => pair.Key, pair => pair.Value?.ToString());
 						}
 						if (methodInfo.GetParameters()[index].ParameterType.IsArray && arg != null && arg.GetType().IsArray)
 						{
