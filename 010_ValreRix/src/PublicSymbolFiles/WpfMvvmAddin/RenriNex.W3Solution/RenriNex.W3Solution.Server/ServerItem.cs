@@ -62,7 +62,7 @@ namespace RenriNex.Remoting.Server
 
         void ServerItem_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (properties.TryGetValue(e.PropertyName, out var pataData))
+            if (e.PropertyName != null && properties.TryGetValue(e.PropertyName, out var pataData))
             {
                 if (pataData.SupressPropertyChanged == 0)
                 {
@@ -99,6 +99,10 @@ namespace RenriNex.Remoting.Server
         {
             if (remoteProperties.ContainsKey(propName))
             {
+                if (!properties.ContainsKey(propName))
+                {
+                    properties.Add(propName, new PropertyData(this));
+                }
                 properties[propName].SupressPropertyChanged++;
 
 				object value = null;
