@@ -79,7 +79,7 @@ namespace RenriNex.Remoting.Server
         {
             if (this.frames.Count > 0)
             {
-                this.frames.First().Continue = false;
+                this.frames.Last().Continue = false;
             }
         }
 
@@ -190,9 +190,9 @@ namespace RenriNex.Remoting.Server
         {
             if (MessageQueue.current == this)
             {
-                while (this.frames.Count > 1)
+                foreach (var frame in this.frames.Take(this.frames.Count - 1))
                 {
-                    this.frames.Pop().Continue = false;
+                    frame.Continue = false;
                 }
             }
             else

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading;
 using RenriNex.Remoting.Server;
@@ -25,6 +26,30 @@ namespace ValreRix.Tests.Remoting
             queue.Invoke(() => reihenfolge.Add("zuletzt"));
 
             Assert.Equal(new[] { "innen", "außen", "zuletzt" }, reihenfolge);
+            queue.Shutdown();
+        }
+
+        [Fact]
+        public void AlleFramesSchließenLässtDenErstenFrameWeiterlaufen()
+        {
+            var queue = new MessageQueue();
+            queue.Run();
+            var geöffnet = new ManualResetEvent(false);
+            queue.BeginInvoke(() =>
+            {
+                queue.BeginInvoke(() =>
+                {
+                    queue.BeginInvoke(() => geöffnet.Set());
+                    queue.PushFrame();
+                });
+                queue.PushFrame();
+            });
+            Assert.True(geöffnet.WaitOne(TimeSpan.FromSeconds(5)));
+
+            queue.PopAllFrames();
+            var gelaufen = new ManualResetEvent(false);
+            queue.BeginInvoke(() => gelaufen.Set());
+            Assert.True(gelaufen.WaitOne(TimeSpan.FromSeconds(5)));
             queue.Shutdown();
         }
     }
