@@ -244,7 +244,18 @@ namespace RenriNex.Remoting.Server
                         this.receiveRequest = null;
                     }
 
-                    throw new SessionClosedException();
+                    receiveRequest.TrySetException(new SessionClosedException());
+                    return;
+                }
+
+                if (this.timer != null)
+                {
+                    this.timer.Dispose();
+                }
+
+                if (this.receiveRequest != null)
+                {
+                    this.receiveRequest.TrySetResult(null);
                 }
 
                 this.timer = new Timer(
@@ -252,9 +263,11 @@ namespace RenriNex.Remoting.Server
                     {
                         lock (this.sync)
                         {
-                            receiveRequest.SetResult(null);
-                            this.receiveRequest = null;
-                            this.StartTimerNextReceiveRequest();
+                            if (receiveRequest.TrySetResult(null) && this.receiveRequest == receiveRequest)
+                            {
+                                this.receiveRequest = null;
+                                this.StartTimerNextReceiveRequest();
+                            }
                         }
                     },
                     null,
