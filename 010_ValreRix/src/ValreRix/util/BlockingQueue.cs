@@ -28,7 +28,9 @@ namespace ValreRix {
         while (queue.Count == 0 && !isDisposed) {
           Monitor.Wait(queue);
         }
-        return queue.Count > 0 ? queue.Dequeue() : default(T);
+        T element = queue.Count > 0 ? queue.Dequeue() : default(T);
+        Monitor.PulseAll(queue);
+        return element;
       }
     }
 
