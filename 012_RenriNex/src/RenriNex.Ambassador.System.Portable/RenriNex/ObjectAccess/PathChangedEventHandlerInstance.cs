@@ -86,6 +86,11 @@ namespace RenriNex.ObjectAccess
             {
                 this.notifyCollectionChanged.CollectionChanged -= notifyCollectionChanged_CollectionChanged;
             }
+            foreach (PathChangedEventHandlerInstance item in this.restDeps)
+            {
+                item.Dispose();
+            }
+            this.restDeps.Clear();
         }
 
         void notifyCollectionChanged_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -206,6 +211,11 @@ namespace RenriNex.ObjectAccess
         public void Dispose()
         {
             this.instance.Dispose();
+            if (restDep != null)
+            {
+                restDep.Dispose();
+                restDep = null;
+            }
         }
     }
 }
