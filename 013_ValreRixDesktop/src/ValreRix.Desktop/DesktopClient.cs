@@ -201,7 +201,11 @@ namespace ValreRix.Desktop
 
         private void UpdateMySelf_CloseEvent(object sender, UpdateMySelf.ForceEventArgs e)
         {
-            this.TryShutdownModules(e.Force);
+            if (!this.TryShutdownModules(e.Force) && !e.Force)
+            {
+                return;
+            }
+
             Application.Current.Shutdown();
         }
 
