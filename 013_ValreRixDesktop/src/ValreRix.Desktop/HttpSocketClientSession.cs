@@ -99,7 +99,7 @@ namespace ValreRix.Desktop
             if (!isClosed && id != null && !isSending && messagesToSend.Count > 0)
             {
                 isSending = true;
-                HttpClientHelper.PostStringAsync(Http.DefaultClient, new Uri(url, "send/" + id), messagesToSend.Dequeue())
+                HttpClientHelper.PostStringAsync(Http.DefaultClient, new Uri(url, "send/" + id), messagesToSend.Peek())
                                 .ContinueWith(post =>
                                 {
                                     if (!isClosed)
@@ -112,11 +112,13 @@ namespace ValreRix.Desktop
                                             {
                                                 throw post.Exception;
                                             }
+                                            messagesToSend.Dequeue();
                                             isSending = false;
                                             ProcessQueue();
                                         }
                                         catch (AggregateException e) when (e.GetBaseException() is ConnectFailureException)
                                         {
+                                            isSending = false;
                                             IsOnline = false;
                                             TaskHelper.Delay(TimeSpan.FromSeconds(1))
                                                       .ContinueWith(delay => { ProcessQueue(); },
