@@ -102,7 +102,7 @@ namespace ValreRix.Desktop
                             taskCompletionSource.SetResult(false);
                         }
                     }
-                    catch (AggregateException e)
+                    catch (Exception e)
                     {
                         taskCompletionSource.SetException(e.GetBaseException());
                     }
