@@ -92,7 +92,7 @@ namespace RenriNex.Entities
 
 		public IEnumerator<TValue> GetEnumerator()
 		{
-			return keys.Select(key => this[key]).GetEnumerator();
+			return keys.Where(key => filter == null || filter(key)).Select(key => this[key]).GetEnumerator();
 		}
 
 		IEnumerator IEnumerable.GetEnumerator()
