@@ -44,8 +44,9 @@ namespace RenriNex.Entities
       {
          var subitemSrc = (ItemBase)PropInfo.GetValue(itemSrc, null);
          var subitemDst = (ItemBase)PropInfo.GetValue(itemDst, null);
-         PropInfo.DeclaringType.InvokeMember(PropName, BindingFlags.SetProperty | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance, null, itemDst, new object[] { mapping[subitemSrc] });
-         subitemDst.Delete();
+         PropInfo.DeclaringType.InvokeMember(PropName, BindingFlags.SetProperty | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance, null, itemDst, new object[] { subitemSrc == null ? null : mapping[subitemSrc] });
+         if (subitemDst != null)
+            subitemDst.Delete();
       }
 
       public string ColumnName
