@@ -92,15 +92,19 @@ namespace RenriNex.Entities
          schemaTable.Columns.Add(new DataColumn("TableName") { DataType = typeof(String), MaxLength = 50 });
          schemaTable.Columns.Add(new DataColumn("Schema") { DataType = typeof(String) });
          schemaTable.Columns.Add(new DataColumn("DeletedFields") { DataType = typeof(String) });
-         table.DataSet.Tables.Add(schemaTable);
+         if (!table.DataSet.Tables.Contains(schemaTableName))
+            table.DataSet.Tables.Add(schemaTable);
          table.Columns.Add(new DataColumn(attribute.ColumnName) { DataType = typeof(String), MaxLength = 2000 });
       }
 
       public override void CreateRelations(DataTable table)
       {
          var schemaTable = table.DataSet.Tables[schemaTableName];
-         schemaTable.Constraints.Add(new UniqueConstraint(schemaTable.Columns["id"], true));
-         schemaTable.Columns["id"].Unique = true;
+         if (schemaTable.PrimaryKey.Length == 0)
+         {
+            schemaTable.Constraints.Add(new UniqueConstraint(schemaTable.Columns["id"], true));
+            schemaTable.Columns["id"].Unique = true;
+         }
       }
       #endregion
    }
