@@ -174,6 +174,7 @@ namespace RenriNex.Entities
         {
             extension.InitFields();
             extension.Content = Content;
+            extension.CreateTable();
         }
     }
 }
