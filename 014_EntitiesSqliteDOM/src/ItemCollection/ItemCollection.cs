@@ -112,9 +112,9 @@ namespace RenriNex.Entities
 
         public bool Remove(T item)
         {
-            var list = collection.ToList();
+            var list = (overridden ?? collection).ToList();
             var index = list.IndexOf(item);
-            if (index < 0 || !collection.Remove(item))
+            if (!collection.Remove(item))
             {
                 return false;
             }
