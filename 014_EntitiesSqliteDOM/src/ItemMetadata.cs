@@ -186,8 +186,12 @@ namespace RenriNex.Entities
 			            {
 				            foreignKey = string.Format(
 					            "FK_{0}_{1}",
-					            table.TableName.Substring(0, 3) + table.TableName.Substring(3 + (foreignKey.Length - 21)),
+					            table.TableName.Substring(0, Math.Min(3, table.TableName.Length)) + table.TableName.Substring(Math.Min(table.TableName.Length, 3 + (foreignKey.Length - 21))),
 					            otherTableName);
+			            }
+			            if (table.Constraints.Contains(foreignKey) || table.DataSet.Relations.Contains(foreignKey))
+			            {
+				            foreignKey = foreignKey + "_" + prop.PropertyInfo.Name;
 			            }
 			            var fc = new ForeignKeyConstraint(
 				            foreignKey,
