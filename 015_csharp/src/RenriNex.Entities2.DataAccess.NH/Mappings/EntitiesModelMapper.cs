@@ -45,6 +45,7 @@ namespace RenriNex.Entities
                 return 
                     member is ColumnMemberDescription || 
                     member is ConvertedColumnMemberDescription ||
+                    member is ContextConvertedColumnMemberDescription ||
                     member is ExtensionMemberDescription ||
                     member is BlobMemberDescription;
             });
