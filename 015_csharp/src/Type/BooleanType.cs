@@ -50,7 +50,7 @@ namespace RenriNex.Entities
 
         public object DeepCopy(object value)
         {
-            if (value == null) return 0;
+            if (value == null) return null;
             return value;
         }
 
