@@ -199,6 +199,7 @@ namespace RenriNex.Entities
 			}
 			
 			session = sessionFactory.OpenSession(new SessionLocalInterceptor(this));
+			session.FlushMode = FlushMode.Never;
 			sessionImplementor = session.GetSessionImplementation();
 			persistenceContext = sessionImplementor.PersistenceContext;
 			
@@ -244,6 +245,7 @@ namespace RenriNex.Entities
 			}
 			session.Close();
 			session = sessionFactory.OpenSession(new SessionLocalInterceptor(this));
+			session.FlushMode = FlushMode.Never;
 			foreach (var entity in entities)
 			{
 				session.Update(entity);
