@@ -4,12 +4,19 @@ namespace System
     {
         public static EventHandler<T> From<T>(Action<EventHandler<T>> removeHandler, EventHandler<T> handler) where T : EventArgs
         {
-            var wr = new WeakReference(handler);
+            var wr = handler.Target == null ? null : new WeakReference(handler.Target);
+            var staticHandler = handler.Target == null ? handler : null;
+            var method = handler.Method;
             EventHandler<T> weakHandler = null;
             weakHandler = (sender, e) =>
             {
-                if (wr.Target is EventHandler<T> evh)
+                if (staticHandler != null)
                 {
+                    staticHandler(sender, e);
+                }
+                else if (wr.Target is object subscriber)
+                {
+                    var evh = (EventHandler<T>)Delegate.CreateDelegate(typeof(EventHandler<T>), subscriber, method);
                     evh(sender, e);
                 }
                 else
