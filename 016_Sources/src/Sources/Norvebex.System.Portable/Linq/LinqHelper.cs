@@ -27,6 +27,7 @@ namespace System.Linq
                 else if (!Equals(targetItem, null) && Equals(sourceItem, null))
                 {
                     onDelete(targetItem);
+                    result.Remove(targetItem);
                 }
                 else if (Equals(targetItem, null) && !Equals(sourceItem, null))
                 {
