@@ -52,6 +52,10 @@ namespace ValreRix.Service
             while (!exit)
             {
                 string Text = Console.ReadLine();
+                if (Text == null)
+                {
+                    Thread.Sleep(Timeout.Infinite);
+                }
                 if (Text == "exit")
                 {
                     exit = true;
