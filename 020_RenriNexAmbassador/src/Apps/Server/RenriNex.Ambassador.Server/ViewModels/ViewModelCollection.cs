@@ -102,7 +102,7 @@ namespace RenriNex.ViewModels
 
             if (eCollection.Action == NotifyCollectionChangedAction.Remove && eCollection.OldItems.Count == 1)
             {
-                if (this.cache != null)
+                if (this.cache != null && this.cache.ContainsKey(eCollection.OldItems[0]))
                 {
                     object item = this.cache[eCollection.OldItems[0]];
                     item.As<IDisposable>(disp => disp.Dispose());
@@ -116,10 +116,15 @@ namespace RenriNex.ViewModels
             {
                 if (this.cache != null)
                 {
-                    object item = this.Create(eCollection.NewItems[0]);
-                    e = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, eCollection.NewStartingIndex);
-                    this.cache.Add(eCollection.NewItems[0], item);
-                    this.cacheList.Insert(eCollection.NewStartingIndex, item);
+                    List<object> queried = this.query(this.enumerable).Cast<object>().ToList();
+                    int index = queried.IndexOf(eCollection.NewItems[0]);
+                    if (index >= 0 && queried.Count == this.cacheList.Count + 1)
+                    {
+                        object item = this.Create(eCollection.NewItems[0]);
+                        e = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, index);
+                        this.cache.Add(eCollection.NewItems[0], item);
+                        this.cacheList.Insert(index, item);
+                    }
                 }
             }
 
