@@ -256,7 +256,7 @@ namespace RenriNex.ViewModels.Lookup
                 return false;
             }
             string textValue = this.state.TempItem.GetPropertyValue<string>(this.propertyNameBox);
-            string value = candidate.GetPropertyValue<string>(this.propertyNameBox);
+            string value = candidate.GetPropertyValue<string>(this.propertyNameBox) ?? String.Empty;
             if (textValue.Length > 1)
             {
                 if (!value.ToLower().Contains(textValue.ToLower()))
