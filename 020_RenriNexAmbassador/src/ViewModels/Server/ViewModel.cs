@@ -184,6 +184,10 @@ namespace RenriNex.ViewModels
 		
 		public object Create(object value)
 		{
+			if (value is string)
+			{
+				return value;
+			}
 			if (value is IEnumerable)
 			{
 				return new ViewModelCollection(this, (IEnumerable)value);
