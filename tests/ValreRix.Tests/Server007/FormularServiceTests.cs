@@ -25,7 +25,7 @@ namespace ValreRix.Tests.Server007
         // what the server's configuration service (003) hands the FormularService: the tenant's database
         public FileSystemService FileSystemService { get; } = new FileSystemService();
         public IBackupService BackupService => null;
-        // an RLP install: the first commit's pupil rules (Einschulung, IsAusländer, ...) are RLP's, and SyreRixInvis(RLP) hides the latter from the forms
+        // an RLP install: the pupil rules (Einschulung, IsAusländer, ...) are RLP's, and SyreRixInvis(RLP) hides the latter from the forms
         public ItemPersistenceServiceFactory<BasisItemContext> CreatePersistenceServiceFactory(int? mandantId = null)
         {
             using (var reader = new StreamReader(FileSystemService.StammdatenFile))

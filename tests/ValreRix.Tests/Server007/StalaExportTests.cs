@@ -20,7 +20,7 @@ namespace ValreRix.Tests.Server007
             this.db = db;
         }
 
-        // an RLP install: the first commit's Einschulung (read for Schulbogen II) is written for RLP only
+        // an RLP install: Einschulung (read for Schulbogen II) is written for RLP only
         private ItemPersistenceServiceFactory<BasisItemContext> CreatePersistenceServiceFactory()
         {
             using (var reader = new StreamReader(new FileSystemService().StammdatenFile))
