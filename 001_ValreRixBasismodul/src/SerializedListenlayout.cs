@@ -66,7 +66,7 @@ namespace RenriNex.ValreRix.Basismodul
             {
                 // Versionsprüfung.
                 int version = XmlHelper.Deserialize<FormatIndependentListenlayout>(Xml).Version;
-                if (version > 4)
+                if (version > Listenlayout.CurrentVersion)
                     throw new VersionException();
 
                 // Migration von Version 0 nach Version 1.

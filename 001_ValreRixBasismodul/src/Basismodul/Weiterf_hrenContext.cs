@@ -88,24 +88,24 @@ namespace RenriNex.ValreRix.Basismodul
 					Klasse k = schuelerBewegung.Klasse;
 					if (k != null)
 					{
-						if (k.Stufe < 4)
+						if (k.Stufe < Klassenstufe.Max)
 						{
 							SchülerBewegung neueSchuelerBewegung = (SchülerBewegung)schuelerBewegung.CreateFolgendeBewegung();
-							Klasse newClasse = klassen.First
+							Klasse neueKlasse = klassen.First
 							(
 								firstKlasse =>
 									firstKlasse.Schuljahr == neueSchuelerBewegung.Schuljahr
 									&& firstKlasse.Parallelkennung == k.Parallelkennung
 									&& firstKlasse.Stufe == k.Stufe + 1
 							);
-							neueSchuelerBewegung.Klasse = newClasse;
+							neueSchuelerBewegung.Klasse = neueKlasse;
 							neueSchuelerBewegung.NichtVersetzt = null;
 
 							Schullaufbahn secondSchullaufbahn = context.Create<Schullaufbahn>();
 							secondSchullaufbahn.Schüler = s;
 							secondSchullaufbahn.Schuljahr = neueSchuelerBewegung.Schuljahr;
-							secondSchullaufbahn.Klassenstufe = newClasse.Stufe;
-							secondSchullaufbahn.Parallelkennung = newClasse.Parallelkennung;
+							secondSchullaufbahn.Klassenstufe = neueKlasse.Stufe;
+							secondSchullaufbahn.Parallelkennung = neueKlasse.Parallelkennung;
 
 							int? maxSBJ2 = s.Schullaufbahns.Max(l => l.Schulbesuchsjahr);
 							if (maxSBJ2.HasValue)
@@ -119,7 +119,7 @@ namespace RenriNex.ValreRix.Basismodul
 							UpdateEintrittHiesigeSchule(neueSchuelerBewegung);
 						}
 					}
-					else if (schuelerBewegung.Klassenstufe != 4)
+					else if (schuelerBewegung.Klassenstufe != Klassenstufe.Max)
 					{
 						SchülerBewegung neueSchuelerBewegung = (SchülerBewegung)schuelerBewegung.CreateFolgendeBewegung();
 						neueSchuelerBewegung.Klassenstufe = schuelerBewegung.Klassenstufe + 1;
@@ -159,7 +159,7 @@ namespace RenriNex.ValreRix.Basismodul
 
 		private static void UpdateEintrittHiesigeSchule(SchülerBewegung bewegung)
 		{
-			if (bewegung.Klassenstufe == 1)
+			if (bewegung.Klassenstufe == Klassenstufe.Eins)
 			{
 				if (!bewegung.Schüler.EintrittHiesigeSchule.HasValue)
 				{
@@ -172,11 +172,11 @@ namespace RenriNex.ValreRix.Basismodul
 		{
 			using (ItemContextTransaction<BasisItemContext> tx = context.BeginTransaction(System.Data.IsolationLevel.ReadCommitted))
 			{
-				int? lfS = context.Schule.LaufendesSchuljahr;
+				int? laufendesSchuljahr = context.Schule.LaufendesSchuljahr;
 				return
-					!BasisItemContextTransaction.Query<SchülerBewegung>(tx).Where(bew => bew.Schuljahr == lfS && bew.Schüler.SchülerBewegungen.Count() == 1).Any()
-					&& !BasisItemContextTransaction.Query<LehrerBewegung>(tx).Where(bew => bew.Schuljahr == lfS && bew.Lehrer.LehrerBewegungen.Count() == 1).Any()
-					&& !BasisItemContextTransaction.Query<VerwaltungsmitarbeiterBewegung>(tx).Where(bew => bew.Schuljahr == lfS && bew.Verwaltungsmitarbeiter.VerwaltungsmitarbeiterBewegungen.Count() == 1).Any();
+					!BasisItemContextTransaction.Query<SchülerBewegung>(tx).Where(bew => bew.Schuljahr == laufendesSchuljahr && bew.Schüler.SchülerBewegungen.Count() == 1).Any()
+					&& !BasisItemContextTransaction.Query<LehrerBewegung>(tx).Where(bew => bew.Schuljahr == laufendesSchuljahr && bew.Lehrer.LehrerBewegungen.Count() == 1).Any()
+					&& !BasisItemContextTransaction.Query<VerwaltungsmitarbeiterBewegung>(tx).Where(bew => bew.Schuljahr == laufendesSchuljahr && bew.Verwaltungsmitarbeiter.VerwaltungsmitarbeiterBewegungen.Count() == 1).Any();
 			}
 		}
 
@@ -211,7 +211,7 @@ namespace RenriNex.ValreRix.Basismodul
 			switch (context.Bundesland)
 			{
 				case Bundesland.MV:
-					return context.Stammdaten["Erfolg"].Einträge.Where(e => e.Id != "2" || (klassenstufe <= 2));
+					return context.Stammdaten["Erfolg"].Einträge.Where(e => e.Id != "2" || (klassenstufe <= Klassenstufe.Zwei));
 				case Bundesland.RLP:
 					List<StammdatenEintrag> candidates = new List<StammdatenEintrag>(context.Stammdaten["Erfolg"].Einträge);
 					candidates.RemoveAll(eintrag => eintrag.Id != "5" && eintrag.Id != "6");

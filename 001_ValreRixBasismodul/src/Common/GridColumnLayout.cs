@@ -20,8 +20,8 @@ namespace RenriNex.ValreRix.Basismodul
 		[XmlAttribute]
 		public double ActualWidthM
 		{
-			get { return this.ActualWidth / 96 * 25.4; }
-			set { this.ActualWidth = value * 96 / 25.4; }
+			get { return this.ActualWidth / Listenlayout.PixelPerInch * Listenlayout.MmPerInch; }
+			set { this.ActualWidth = value * Listenlayout.PixelPerInch / Listenlayout.MmPerInch; }
 		}
 
 		[XmlIgnore]

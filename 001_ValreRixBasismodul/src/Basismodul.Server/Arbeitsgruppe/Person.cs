@@ -457,9 +457,9 @@ namespace RenriNex.ValreRix.Basismodul
             if (Name == null && other.Name == null) return 0;
             if (Name == null) return -1;
 
-            int nameCompar = Name.CompareTo(other.Name);
+            int nameComparison = Name.CompareTo(other.Name);
 
-            if (nameCompar != 0) return nameCompar;
+            if (nameComparison != 0) return nameComparison;
 
             if (Vorname == null && other.Vorname == null) return 0;
             if (Vorname == null) return -1;

@@ -89,21 +89,21 @@ namespace RenriNex.ValreRix.Basismodul
 
                 if (typeof (IItemCollection).IsAssignableFrom(m.Type))
                 {
-                    var iteDest = itemDest[m.Name] as IItemCollection;
+                    var collectionDest = itemDest[m.Name] as IItemCollection;
 
-                    if (iteDest == null)
+                    if (collectionDest == null)
                         continue;
 
-                    var iteSource = itemSource[m.Name] as IItemCollection;
+                    var collectionSource = itemSource[m.Name] as IItemCollection;
 
-                    if (iteDest == null || iteSource == null)
+                    if (collectionDest == null || collectionSource == null)
                         continue;
 
 
-                    foreach (BasisItem si in iteSource)
+                    foreach (BasisItem si in collectionSource)
                     {
-                        var di = (BasisItem) iteDest.Context.Create(iteDest.Type.Type);
-                        iteDest.Add(di);
+                        var di = (BasisItem) collectionDest.Context.Create(collectionDest.Type.Type);
+                        collectionDest.Add(di);
                         DeepCopy(si, di);
                     }
                 }

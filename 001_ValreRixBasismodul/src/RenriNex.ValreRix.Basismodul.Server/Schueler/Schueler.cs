@@ -1131,7 +1131,7 @@ namespace RenriNex.ValreRix.Basismodul {
             get {
                 switch (Context.Bundesland) {
                     case Bundesland.RLP: {
-                        if (IsNichtVersetzt((Klassenstufe)1, Context.Schule.LaufendesSchuljahr.Value) || IsZurückgetreten((Klassenstufe)1, Context.Schule.LaufendesSchuljahr.Value)) {
+                        if (IsNichtVersetzt(Klassenstufe.Eins, Context.Schule.LaufendesSchuljahr.Value) || IsZurückgetreten(Klassenstufe.Eins, Context.Schule.LaufendesSchuljahr.Value)) {
                             return Einschulung.Wiederholt;
                         }
                         if (Schülertyp == null) {

@@ -64,7 +64,7 @@ namespace RenriNex.ValreRix.Basismodul
             int end = (zeitraum.End.Month - 1) * 31 + zeitraum.End.Day - 1;
             for (int i = start; i <= end; i++)
             {
-                if (anzahl[i] != '\u00FF')
+                if (anzahl[i] != ZeitraumMahlzeitenausgabe.LEER)
                 {
                     return true;
                 }
@@ -83,20 +83,20 @@ namespace RenriNex.ValreRix.Basismodul
                 return 0;
             }
             int start = (startDatum.Month - 1) * 31 + startDatum.Day - 1;
-            if (anzahl[start] == '\u00FF')
+            if (anzahl[start] == ZeitraumMahlzeitenausgabe.LEER)
             {
                 return 0;
             }
-            if (anzahl[start] == '\u00C9')
+            if (anzahl[start] == ZeitraumMahlzeitenausgabe.ZEITRAUM)
             {
-                if (start > 0 && anzahl[start - 1] == '\u00C9')
+                if (start > 0 && anzahl[start - 1] == ZeitraumMahlzeitenausgabe.ZEITRAUM)
                 {
                     throw new ArgumentException("Datum liegt Mitten in einem Zeitraum");
                 }
                 int result = 1;
                 for (int i = start; i < 372; i++)
                 {
-                    if (anzahl[i] != '\u00C9')
+                    if (anzahl[i] != ZeitraumMahlzeitenausgabe.ZEITRAUM)
                     {
                         break;
                     }
@@ -119,7 +119,7 @@ namespace RenriNex.ValreRix.Basismodul
                 if (zeitraum.Taggleich)
                 {
                     char c = Anzahl[(zeitraum.Start.Month - 1) * 31 + zeitraum.Start.Day - 1];
-                    if (c == '\u00FF' || c == '\u00C9')
+                    if (c == ZeitraumMahlzeitenausgabe.LEER || c == ZeitraumMahlzeitenausgabe.ZEITRAUM)
                     {
                         return null;
                     }
@@ -135,7 +135,7 @@ namespace RenriNex.ValreRix.Basismodul
                     int sum = 0;
                     for (int i = start; i <= end; i++)
                     {
-                        if (Anzahl[i] != '\u00FF' && Anzahl[i] != '\u00C9')
+                        if (Anzahl[i] != ZeitraumMahlzeitenausgabe.LEER && Anzahl[i] != ZeitraumMahlzeitenausgabe.ZEITRAUM)
                         {
                             sum += Anzahl[i];
                             all = true;

@@ -128,7 +128,7 @@ namespace RenriNex.ValreRix.Basismodul {
 						return
 							(from k
 							in this.klassen
-							where k.Stufe == Klassenstufe.Bewerber || k.Stufe < 4
+							where k.Stufe == Klassenstufe.Bewerber || k.Stufe < Klassenstufe.Max
 							orderby k.Bezeichnung
 							select k).ToArray();
 					case LLSQuelle.Aktuell:
@@ -228,49 +228,49 @@ namespace RenriNex.ValreRix.Basismodul {
 
 				string sbVorname = String.Empty;
 				string sbNachname = String.Empty;
-				string sbStrase = String.Empty;
+				string sbStrasse = String.Empty;
 				string sbPLZ = String.Empty;
 				string sbOrt = String.Empty;
                 string sbTelefon = String.Empty;
 				if (schüler.Mutter != null && schüler.IsMutterZahlungspflichtig == true) {
 					sbVorname = schüler.Mutter.Vorname;
 					sbNachname = schüler.Mutter.Name;
-					sbStrase = schüler.Mutter.Adresse.Strasse;
+					sbStrasse = schüler.Mutter.Adresse.Strasse;
 					sbPLZ = schüler.Mutter.Adresse.PLZ;
 					sbOrt = schüler.Mutter.Adresse.Ort;
                     sbTelefon = schüler.Mutter.Telefonnummern;
 				} else if (schüler.Vater != null && schüler.IsVaterZahlungspflichtig == true) {
 					sbVorname = schüler.Vater.Vorname;
 					sbNachname = schüler.Vater.Name;
-					sbStrase = schüler.Vater.Adresse.Strasse;
+					sbStrasse = schüler.Vater.Adresse.Strasse;
 					sbPLZ = schüler.Vater.Adresse.PLZ;
 					sbOrt = schüler.Vater.Adresse.Ort;
                     sbTelefon = schüler.Vater.Telefonnummern;
                 } else if (schüler.Sonstige != null && schüler.IsSonstigeZahlungspflichtig == true) {
 					sbVorname = schüler.Sonstige.Vorname;
 					sbNachname = schüler.Sonstige.Name;
-					sbStrase = schüler.Sonstige.Adresse.Strasse;
+					sbStrasse = schüler.Sonstige.Adresse.Strasse;
 					sbPLZ = schüler.Sonstige.Adresse.PLZ;
 					sbOrt = schüler.Sonstige.Adresse.Ort;
                     sbTelefon = schüler.Sonstige.Telefonnummern;
                 } else if (schüler.Mutter != null && schüler.IsMutterErziehungsberechtigt == true) {
 					sbVorname = schüler.Mutter.Vorname;
 					sbNachname = schüler.Mutter.Name;
-					sbStrase = schüler.Mutter.Adresse.Strasse;
+					sbStrasse = schüler.Mutter.Adresse.Strasse;
 					sbPLZ = schüler.Mutter.Adresse.PLZ;
 					sbOrt = schüler.Mutter.Adresse.Ort;
                     sbTelefon = schüler.Mutter.Telefonnummern;
                 } else if (schüler.Vater != null && schüler.IsVaterErziehungsberechtigt == true) {
 					sbVorname = schüler.Vater.Vorname;
 					sbNachname = schüler.Vater.Name;
-					sbStrase = schüler.Vater.Adresse.Strasse;
+					sbStrasse = schüler.Vater.Adresse.Strasse;
 					sbPLZ = schüler.Vater.Adresse.PLZ;
 					sbOrt = schüler.Vater.Adresse.Ort;
                     sbTelefon = schüler.Vater.Telefonnummern;
                 } else if (schüler.Sonstige != null && schüler.IsSonstigeErziehungsberechtigt == true) {
 					sbVorname = schüler.Sonstige.Vorname;
 					sbNachname = schüler.Sonstige.Name;
-					sbStrase = schüler.Sonstige.Adresse.Strasse;
+					sbStrasse = schüler.Sonstige.Adresse.Strasse;
 					sbPLZ = schüler.Sonstige.Adresse.PLZ;
 					sbOrt = schüler.Sonstige.Adresse.Ort;
                     sbTelefon = schüler.Sonstige.Telefonnummern;
@@ -326,7 +326,7 @@ namespace RenriNex.ValreRix.Basismodul {
 							"j" :
 						column == "Vorname_SB" ? sbVorname :
 						column == "Nachname_SB" ? sbNachname :
-						column == "Strasse_SB" ? sbStrase :
+						column == "Strasse_SB" ? sbStrasse :
 						column == "PLZ_SB" ? sbPLZ :
 						column == "Wohnort_SB" ? sbOrt :
                         column == "Telefon_SB" ? sbTelefon :
@@ -420,11 +420,11 @@ namespace RenriNex.ValreRix.Basismodul {
 		}
 
 		public override bool Equals(object obj) {
-			LLSKlassenbezeichnung _obj = obj as LLSKlassenbezeichnung;
-			if (_obj == null) {
+			LLSKlassenbezeichnung other = obj as LLSKlassenbezeichnung;
+			if (other == null) {
 				return false;
 			}
-			return this.klassenstufe == _obj.Klassenstufe && this.kennung == _obj.Kennung;
+			return this.klassenstufe == other.Klassenstufe && this.kennung == other.Kennung;
 		}
 
 		public override int GetHashCode() {

@@ -14,7 +14,7 @@ namespace RenriNex.ValreRix.Basismodul
     {
         #region Statics
 
-        private const string UserAgentSting = "Mozilla/5.0 (Windows; U; Windows NT 5.1; de-DE; rv:1.9.1) Gecko/20090624 Firefox/3.5 (.NET CLR 3.5.30729)";
+        private const string UserAgentString = "Mozilla/5.0 (Windows; U; Windows NT 5.1; de-DE; rv:1.9.1) Gecko/20090624 Firefox/3.5 (.NET CLR 3.5.30729)";
         // Als Umlaute werden fehlerhafterweise UTF-8-Texte geliefert - das stimmt aber nicht.
         // Mit einem ISO-8859-1-Parser kommen die Daten aber sauber an.
         private const string UrlDasÖrtliche = "http://www.dasoertliche.de/Controller?form_name=search_inv&ph=";
@@ -190,7 +190,7 @@ namespace RenriNex.ValreRix.Basismodul
                 req.Method = "GET";
                 var cookies = new CookieContainer();
                 req.CookieContainer = cookies;
-                req.UserAgent = UserAgentSting;
+                req.UserAgent = UserAgentString;
 
                 var resp = (HttpWebResponse)req.GetResponse();
                 var stream = resp.GetResponseStream();

@@ -92,7 +92,7 @@ namespace RenriNex.ValreRix.Basismodul
         public static Listenlayout LoadFromString(string xml)
         {
             int version = XmlHelper.Deserialize<FormatIndependentListenlayout>(xml).Version;
-            if (version > 4)
+            if (version > Listenlayout.CurrentVersion)
                 throw new VersionException();
             if (version == 0)
                 xml = Listenlayout0To1.Convert(xml);
