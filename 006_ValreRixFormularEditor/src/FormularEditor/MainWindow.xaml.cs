@@ -452,8 +452,8 @@ namespace ValreRix.FormularEditor
         {
             var subDocument = richEditControl1.Document.Selection.BeginUpdateDocument();
             subDocument.Delete(richEditControl1.Document.Selection);
-            var feild = subDocument.Fields.Create(richEditControl1.Document.CaretPosition, "MERGEFIELD " + expression);
-            feild.Update();
+            var field = subDocument.Fields.Create(richEditControl1.Document.CaretPosition, "MERGEFIELD " + expression);
+            field.Update();
             richEditControl1.Document.Selection.EndUpdateDocument(subDocument);
 
             this.richEditControl1.Focus();

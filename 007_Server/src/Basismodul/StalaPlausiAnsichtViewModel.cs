@@ -110,13 +110,13 @@ namespace RenriNex.ValreRix.Basismodul
                     {
                         if (lehrer.PreviousBewegung != null)
                         {
-                            MitarbeiterBewegung bewe = lehrer.PreviousBewegung;
+                            MitarbeiterBewegung bewegung = lehrer.PreviousBewegung;
                             if (
-                                bewe.AnwesendMo == false &&
-                                bewe.AnwesendDi == false &&
-                                bewe.AnwesendMi == false &&
-                                bewe.AnwesendDo == false &&
-                                bewe.AnwesendFr == false)
+                                bewegung.AnwesendMo == false &&
+                                bewegung.AnwesendDi == false &&
+                                bewegung.AnwesendMi == false &&
+                                bewegung.AnwesendDo == false &&
+                                bewegung.AnwesendFr == false)
                             {
                                 lehrerfehler.Add(new AnwesendPlausiFehlerViewModel(this, lehrer));
                             }
@@ -125,30 +125,30 @@ namespace RenriNex.ValreRix.Basismodul
                                 from a in ((MitarbeiterBewegung)lehrer.StalaBewegung).Abwesenheiten
                                 where a.IsImZeitraum(lehrer.AktiverStatistikzeitraum.ZeitraumAbwesenheiten)
                                 select a;
-                            foreach (var abwezeit in abwZeitraumList)
+                            foreach (var abwesenheit in abwZeitraumList)
                             {
-                                if (abwezeit.Grund == null)
+                                if (abwesenheit.Grund == null)
                                 {
-                                    lehrerfehler.Add(new AbwesenheitPlausiFehlerViewModel(this, lehrer, abwezeit,
+                                    lehrerfehler.Add(new AbwesenheitPlausiFehlerViewModel(this, lehrer, abwesenheit,
                                         $"Für einen Abwesenheitszeitraum ist kein Grund angegeben"));
                                 }
-                                if (abwezeit.VonDatum != null && abwezeit.BisDatum != null && abwezeit.BisDatum < abwezeit.VonDatum)
+                                if (abwesenheit.VonDatum != null && abwesenheit.BisDatum != null && abwesenheit.BisDatum < abwesenheit.VonDatum)
                                 {
-                                    lehrerfehler.Add(new AbwesenheitPlausiFehlerViewModel(this, lehrer, abwezeit,
+                                    lehrerfehler.Add(new AbwesenheitPlausiFehlerViewModel(this, lehrer, abwesenheit,
                                         $"In einem Abwesenheitszeitraum liegt das Startdatum vor dem Enddatum"));
                                 }
                                 if (
-                                    abwezeit.VonDatum.HasValue &&
-                                    (abwezeit.VonDatum.Value.Year < 2000 || abwezeit.VonDatum.Value.Year > 2050))
+                                    abwesenheit.VonDatum.HasValue &&
+                                    (abwesenheit.VonDatum.Value.Year < 2000 || abwesenheit.VonDatum.Value.Year > 2050))
                                 {
-                                    lehrerfehler.Add(new AbwesenheitPlausiFehlerViewModel(this, lehrer, abwezeit,
+                                    lehrerfehler.Add(new AbwesenheitPlausiFehlerViewModel(this, lehrer, abwesenheit,
                                         $"Das Jahr des Startdatums liegt nicht zwischen 2000 und 2050"));
                                 }
                                 if (
-                                    abwezeit.BisDatum.HasValue &&
-                                    (abwezeit.BisDatum.Value.Year < 2000 || abwezeit.BisDatum.Value.Year > 2050))
+                                    abwesenheit.BisDatum.HasValue &&
+                                    (abwesenheit.BisDatum.Value.Year < 2000 || abwesenheit.BisDatum.Value.Year > 2050))
                                 {
-                                    lehrerfehler.Add(new AbwesenheitPlausiFehlerViewModel(this, lehrer, abwezeit,
+                                    lehrerfehler.Add(new AbwesenheitPlausiFehlerViewModel(this, lehrer, abwesenheit,
                                         $"Das Jahr des Enddatums liegt nicht zwischen 2000 und 2050"));
                                 }
                             }

@@ -37,7 +37,7 @@ namespace RenriNex.ValreRix.Basismodul
 						log.Info("Choosen mandant: " + mandant.Schulname + ", " + mandant.Schulname2);
 						ThreadContext.Properties["Mandant"] = mandant.Schulname + ", " + mandant.Schulname2;
 						userSessionState.HasChosenMandant = true;
-						userSessionState.MandantId = (int) mandant.Id;
+						userSessionState.MandantId = mandant.Id;
 						Resolve<INavigationService>().BrowseTo(Resolve<RedirectionArgs>().Target);
 				    }
 					else
@@ -50,7 +50,7 @@ namespace RenriNex.ValreRix.Basismodul
 								log.Info("Choosen mandant: " + mandant.Schulname + ", " + mandant.Schulname2);
 								ThreadContext.Properties["Mandant"] = mandant.Schulname + ", " + mandant.Schulname2;
 								userSessionState.HasChosenMandant = true;
-								userSessionState.MandantId = (int) mandant.Id;
+								userSessionState.MandantId = mandant.Id;
 								Resolve<INavigationService>().BrowseTo(Resolve<RedirectionArgs>().Target);
 							}
 							else

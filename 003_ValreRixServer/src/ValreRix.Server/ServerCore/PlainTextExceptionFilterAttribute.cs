@@ -15,7 +15,7 @@ namespace ValreRix.ServerCore {
             context.Result = new ContentResult {
                 Content = context.Exception.Message,
                 ContentType = "text/plain; charset=utf-8",
-                StatusCode = 500
+                StatusCode = (int)System.Net.HttpStatusCode.InternalServerError
             };
             context.ExceptionHandled = true;
         }

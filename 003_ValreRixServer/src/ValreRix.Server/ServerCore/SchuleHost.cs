@@ -156,8 +156,8 @@ namespace ValreRix.ServerCore {
 
                     var fileExtensionContentTypeProvider = new FileExtensionContentTypeProvider();
 
-                    fileExtensionContentTypeProvider.Mappings[".exe"] = "application/octect-stream";
-                    fileExtensionContentTypeProvider.Mappings[".dll"] = "application/octect-stream";
+                    fileExtensionContentTypeProvider.Mappings[".exe"] = "application/octet-stream";
+                    fileExtensionContentTypeProvider.Mappings[".dll"] = "application/octet-stream";
 
                     app.UseStaticFiles(new StaticFileOptions {
                         ContentTypeProvider = fileExtensionContentTypeProvider,

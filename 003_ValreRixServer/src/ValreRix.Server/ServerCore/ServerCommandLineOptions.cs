@@ -5,7 +5,6 @@ using RenriNex.ValreRix.Basismodul;
 namespace ValreRix.ServerCore {
     /// <summary>
     /// Optionen der Befehlszeile des Servers (z.B. /UserName=admin /Password=… für eine automatische Anmeldung beim Entwickeln).
-    /// IFormularOptions (007) kommt hinzu, sobald dieser Teil übersetzt wird.
     /// </summary>
     [CommandLineManager]
     public class ServerCommandLineOptions : IRemoteOptions, IFormularOptions, IAutoUpdateCommandLineOptions {

@@ -21,17 +21,17 @@ namespace RenriNex.ValreRix.Basismodul
                 var contentRegion = contentDoc.Regions.FirstOrDefault(b => b.Name == region.Name);
                 if (contentRegion?.InnerRange.Length > 0)
                 {
-                    var temdDocument = region.Range.BeginUpdateDocument();
-                    temdDocument.Delete(region.Range);
-                    region.InnerRange = temdDocument.InsertDocumentContent(region.Range.Start, contentRegion.InnerRange);
-                    region.Range.EndUpdateDocument(temdDocument);
+                    var rangeDocument = region.Range.BeginUpdateDocument();
+                    rangeDocument.Delete(region.Range);
+                    region.InnerRange = rangeDocument.InsertDocumentContent(region.Range.Start, contentRegion.InnerRange);
+                    region.Range.EndUpdateDocument(rangeDocument);
                 }
                 else
                 {
-                    var temdDocument = region.Range.BeginUpdateDocument();
-                    temdDocument.Delete(region.EndRange);
-                    temdDocument.Delete(region.BeginRange);
-                    region.Range.EndUpdateDocument(temdDocument);
+                    var rangeDocument = region.Range.BeginUpdateDocument();
+                    rangeDocument.Delete(region.EndRange);
+                    rangeDocument.Delete(region.BeginRange);
+                    region.Range.EndUpdateDocument(rangeDocument);
                 }
             }
 

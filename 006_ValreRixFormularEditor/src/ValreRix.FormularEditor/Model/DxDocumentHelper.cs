@@ -14,14 +14,14 @@ namespace RenriNex.ValreRix.Basismodul
                     {
                         var doc2 = item.BeginUpdateHeader(type);
                         action(doc2);
-                        item.EndUpdateHeader((SubDocument)doc2);
+                        item.EndUpdateHeader(doc2);
                     }
 
                     if (item.HasFooter(type))
                     {
                         var doc2 = item.BeginUpdateFooter(type);
                         action(doc2);
-                        item.EndUpdateFooter((SubDocument)doc2);
+                        item.EndUpdateFooter(doc2);
                     }
                 }
             }

@@ -96,9 +96,9 @@ namespace RenriNex.ValreRix.Basismodul
 
         private static DxTemplateRegion[] FindRegions(this SubDocument doc)
         {
-            Regex regexBegin = new Regex(@"\%Begin ((?:\w|\d)+)\%(?:\r\n|\n)?");
+            Regex regexBeginLine = new Regex(@"\%Begin ((?:\w|\d)+)\%(?:\r\n|\n)?");
             
-            return doc.FindAll(regexBegin)
+            return doc.FindAll(regexBeginLine)
                 .Select(range =>
                 {
                     var rangeDoc = range.BeginUpdateDocument();

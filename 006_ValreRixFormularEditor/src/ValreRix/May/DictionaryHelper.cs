@@ -28,7 +28,7 @@ namespace System
                     var itemValueString = dict[safeKey];
                     if (itemValueString != null)
                     {
-                        property.SetValue(obj, ConverValueFromString(itemValueString, property.PropertyType));
+                        property.SetValue(obj, ConvertValueFromString(itemValueString, property.PropertyType));
                     }
                     
                 }
@@ -73,7 +73,7 @@ namespace System
         }
 
 
-        private static object ConverValueFromString(string s, Type type)
+        private static object ConvertValueFromString(string s, Type type)
         {
             if(type == typeof(string))
             {

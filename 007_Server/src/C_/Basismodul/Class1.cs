@@ -26,7 +26,7 @@ namespace RenriNex.ValreRix.Basismodul
                 propertyType = PropertyHelper.GetPropertyType(model, propertyName);
 
             if (propertyType == typeof(StammdatenEintrag))
-                return v => ((object)v).ToStringSafe();
+                return v => v.ToStringSafe();
 
             if (typeof(System.Windows.Media.ImageSource).IsAssignableFrom(propertyType))
                 return v => v;

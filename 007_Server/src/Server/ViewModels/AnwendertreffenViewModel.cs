@@ -159,7 +159,7 @@ namespace RenriNex.ValreRix.Basismodul
 				});
 		}
 
-		private static void SendParticipant(BasisItemContext context, Participant participiant)
+		private static void SendParticipant(BasisItemContext context, Participant participant)
 		{
 			var webRequest = WebHelper.WebRequestFactory.CreateWebRequest("https://data.school-reports.example/scripts/anwendertreffen.php");
 			webRequest.Method = "POST";
@@ -172,11 +172,11 @@ namespace RenriNex.ValreRix.Basismodul
 					Uri.EscapeDataString(context.Schule.Lizenznehmer),
 					context.Schule.IsSaarbruecken ?? false,
 					context.Schule.LaufendesSchuljahr,
-					Uri.EscapeDataString(participiant.Name),
-					Uri.EscapeDataString(participiant.Vorname),
-					Uri.EscapeDataString((participiant.Rolle ?? string.Empty)),
-					Uri.EscapeDataString((participiant.Email ?? string.Empty)),
-					participiant.Essen
+					Uri.EscapeDataString(participant.Name),
+					Uri.EscapeDataString(participant.Vorname),
+					Uri.EscapeDataString((participant.Rolle ?? string.Empty)),
+					Uri.EscapeDataString((participant.Email ?? string.Empty)),
+					participant.Essen
 				);
 			webRequest.ContentLength = query.Length;
 

@@ -12,10 +12,10 @@ namespace RenriNex.ValreRix.Basismodul
         {
             using (var tx = this.Resolve<BasisItemContext>().BeginTransaction())
             {
-                var ergPerson = tx.GetItem<ErzbPerson>(args.GetReference());
-                if (ergPerson != null)
+                var erzbPerson = tx.GetItem<ErzbPerson>(args.GetReference());
+                if (erzbPerson != null)
                 {
-                    this.Content = new ElternansichtViewModel(this, ergPerson, ViewModelMode.Teil);
+                    this.Content = new ElternansichtViewModel(this, erzbPerson, ViewModelMode.Teil);
                 }
                 else
                 {

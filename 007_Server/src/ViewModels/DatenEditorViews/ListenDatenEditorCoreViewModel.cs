@@ -23,7 +23,7 @@ namespace RenriNex.ValreRix.Basismodul
         private readonly GridControlNavigationStyle navigationStyleOrig;
         private readonly Boolean showTotalSummaryOrig;
         private readonly Boolean showVerticalLinesOrig;
-        private readonly Boolean showInidicatorOrig;
+        private readonly Boolean showIndicatorOrig;
         private readonly Boolean showPageMarginOrig;
         private readonly Visibility columnChooserVisibilityOrig;
 
@@ -38,7 +38,7 @@ namespace RenriNex.ValreRix.Basismodul
             navigationStyleOrig = gridControl.NavigationStyle;
             showTotalSummaryOrig = gridControl.ShowTotalSummary;
             showVerticalLinesOrig = gridControl.ShowVerticalLines;
-            showInidicatorOrig = gridControl.ShowIndicator;
+            showIndicatorOrig = gridControl.ShowIndicator;
             showPageMarginOrig = gridControl.ShowPageMargin;
             columnChooserVisibilityOrig = gridControl.ColumnChooserVisibility;
             gridControl.AllowEditing = true;
@@ -64,7 +64,7 @@ namespace RenriNex.ValreRix.Basismodul
             gridControl.NavigationStyle = navigationStyleOrig;
             gridControl.ShowTotalSummary = showTotalSummaryOrig;
             gridControl.ShowVerticalLines = showVerticalLinesOrig;
-            gridControl.ShowIndicator = showInidicatorOrig;
+            gridControl.ShowIndicator = showIndicatorOrig;
             gridControl.ShowPageMargin = showPageMarginOrig;
             gridControl.ColumnChooserVisibility = columnChooserVisibilityOrig;
         }

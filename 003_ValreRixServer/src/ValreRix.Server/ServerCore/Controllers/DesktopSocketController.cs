@@ -40,7 +40,7 @@ namespace ValreRix.ServerCore.Controllers {
             } catch (RequestSocketServer.SessionNotFoundException) {
                 return NotFound();
             } catch (RequestSocketServer.SessionClosedException) {
-                return StatusCode(410 /* Gone */);
+                return StatusCode((int)System.Net.HttpStatusCode.Gone);
             }
         }
 

@@ -367,7 +367,7 @@ namespace RenriNex.ValreRix.Basismodul
         }
     }
 
-#if DX_TEMPLATE_REGION_005 // a copy of 006's DxTemplateRegion (Model/DxTemplateDocument.cs), which is built
+#if DX_TEMPLATE_REGION_005 // a copy of the form editor's DxTemplateRegion (Model/DxTemplateDocument.cs), which is built
     public class DxTemplateRegion
     {
         public DxTemplateRegion(DocumentRange beginRange, string name, DocumentRange endRange)

@@ -262,7 +262,7 @@ namespace RenriNex.ValreRix.Basismodul
 				return this.Store.GetCommand(() => this.CommandExportFZ,
 					() =>
 					{
-						var donwload = new SaveFileDialogModel(this)
+						var download = new SaveFileDialogModel(this)
 						{
 							ContentType = "application/octet-stream",
 							FileName = "Renvodor-Zeugnis-SchülerDaten-"
@@ -271,11 +271,11 @@ namespace RenriNex.ValreRix.Basismodul
 							+ ".fs2fz"
 						};
 
-						if (this.Resolve<IDialogService>().ShowDialog(donwload) == true)
+						if (this.Resolve<IDialogService>().ShowDialog(download) == true)
 						{
 							using (var tx = this.context.BeginTransaction())
 							{
-								donwload.Content.WriteAllLines(
+								download.Content.WriteAllLines(
 									this.Resolve<BasisItemContext>().ExportFZ(tx, klasse)
 								);
 							}

@@ -76,10 +76,10 @@ namespace RenriNex.ValreRix.Basismodul
             var definition = FormularDefinition.GetDefinition(args.Definition);
             var data = new FormularEditorData();
             using (var storageService = new FormularStorageService(null, persistenceService, configurationService.FileSystemService, definition.Ordner))
-            using (var storageService2 = new FormularStorageService(null, persistenceService, configurationService.FileSystemService, FormularDefinition.GetDefinition("Schule").Ordner))
+            using (var schuleStorageService = new FormularStorageService(null, persistenceService, configurationService.FileSystemService, FormularDefinition.GetDefinition("Schule").Ordner))
             {
-                var templateFormularId = new FormularId(!storageService2.DBStorage.Exists("Briefbogen"), "Briefbogen");
-                var templateFormular = storageService2.Load(templateFormularId);
+                var templateFormularId = new FormularId(!schuleStorageService.DBStorage.Exists("Briefbogen"), "Briefbogen");
+                var templateFormular = schuleStorageService.Load(templateFormularId);
                 switch (args.Kind)
                 {
                     case FormularKind.Open:
@@ -160,10 +160,10 @@ namespace RenriNex.ValreRix.Basismodul
                 culture.DateTimeFormat.LongTimePattern = "";
                 Thread.CurrentThread.CurrentCulture = culture;
                 
-                using (var storageService2 = new FormularStorageService(null, persistenceService, configurationService.FileSystemService, FormularDefinition.GetDefinition("Schule").Ordner))
+                using (var schuleStorageService = new FormularStorageService(null, persistenceService, configurationService.FileSystemService, FormularDefinition.GetDefinition("Schule").Ordner))
                 {
-                    var templateFormularId = new FormularId(!storageService2.DBStorage.Exists("Briefbogen"), "Briefbogen");
-                    var templateFormular = storageService2.Load(templateFormularId);
+                    var templateFormularId = new FormularId(!schuleStorageService.DBStorage.Exists("Briefbogen"), "Briefbogen");
+                    var templateFormular = schuleStorageService.Load(templateFormularId);
 
                     var filter = definition.CreateFilter(context, args);
                     var factory = new FormularDataSourceFactory(definition, context);

@@ -186,9 +186,9 @@ namespace RenriNex.ValreRix.Basismodul
               .ToArray();
           }
 
-          foreach (var perecChunk in schülers.SelectMany(s => new[] { s.Mutter, s.Vater, s.Sonstige }).Where(e => e != null).Select(e => e.Id).Distinct().ToArray().Chunk(1000))
+          foreach (var erzbPersonIds in schülers.SelectMany(s => new[] { s.Mutter, s.Vater, s.Sonstige }).Where(e => e != null).Select(e => e.Id).Distinct().ToArray().Chunk(1000))
           {
-            transaction.Query<ErzbPerson>().Where(e => perecChunk.Contains(e.Id))
+            transaction.Query<ErzbPerson>().Where(e => erzbPersonIds.Contains(e.Id))
               .Fetch(e => e.Adresse)
               .Fetch(e => e.FotoBitmap)
               .ToArray();

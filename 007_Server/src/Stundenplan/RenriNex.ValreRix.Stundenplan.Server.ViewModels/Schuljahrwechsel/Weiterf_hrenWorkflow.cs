@@ -97,8 +97,8 @@ namespace RenriNex.ValreRix.Basismodul
                             System.Data.IsolationLevel.ReadCommitted);
                         context.Save((tx) =>
                             {
-                                var aellftern = BasisItemContextTransaction.Query<ErzbPerson>(tx).WhereVerwaist();
-                                foreach (var ep in aellftern)
+                                var verwaisteErzbPersonen = BasisItemContextTransaction.Query<ErzbPerson>(tx).WhereVerwaist();
+                                foreach (var ep in verwaisteErzbPersonen)
                                 {
                                     WeiterführenWorkflow.log.Info("Verwaiste sorgeberechtigte Person gelöscht: " + ep.Vollname);
                                     ep.Delete();

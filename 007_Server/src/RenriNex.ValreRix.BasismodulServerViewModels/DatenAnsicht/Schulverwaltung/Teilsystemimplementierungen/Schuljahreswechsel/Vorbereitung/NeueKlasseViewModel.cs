@@ -76,11 +76,11 @@ namespace RenriNex.ValreRix.Basismodul
 
         #region Private Helpers
 
-        private Klasse CreateNewKlasse(String parallekennung)
+        private Klasse CreateNewKlasse(String parallelkennung)
         {
             Klasse klasse = this.context.Create<Klasse>();
             klasse.Stufe = Klassenstufe.Klasse05;
-            klasse.Parallelkennung = parallekennung;
+            klasse.Parallelkennung = parallelkennung;
 
             return klasse;
         }
