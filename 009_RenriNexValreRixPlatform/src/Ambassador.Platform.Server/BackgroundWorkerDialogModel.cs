@@ -11,7 +11,7 @@ namespace RenriNex.ValreRix.Platform
 	{
 		private readonly object syncRoot = new object();
 		private readonly Thread thread;
-		private readonly SynchronizationContext currentSyncronizationContext;
+		private readonly SynchronizationContext currentSynchronizationContext;
 
 		private bool canCancel;
 		private bool isCancelled;
@@ -20,7 +20,7 @@ namespace RenriNex.ValreRix.Platform
 		public BackgroundWorkerDialogModel(ViewModel owner, string title, Action<IProgressInfo> action, bool canCancel = false)
 			: base(owner)
 		{
-			currentSyncronizationContext = SynchronizationContext.Current;
+			currentSynchronizationContext = SynchronizationContext.Current;
 
 			thread = new Thread(new ThreadStart(() =>
 			{
@@ -87,7 +87,7 @@ namespace RenriNex.ValreRix.Platform
 
 		void Error(Exception ex)
 		{
-			currentSyncronizationContext.BeginInvoke(delegate()
+			currentSynchronizationContext.BeginInvoke(delegate()
 			{
 				// Schmeiß den Expception mal auf den Mainthread
 				throw new TargetInvocationException(ex);
@@ -96,7 +96,7 @@ namespace RenriNex.ValreRix.Platform
 
 		private void Completed()
 		{
-			currentSyncronizationContext.BeginInvoke(delegate()
+			currentSynchronizationContext.BeginInvoke(delegate()
             {
                 bool? dr = null;
                 lock (syncRoot)
@@ -119,7 +119,7 @@ namespace RenriNex.ValreRix.Platform
 
 		void IProgressInfo.SetDescription(string description)
 		{
-			currentSyncronizationContext.BeginInvoke(delegate()
+			currentSynchronizationContext.BeginInvoke(delegate()
 			{
 				Description = description;
 			});
@@ -131,7 +131,7 @@ namespace RenriNex.ValreRix.Platform
 			{
 				this.progress = progress;
 
-				currentSyncronizationContext.BeginInvoke(delegate()
+				currentSynchronizationContext.BeginInvoke(delegate()
 				{
 					Progress = progress;
 				});
@@ -149,7 +149,7 @@ namespace RenriNex.ValreRix.Platform
 					isCancelled = false;
 				}
 
-				currentSyncronizationContext.BeginInvoke(delegate()
+				currentSynchronizationContext.BeginInvoke(delegate()
 				{
 					CanCancel = canCancel;
 				});

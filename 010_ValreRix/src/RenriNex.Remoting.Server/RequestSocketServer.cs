@@ -272,7 +272,7 @@ namespace RenriNex.Remoting.Server
                     },
                     null,
                     System.TimeSpan.FromSeconds(20),
-                    System.TimeSpan.FromMilliseconds(-1));
+                    Timeout.InfiniteTimeSpan);
 
                 this.receiveRequest = receiveRequest;
             }
@@ -299,7 +299,7 @@ namespace RenriNex.Remoting.Server
                         {
                             // Die Session wurde in der Zwischenzeit vom Client beendet
                         }
-                    }, null, System.TimeSpan.FromSeconds(60), System.TimeSpan.FromMilliseconds(-1));
+                    }, null, System.TimeSpan.FromSeconds(60), Timeout.InfiniteTimeSpan);
             }
         }
 

@@ -27,7 +27,7 @@ namespace RenriNex.Remoting.Server
                     // Fehler UI-Thread -> wird da verarbeitet; Tab-Session ist dadurch kaputt
                     ServerRepository.LogException(e.Value);
                     this.socketSession.Closed -= this.socketSession_Closed;
-                    this.socketSession.Close(3005, GetInnerstException(e.Value).ToString());
+                    this.socketSession.Close(3005, GetInnermostException(e.Value).ToString());
                     if (this.dispatcher != null)
                     {
                         this.dispatcher.Close();
@@ -127,11 +127,11 @@ namespace RenriNex.Remoting.Server
             this.dispatcher.Dispatch(message);
         }
 
-        private static Exception GetInnerstException(Exception exception)
+        private static Exception GetInnermostException(Exception exception)
         {
             if (exception.InnerException != null)
             {
-                return GetInnerstException(exception.InnerException);
+                return GetInnermostException(exception.InnerException);
             }
 
             return exception;

@@ -42,7 +42,7 @@ namespace ValreRix.Desktop
             }
             foreach (var module in modules)
             {
-                module.StateChanged += ModuleFormularEditor_StateChanged;
+                module.StateChanged += Module_StateChanged;
             }
 
             updateMySelf = new UpdateMySelf(configuration.GetBaseUri(), modules);
@@ -61,7 +61,7 @@ namespace ValreRix.Desktop
             stateQueue.Dispose();
             foreach (var module in modules)
             {
-                module.StateChanged -= ModuleFormularEditor_StateChanged;
+                module.StateChanged -= Module_StateChanged;
             }
             updateMySelf.DownloadStateChanged -= UpdateMySelf_DownloadStateChanged;
             updateMySelf.CloseEvent -= UpdateMySelf_CloseEvent;
@@ -132,7 +132,7 @@ namespace ValreRix.Desktop
             return true;
         }
 
-        private void ModuleFormularEditor_StateChanged(object sender, EventArgs e)
+        private void Module_StateChanged(object sender, EventArgs e)
         {
             PostState();
         }

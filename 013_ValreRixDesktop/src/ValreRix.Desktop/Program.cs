@@ -32,7 +32,7 @@ namespace ValreRix.Desktop
             ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
             LogHelper.Initialize();
             log.Info("Aquiring mutex");
-            using (var mutex = new Mutex(false, "Local\\" + ProductName, out var aquired))
+            using (var mutex = new Mutex(false, "Local\\" + ProductName, out var acquired))
             {
                 if (mutex.WaitOne(TimeSpan.FromSeconds(10)))
                 {

@@ -16,7 +16,7 @@ namespace ValreRix.Desktop
         tcs.SetResult(null);
         timer.Dispose();
       });
-      timer.Change(timeSpan, TimeSpan.FromMilliseconds(-1));
+      timer.Change(timeSpan, Timeout.InfiniteTimeSpan);
 
       return tcs.Task;
     }

@@ -52,32 +52,32 @@ namespace RenriNex.Remoting.Server
       {
         if (e.Dialog is ValreRix.Platform.OpenFileDialogModel)
         {
-          var osd = (ValreRix.Platform.OpenFileDialogModel) e.Dialog;
+          var openDialog = (ValreRix.Platform.OpenFileDialogModel) e.Dialog;
           var tempPath = Path.GetTempFileName();
           using (var fileStream = new FileStream(tempPath, FileMode.OpenOrCreate))
           {
-            var usd = new ValreRix.Platform.UploadDialogModel(osd.Owner, fileStream);
-            e.DialogResult = ShowDialog(usd);
+            var uploadDialog = new ValreRix.Platform.UploadDialogModel(openDialog.Owner, fileStream);
+            e.DialogResult = ShowDialog(uploadDialog);
 
             if (e.DialogResult == true)
             {
-              osd.FileName = usd.FileName;
-              osd.Content = new OpenFileContent(tempPath);
+              openDialog.FileName = uploadDialog.FileName;
+              openDialog.Content = new OpenFileContent(tempPath);
             }
           }
         }
         else if (e.Dialog is ValreRix.Platform.SaveFileDialogModel)
         {
-          var ssd = (ValreRix.Platform.SaveFileDialogModel)e.Dialog;
-          var dsd = new ValreRix.Platform.DownloadDialogModel(ssd.Owner);
-          dsd.TextBoxFileName.Value = ssd.FileName;
+          var saveDialog = (ValreRix.Platform.SaveFileDialogModel)e.Dialog;
+          var downloadDialog = new ValreRix.Platform.DownloadDialogModel(saveDialog.Owner);
+          downloadDialog.TextBoxFileName.Value = saveDialog.FileName;
 
-          e.DialogResult = ShowDialog(dsd);
+          e.DialogResult = ShowDialog(downloadDialog);
 
           if (e.DialogResult == true)
           {
-            ssd.FileName = dsd.TextBoxFileName.Value;
-            ssd.Content = new SaveFileContent(ssd, this);
+            saveDialog.FileName = downloadDialog.TextBoxFileName.Value;
+            saveDialog.Content = new SaveFileContent(saveDialog, this);
           }
         }
         else

@@ -266,9 +266,9 @@ namespace RenriNex.Remoting.Server
         {
             using (var memory = new MemoryStream())
             {
-                using (var gzip = new DeflateStream(memory, CompressionMode.Compress))
+                using (var deflate = new DeflateStream(memory, CompressionMode.Compress))
                 {
-                    using (var writer = new StreamWriter(gzip, new UTF8Encoding(false)))
+                    using (var writer = new StreamWriter(deflate, new UTF8Encoding(false)))
                     {
                         writer.Write(s);
                     }

@@ -62,9 +62,9 @@ namespace RenriNex.Remoting.Server
 
         void ServerItem_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName != null && properties.TryGetValue(e.PropertyName, out var pataData))
+            if (e.PropertyName != null && properties.TryGetValue(e.PropertyName, out var propertyData))
             {
-                if (pataData.SupressPropertyChanged == 0)
+                if (propertyData.SupressPropertyChanged == 0)
                 {
                     SendValue(e.PropertyName);
                 }
