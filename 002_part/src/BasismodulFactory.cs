@@ -33,8 +33,8 @@ namespace RenriNex.ValreRix.Basismodul
             using (TextReader reader = new StreamReader(new FileSystemService().StammdatenFile))
             {
                 XmlSerializer deserializer = new XmlSerializer(typeof(Stammdaten));
-                var context = new BasisItemContextParam((Stammdaten)deserializer.Deserialize(reader), mandantId);
-                return new BasisItemPersistenceServiceFactory(connectionDescription, context);
+                var contextParam = new BasisItemContextParam((Stammdaten)deserializer.Deserialize(reader), mandantId);
+                return new BasisItemPersistenceServiceFactory(connectionDescription, contextParam);
             }
         }
 

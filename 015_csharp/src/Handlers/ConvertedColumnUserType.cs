@@ -12,8 +12,7 @@ namespace RenriNex.Entities
 
         public ConvertedColumnUserType()
         {
-            Type type = typeof(T);
-            converter = ConvertedColumnMemberDescription.CreateConverter(type);
+            converter = ConvertedColumnMemberDescription.CreateConverter(typeof(T));
         }
 
         public IFullFieldConverter Converter { get { return converter.Value; } }

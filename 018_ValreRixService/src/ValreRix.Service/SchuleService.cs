@@ -83,10 +83,10 @@ namespace ValreRix.Service
 
             string FileName = Path.Combine(ValidDirs.First(), Exe2Run);
             string BaseDir = Path.GetDirectoryName(Path.GetDirectoryName(FileName));
-            string ProcessExePatentDirName = Path.GetFileName(Path.GetDirectoryName(FileName));
+            string processExeParentDirName = Path.GetFileName(Path.GetDirectoryName(FileName));
             string latestDirName = Path.Combine(BaseDir, currentDirName);
 
-            if (ProcessExePatentDirName != currentDirName)
+            if (processExeParentDirName != currentDirName)
             {
                 if (Directory.Exists(latestDirName))
                 {
@@ -120,7 +120,7 @@ namespace ValreRix.Service
                 }
                 try
                 {
-                    Directory.Move(Path.Combine(BaseDir, ProcessExePatentDirName), latestDirName);
+                    Directory.Move(Path.Combine(BaseDir, processExeParentDirName), latestDirName);
                 }
                 catch (Exception)
                 { }

@@ -63,14 +63,14 @@ namespace ValreRix.Desktop
             downloadState = new DownloadState();
             StateChanged?.Invoke(this, EventArgs.Empty);
 
-            var orderFilePath = Path.Combine(path, ModuleName + ".dll");
+            var moduleFilePath = Path.Combine(path, ModuleName + ".dll");
 
-            if (!Directory.Exists(Path.GetDirectoryName(orderFilePath)))
+            if (!Directory.Exists(Path.GetDirectoryName(moduleFilePath)))
             {
-              Directory.CreateDirectory(Path.GetDirectoryName(orderFilePath));
+              Directory.CreateDirectory(Path.GetDirectoryName(moduleFilePath));
             }
 
-            WebRequestFactory.CreateWebClient().DownloadFileTaskAsync(new Uri(baseUri, "/Desktop/Modules/" + ModuleName + ".dll"), orderFilePath, progress =>
+            WebRequestFactory.CreateWebClient().DownloadFileTaskAsync(new Uri(baseUri, "/Desktop/Modules/" + ModuleName + ".dll"), moduleFilePath, progress =>
             {
               dispatcher.BeginInvoke(new Action(() =>
               {
@@ -111,11 +111,11 @@ namespace ValreRix.Desktop
 
     public Version GetLocalModuleVersion()
     {
-      var orderFilePath = Path.Combine(path, ModuleName + ".dll");
+      var moduleFilePath = Path.Combine(path, ModuleName + ".dll");
 
-      if (File.Exists(orderFilePath))
+      if (File.Exists(moduleFilePath))
       {
-        return new Version(FileVersionInfo.GetVersionInfo(orderFilePath).ProductVersion);
+        return new Version(FileVersionInfo.GetVersionInfo(moduleFilePath).ProductVersion);
       }
       else
       {
@@ -131,9 +131,9 @@ namespace ValreRix.Desktop
 
     public void ProcessMessage(Uri baseUri, String message)
     {
-      var orderFilePath = Path.Combine(path, ModuleName + ".dll");
+      var moduleFilePath = Path.Combine(path, ModuleName + ".dll");
 
-      if (File.Exists(orderFilePath) || moduleInstance != null)
+      if (File.Exists(moduleFilePath) || moduleInstance != null)
       {
         if (moduleInstance == null)
         {
@@ -145,18 +145,18 @@ namespace ValreRix.Desktop
           this.appDomain = AppDomain.CreateDomain(ModuleName, null, new AppDomainSetup
           {
             ApplicationBase = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ModulesDirectoryName),
-            // enable loading of assemblies from order module directory
+            // enable loading of assemblies from the module directory
             ShadowCopyFiles = "true"
           }
           );
 
           // workaround for Costura: load Costura.AssemblyLoader into new AppDomain, then later unload AppDomain
           // https://github.com/Fody/Costura/issues/127
-          appDomain.CreateInstanceFromAndUnwrap(orderFilePath, ModuleName + ".CosturaInitializer");
+          appDomain.CreateInstanceFromAndUnwrap(moduleFilePath, ModuleName + ".CosturaInitializer");
 
           this.appDomain.UnhandledException += AppDomainFormularEditor_UnhandledException;
 
-          this.moduleInstance = (IDesktopModuleInstance)this.appDomain.CreateInstanceFromAndUnwrap(orderFilePath, ModuleName + ".DesktopModuleInstance");
+          this.moduleInstance = (IDesktopModuleInstance)this.appDomain.CreateInstanceFromAndUnwrap(moduleFilePath, ModuleName + ".DesktopModuleInstance");
           this.moduleInstance.UriBase = baseUri;
           this.moduleInstance.HasWindowsChanged += ModuleFactoryFormularEditor_HasWindowsChanged;
           this.moduleInstance.AppDomainShutdownRequested += ModuleFactoryFormularEditor_AppShutdown;
@@ -166,7 +166,7 @@ namespace ValreRix.Desktop
       }
       else
       {
-        log.Error("Cannot create AppDomain because assembly " + orderFilePath + " does not exists");
+        log.Error("Cannot create AppDomain because assembly " + moduleFilePath + " does not exists");
       }
     }
 

@@ -34,9 +34,9 @@ namespace ValreRix.Desktop
         XmlConfigurator.Configure(stream);
       }
 
-      var params_ = LogManager.GetRepository().ConfigurationMessages;
+      var configurationMessages = LogManager.GetRepository().ConfigurationMessages;
 
-      if (Debugger.IsAttached && params_.Count > 0)
+      if (Debugger.IsAttached && configurationMessages.Count > 0)
       {
         throw new Exception("Invalid log4net config");
       }

@@ -31,8 +31,7 @@ namespace System
 
       if (uriParams.Count > 0)
       {
-        var tmp = $"{path}?{query}";
-        return new Uri(uriBase, tmp);
+        return new Uri(uriBase, $"{path}?{query}");
       }
       else
       {

@@ -143,12 +143,12 @@ namespace RenriNex.ValreRix.Administration
 									new BackupService(connectionDescription, null, null, null).Restore(importModel.Content.Path);
 									importModel.Content.DeleteFile();
 
-									using (BasisItemContext txSource = BasismodulFactory.CreateContext(connectionDescription))
+									using (BasisItemContext sourceContext = BasismodulFactory.CreateContext(connectionDescription))
 									{
-										ItemContextTransaction<BasisItemContext> txSource2 = txSource.BeginTransaction(IsolationLevel.ReadCommitted);
+										ItemContextTransaction<BasisItemContext> txSource = sourceContext.BeginTransaction(IsolationLevel.ReadCommitted);
 										try
 										{
-											Schule schuleSrc = txSource2.Query<Schule>()
+											Schule schuleSrc = txSource.Query<Schule>()
 												.FirstOrDefault(schule => schule.Serial == this.mandant.Serial);
 
 											if (schuleSrc != null)
@@ -180,7 +180,7 @@ namespace RenriNex.ValreRix.Administration
 
 																		schuleDest.DeleteWithProgress(progressInfo.CreateSubProgress(5, 20, "Löschen"));
 
-																		schuleNew = schuleSrc.CopyTo(txSource2, txDest, progressInfo.CreateSubProgress(20, 100, "Einlesen"));
+																		schuleNew = schuleSrc.CopyTo(txSource, txDest, progressInfo.CreateSubProgress(20, 100, "Einlesen"));
 
 																		foreach (User user in users)
 																		{
@@ -201,11 +201,11 @@ namespace RenriNex.ValreRix.Administration
 														}))
 													 == true)
 													{
-														ObservableCollection<Schule> scollection = this.Resolve<ObservableCollection<Schule>>();
-														int index = scollection.IndexOf(this.mandant);
+														ObservableCollection<Schule> schulen = this.Resolve<ObservableCollection<Schule>>();
+														int index = schulen.IndexOf(this.mandant);
 
-														scollection.Remove(this.mandant);
-														scollection.Insert(index, schuleNew);
+														schulen.Remove(this.mandant);
+														schulen.Insert(index, schuleNew);
 
 														this.Resolve<IDialogService>().ShowMessageBox(
 															"Die Daten wurden erfolgreich wiederhergestellt.",
@@ -234,9 +234,9 @@ namespace RenriNex.ValreRix.Administration
 										}
 										finally
 										{
-											if (txSource2 != null)
+											if (txSource != null)
 											{
-												((IDisposable)txSource2).Dispose();
+												((IDisposable)txSource).Dispose();
 											}
 										}
 									}

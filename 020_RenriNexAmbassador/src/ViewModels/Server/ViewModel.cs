@@ -174,7 +174,7 @@ namespace RenriNex.ViewModels
 				if (typeViewModel != null)
 					return typeViewModel;
 
-				Type itf = typeModel.GetInterfaces().Cast<Type>().FirstOrDefault(t => FindTemplateLocal(t) != null);
+				Type itf = typeModel.GetInterfaces().FirstOrDefault(t => FindTemplateLocal(t) != null);
 				if (itf != null)
 					return dictModelTemplates[itf];
 

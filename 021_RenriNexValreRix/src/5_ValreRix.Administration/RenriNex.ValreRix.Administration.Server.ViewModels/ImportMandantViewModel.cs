@@ -154,12 +154,12 @@ namespace RenriNex.ValreRix.Administration
                                                     {
                                                         mainProgressInfo.ReportStepBegin(string.Format("{0}", schuleSrc.Schulname));
                                                         var schuleDst = schulenDst.FirstOrDefault(schule => schule.Serial == schuleSrc.Serial);
-                                                        var importProgessInfo = mainProgressInfo.CreateSubProgress();
+                                                        var importProgressInfo = mainProgressInfo.CreateSubProgress();
                                                         if (schuleDst != null)
                                                         {
-                                                            schuleDst.DeleteWithProgress(importProgessInfo.CreateSubProgress(0, 20, "Löschen"));
+                                                            schuleDst.DeleteWithProgress(importProgressInfo.CreateSubProgress(0, 20, "Löschen"));
                                                         }
-                                                        schulenMap.Add(schuleSrc, schuleSrc.CopyTo(txSrc, txDst, importProgessInfo.CreateSubProgress(schuleDst != null ? 20 : 0, 100, "Einlesen")));
+                                                        schulenMap.Add(schuleSrc, schuleSrc.CopyTo(txSrc, txDst, importProgressInfo.CreateSubProgress(schuleDst != null ? 20 : 0, 100, "Einlesen")));
                                                     }
                                                     if (progressInfo.IsCancelled)
                                                     {

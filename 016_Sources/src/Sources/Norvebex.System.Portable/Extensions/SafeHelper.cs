@@ -34,10 +34,10 @@ namespace System
             temp?.Invoke(sender, e);
         }
 
-        public static void Raise<T>(this PropertyChangedEventHandler handler, object sender, Expression<Func<T>> expresssion)
+        public static void Raise<T>(this PropertyChangedEventHandler handler, object sender, Expression<Func<T>> expression)
         {
             PropertyChangedEventHandler temp = handler;
-            temp?.Invoke(sender, new PropertyChangedEventArgs(ExpressionHelper.GetPropertyName(expresssion)));
+            temp?.Invoke(sender, new PropertyChangedEventArgs(ExpressionHelper.GetPropertyName(expression)));
         }
     }
 }

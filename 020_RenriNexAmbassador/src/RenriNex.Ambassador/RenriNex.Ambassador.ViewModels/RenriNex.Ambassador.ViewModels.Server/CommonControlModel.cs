@@ -22,7 +22,7 @@ namespace RenriNex.ViewModels
 		{
 			valueProvider.ValueChanged -= valueProvider_ValueChanged;
 
-			((IDisposable)this.valueProvider).Dispose();
+			this.valueProvider.Dispose();
 		}
 
 		[Remote(Fetch = true)]

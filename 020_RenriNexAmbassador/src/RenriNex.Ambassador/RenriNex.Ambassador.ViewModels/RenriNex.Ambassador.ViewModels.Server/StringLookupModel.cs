@@ -127,19 +127,19 @@ namespace RenriNex.ViewModels
 			{
 				this.oldText = this.box.TextBox.Text;
 
-				var firstCandidte = this.GetCandidates()
+				var firstCandidate = this.GetCandidates()
 					.Where(c => (this.box.TextBox.Text != null) && c.ToLower().StartsWith(this.box.TextBox.Text.ToLower()))
 					.Distinct()
 					.FirstOrDefault();
 
-				if (!string.IsNullOrWhiteSpace(firstCandidte))
+				if (!string.IsNullOrWhiteSpace(firstCandidate))
 				{
 					var oldLength = this.box.TextBox.Text.Length;
 
 					this.box.TextBox.TextChanged -= this.TextBox_TextChanged;
-					this.box.TextBox.Text = firstCandidte;
+					this.box.TextBox.Text = firstCandidate;
 					this.box.TextBox.TextChanged += this.TextBox_TextChanged;
-					this.box.TextBox.Select(oldLength, firstCandidte.Length - oldLength);
+					this.box.TextBox.Select(oldLength, firstCandidate.Length - oldLength);
 				}
 			}
 			else

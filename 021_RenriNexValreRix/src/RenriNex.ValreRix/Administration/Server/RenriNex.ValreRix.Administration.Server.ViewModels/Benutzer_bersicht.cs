@@ -60,7 +60,7 @@ namespace RenriNex.ValreRix.Administration
 		{
 			get
 			{
-				return (ICommand)Store.GetCommand(() => BrowseToNeuerBenutzer, () =>
+				return Store.GetCommand(() => BrowseToNeuerBenutzer, () =>
 				{
 					var dialogModel = new BenutzerPasswordDialogModel(this, "Neuer Benutzer");
 
@@ -84,7 +84,7 @@ namespace RenriNex.ValreRix.Administration
 		{
 			get
 			{
-				return (ICommand)Store.GetCommand(() => CommandSave, () =>
+				return Store.GetCommand(() => CommandSave, () =>
 				{
 					var context = Resolve<BasisItemContext>();
 					context.Save(IsolationLevel.ReadCommitted);

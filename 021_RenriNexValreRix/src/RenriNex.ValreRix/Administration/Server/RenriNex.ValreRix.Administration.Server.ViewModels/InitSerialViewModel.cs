@@ -37,7 +37,7 @@ namespace RenriNex.ValreRix.Administration
         {
             get
             {
-                return (ICommand)Store.GetCommand(() => CommandOk, () =>
+                return Store.GetCommand(() => CommandOk, () =>
                 {
                     using (var tx = context.BeginTransaction(IsolationLevel.ReadCommitted))
                     {

@@ -33,7 +33,7 @@ namespace RenriNex.ValreRix.Administration
         {
             get
             {
-                return (ICommand)Store.GetCommand(() => CommandOk, () =>
+                return Store.GetCommand(() => CommandOk, () =>
                 {
                     if (Content.Users.Cast<object>().Count() != 0)
                     {

@@ -78,7 +78,7 @@ namespace RenriNex.ValreRix.Administration
 		{
 			get
 			{
-				return (ICommand)Store.GetCommand(() => CommandDownloadAndInstallLicenses, () =>
+				return Store.GetCommand(() => CommandDownloadAndInstallLicenses, () =>
 				{
                     this.DownloadAndInstallAllLicensesAndReturnIfJemandNichtMandantenfähig();
                 });
@@ -90,7 +90,7 @@ namespace RenriNex.ValreRix.Administration
         {
             get
             {
-                return (ICommand)Store.GetCommand(() => BrowseToNeuerMandant, () =>
+                return Store.GetCommand(() => BrowseToNeuerMandant, () =>
                 {
 					var jemandNichtMandantenfähig = this.DownloadAndInstallAllLicensesAndReturnIfJemandNichtMandantenfähig();
 
@@ -147,7 +147,7 @@ namespace RenriNex.ValreRix.Administration
 		{
 			get
 			{
-				return (ICommand)Store.GetCommand(() => ImportMandanten, () =>
+				return Store.GetCommand(() => ImportMandanten, () =>
 				{
 					this.Resolve<INavigationService>().BrowseTo<ImportMandantViewModel>();
 				});
