@@ -389,7 +389,7 @@ namespace RenriNex.ValreRix.Basismodul
 
         public virtual bool IsValid(string password)
         {
-            return PasswordHelper.ComputePasswordHash(password) == PasswordHash;
+            return PasswordHelper.IsValidPassword(password, PasswordHash);
         }
 
         public virtual void CopyTo(ItemContextTransaction<BasisItemContext> txSrc, ItemContextTransaction<BasisItemContext> txDst, Dictionary<Schule, Schule> mappingSchule)

@@ -112,9 +112,7 @@ namespace ValreRix.Configurator
 
         public static string ComputePasswordHash(string password)
         {
-            var encoder = new System.Text.UTF8Encoding();
-            var sha256hasher = new System.Security.Cryptography.SHA256Managed();
-            return Convert.ToBase64String(sha256hasher.ComputeHash(encoder.GetBytes(password)));
+            return RenriNex.ValreRix.Basismodul.PasswordHelper.ComputePasswordHash(password);
         }
     }
 }

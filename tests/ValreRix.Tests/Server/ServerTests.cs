@@ -86,6 +86,41 @@ namespace ValreRix.Tests.Server
         }
 
         [Fact]
+        public void AnmeldungPrüftDasPasswortGegenSeinenGesalzenenHash()
+        {
+            var config = CreateConfig();
+            var serverState = new SchuleServerState(new ServerCommandLineOptions(), config);
+            var persistenceService = serverState.ConfigurationService.CreatePersistenceServiceFactory().CreatePersistenceService(null);
+            try
+            {
+                using (var context = persistenceService.CreateContext(null))
+                {
+                    // zwei Benutzer mit demselben Passwort, einer mit dem ungesalzenen SHA-256-Hash einer älteren Datenbank
+                    var lehrer = context.Create<User>();
+                    lehrer.UserName = "lehrer";
+                    lehrer.Password = "geheim";
+                    var sekretariat = context.Create<User>();
+                    sekretariat.UserName = "sekretariat";
+                    sekretariat.Password = "geheim";
+                    Assert.NotEqual(lehrer.PasswordHash, sekretariat.PasswordHash);
+                    var älter = context.Create<User>();
+                    älter.UserName = "älter";
+                    älter.PasswordHash = Convert.ToBase64String(System.Security.Cryptography.SHA256.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes("geheim")));
+                    context.Save();
+                }
+
+                Assert.NotNull(UserService.Authenticate(serverState.ConfigurationService, "Lehrer", "geheim", out var authError));
+                Assert.Null(UserService.Authenticate(serverState.ConfigurationService, "lehrer", "falsch", out authError));
+                Assert.Equal("Benutzername oder Passwort ist falsch.", authError);
+                Assert.NotNull(UserService.Authenticate(serverState.ConfigurationService, "älter", "geheim", out authError));
+            }
+            finally
+            {
+                DropDatabase(config);
+            }
+        }
+
+        [Fact]
         public void DesktopClientUndPdfDruckerMeldenIhrenZustandÜberDieDesktopRouten()
         {
             var sockets = new RequestSocketServer();
