@@ -287,6 +287,10 @@ namespace RenriNex.Entities
 			{
 				transaction = new ItemContextTransaction<T>(this, isolationLevel);
 			}
+			else if (!(transaction is ItemContextTransaction<T>))
+			{
+				transaction = new ItemContextTransaction<T>(this, transaction.DataAccess);
+			}
 			return (ItemContextTransaction<T>) transaction;
 		}
 

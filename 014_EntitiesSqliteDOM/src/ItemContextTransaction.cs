@@ -25,6 +25,15 @@ namespace RenriNex.Entities
 		}
 
 		/// <summary>
+		/// Constructor for a transaction that continues the running data access transaction.
+		/// </summary>
+		protected ItemContextTransaction(ItemContext context, IItemContextTransactionDataAccess dataAccess)
+		{
+			this.context = context;
+			this.dataAccess = dataAccess;
+		}
+
+		/// <summary>
 		/// The context of this transaction.
 		/// </summary>
 		public ItemContext Context
@@ -87,6 +96,11 @@ namespace RenriNex.Entities
 		/// </summary>
 		public ItemContextTransaction(ItemContext context, IsolationLevel isolationLevel)
 			: base(context, isolationLevel)
+		{
+		}
+
+		internal ItemContextTransaction(ItemContext context, IItemContextTransactionDataAccess dataAccess)
+			: base(context, dataAccess)
 		{
 		}
 

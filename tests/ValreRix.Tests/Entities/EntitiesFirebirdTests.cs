@@ -182,9 +182,12 @@ namespace ValreRix.Tests.Entities
                 context.Save();
             }
 
+            // a typed scope inside an untyped transaction (as ItemBase.GetCandidates opens it) continues that transaction
             using (var context = service.CreateContext())
+            using (var untyped = ((ItemContext)context).BeginTransaction())
             using (var tx = context.BeginTransaction())
             {
+                Assert.Same(untyped.DataAccess, tx.DataAccess);
                 Assert.Empty(tx.QueryDirect<TestSchüler>().ToList());
                 Assert.Single(tx.QueryDirect<TestKlasse>().Where(k => k.Name == "1a").ToList());
             }
