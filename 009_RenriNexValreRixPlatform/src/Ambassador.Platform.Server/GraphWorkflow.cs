@@ -24,6 +24,7 @@ namespace RenriNex.ValreRix.Platform
 		private readonly Dictionary<Type, Type> edges = new Dictionary<Type, Type>();
 		private readonly List<WorkflowDescription> workflowDescriptions = new List<WorkflowDescription>();
 		private Bookmark bookmarkPrevious;
+		private readonly EventHandler<BookmarkCancelEventArgs> navigating;
 
 		#endregion
 
@@ -34,7 +35,7 @@ namespace RenriNex.ValreRix.Platform
 		{
 			RegisterInstance<IUrlService>(this);
 			parentNavigationContext = Resolve<INavigationService>();
-			parentNavigationContext.Navigating += delegate(object sender, BookmarkCancelEventArgs e)
+			parentNavigationContext.Navigating += navigating = delegate(object sender, BookmarkCancelEventArgs e)
 				{
 					Bookmark bookmarkNode = (e.Bookmark != null && Resolve<Bookmark>().RemoveArgs(typeof(GraphWorkflowArgs)).ToString() == e.Bookmark.RemoveArgs(typeof(GraphWorkflowArgs)).ToString()) ? Bookmark.FromUrl(this, e.Bookmark.GetArgs<GraphWorkflowArgs>().Node) : null;
 					if (Content == null)
@@ -172,6 +173,12 @@ namespace RenriNex.ValreRix.Platform
 		}
 
 		#endregion
+
+		protected override void OnDisposed()
+		{
+			parentNavigationContext.Navigating -= navigating;
+			base.OnDisposed();
+		}
 
 		#region Private methods
 
